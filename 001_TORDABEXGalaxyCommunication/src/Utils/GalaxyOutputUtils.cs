@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using TORDABEX.Galaxy.Common.Configurations;
+
+namespace TORDABEX.Galaxy.Communication.Utils
+{
+   /// <summary>
+   /// Outputs are numbered by their position in the SP20 model's output list, whatever model the
+   /// panel actually is.
+   /// </summary>
+   internal class GalaxyOutputUtils
+   {
+      #region Internal Methods
+
+      internal static int ConvertIdToNumber(string id)
+      {
+         // A number is the 1-based position of the id in the list. An unknown id gives IndexOf -1,
+         // so the result is 0.
+         var outputs = GalaxyModel.GetModel(GalaxyModelCodes.SP20).GetOutputs();
+         var index = outputs.IndexOf(id);
+         return index + 1;
+      }
+
+      /// <summary>
+      /// This returns the entry at zero-based index number in the SP20 output list.
+      /// </summary>
+      internal static string ConvertNumberToId(int number)
+      {
+         var outputs = GalaxyModel.GetModel(GalaxyModelCodes.SP20).GetOutputs();
+         var count = outputs.Count();
+         for (var i = 0; i < count; i++)
+         {
+            if (i == number)
+               return outputs[i];
+         }
+
+         // Any number outside 0 to count-1 ends up here.
+         throw new ArgumentException($"Can't find output number {number}");
+      }
+
+      #endregion Internal Methods
+
+   }
+}

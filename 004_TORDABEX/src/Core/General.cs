@@ -1,0 +1,124 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+
+namespace TORDABEX.Core
+{
+
+    public class Listable<T> : List<T>
+    {
+
+        public Listable(params T[] items)
+        {
+            AddRange(items);
+        }
+
+    }
+    /// <summary>
+    /// A list mirrored to a JSON file. A file that does not exist is created from the empty list.
+    /// Constructor errors are swallowed, so a bad path leaves Items empty.
+    /// </summary>
+    public class Fileable<T>
+    {
+        public List<T> Items = new List<T>();
+        public string FileName = "";
+        public Fileable(string jsonfile, bool relativefile = false)
+        {
+            try
+            {
+
+                if (relativefile) FileName = Globals.RelativeFile(jsonfile);
+                else FileName = jsonfile;
+
+                Reload();
+            }
+            catch
+            {
+
+            }
+        }
+
+        public void Save()
+        {
+            var json = Globals.JsonFrom(Items);
+            System.IO.File.WriteAllText(FileName, json);
+        }
+
+        public bool Reload()
+        {
+            try
+            {
+                // Saving first means a missing file turns into an empty JSON list instead of
+                // causing a read error.
+                if (!File.Exists(FileName)) { Save(); }
+                var head = File.ReadAllText(FileName);
+                Items = Globals.JsonListOf<T>(head);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+    }
+
+    /// <summary>
+    /// Translated strings keyed by KeyBase and culture, loaded from filename as given.
+    /// </summary>
+    public class Literals : Fileable<Literal>
+    {
+        public Literals(string filename) : base(filename) { }
+
+        public string Get(string keybase)
+        {
+            // The key match ignores case, and the culture must match the current culture name
+            // exactly. On a miss the key itself is returned.
+            var lit = Items.Where(q => q.Culture.Name == CultureInfo.CurrentCulture.Name && q.KeyBase.ToLower() == keybase.ToLower()).FirstOrDefault();
+            if (lit != null)
+            {
+                return lit.Value;
+            }
+            return keybase;
+        }
+
+        /// <summary>
+        /// A null culture is looked up as the current culture but stored as null. Such an entry
+        /// never matches later lookups and throws in their Culture.Name access. The key match here
+        /// is case-sensitive, unlike Get. Changes stay in memory until Save.
+        /// </summary>
+        public void Set(string keybase, CultureInfo culture, string value)
+        {
+            var lit = Items.Where(q => q.Culture.Name == (culture ?? CultureInfo.CurrentCulture).Name && q.KeyBase == keybase).FirstOrDefault();
+            if (lit != null)
+            {
+                lit.Value = value;
+            }
+            else Items.Add(new Literal
+            {
+                Value = value,
+                Culture = culture,
+                KeyBase = keybase
+            });
+        }
+
+
+        public static readonly CultureInfo English = CultureInfo.GetCultureInfo("en-EN");
+        public static readonly CultureInfo Español = CultureInfo.GetCultureInfo("es-ES");
+        public static readonly CultureInfo French = CultureInfo.GetCultureInfo("fr-FR");
+        public static readonly CultureInfo Euskara = CultureInfo.GetCultureInfo("eu-ES");
+        public static readonly CultureInfo Catala = CultureInfo.GetCultureInfo("ca-ES");
+
+    }
+    [Serializable]
+    public class Literal
+    {
+        public string KeyBase;
+        public string Value;
+        public CultureInfo Culture;
+
+    }
+}

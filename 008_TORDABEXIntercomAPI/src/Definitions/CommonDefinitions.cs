@@ -1,0 +1,10 @@
+namespace TORDABEX.Intercom.API.Definitions
+{
+    /// <summary>
+    /// Holds no members at present.
+    /// </summary>
+    internal class CommonDefinitions
+    {
+
+    }
+}

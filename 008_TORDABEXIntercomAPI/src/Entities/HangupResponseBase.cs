@@ -1,0 +1,31 @@
+namespace TORDABEX.Intercom.API.Entities
+{
+    /// <summary>
+    /// HangupResponseBase
+    /// </summary>
+    [System.SerializableAttribute()]
+    public class HangupResponseBase
+    {
+
+        /// <summary>
+        /// need_apply is kept as the raw string the server returns and is never read as a flag.
+        /// </summary>
+        private string _need_apply;
+
+        /// <summary>
+        /// need_apply
+        /// </summary>
+        [Newtonsoft.Json.JsonPropertyAttribute("need_apply")]
+        public string Need_Apply
+        {
+            get
+            {
+                return this._need_apply;
+            }
+            set
+            {
+                this._need_apply = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace TORDABEX.Intercom.API.Entities
+{
+    /// <summary>
+    /// MuteResponseBase
+    /// </summary>
+    [System.SerializableAttribute()]
+    public class MuteResponseBase
+    {
+    }
+}

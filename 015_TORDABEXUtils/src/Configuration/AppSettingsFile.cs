@@ -1,0 +1,225 @@
+using System;
+using System.Configuration;
+using System.Linq;
+using System.Reflection;
+
+namespace TORDABEX.Utils.Configuration
+{
+    /// <summary>
+    /// Esta clase abstrae la configuración del appsettings.
+    /// </summary>
+    public class AppSettingsFile
+    {
+        private static System.Reflection.Assembly _currentAssembly;
+        public static AppSettingsFile FromAssembly<T>() {
+            Assembly assembly = typeof(T).Assembly;
+            return new AppSettingsFile(assembly);
+        }
+            private AppSettingsFile(Assembly assembly)
+        {
+            _currentAssembly = assembly;
+
+        }
+        public static string MyFolder
+        {
+            get { return GetValue("myfolder", "C:\\TORDABEX\\Data\\").TrimEnd("\\".ToCharArray()) + "\\"; }
+        }
+
+        public bool LogInJavascript
+        {
+            get { return GetValue("LogInJavascript", false); }
+        }
+
+        public bool HideSelectCameraButton
+        {
+            get { return GetValue("HideSelectCameraButton", false); }
+        }
+
+        public string DefaultAuthenticationType
+        {
+            get { return GetValue("DefaultAuthenticationType", "Basic"); }
+        }
+
+        public string RecordingFolder
+        {
+            get { return GetValue("RecordingFolder", MyFolder + "Vids"); }
+        }
+
+        public double SecondsBeforeRequestedMomment
+        {
+            get { return GetValue("SecondsBeforeRequestedMomment", -60); }
+        }
+
+        public int? PlaybackCompression
+        {
+            get { return GetNullableIntValue("PlaybackCompression", null); }
+        }
+
+        public uint? PlaybackFPS
+        {
+            get { return GetNullableUintValue("PlaybackFPS", null); }
+        }
+
+        public int DevMode_InitializationWaitTimeOutPerGateway
+        {
+            get { return GetValue("DevMode_InitializationWaitTimeOutPerGateway", 1000); }
+        }
+
+        public bool TryToTakePhotoAgainIfFirstAttemptFails
+        {
+            get { return GetValue("TryToTakePhotoAgainIfFirstAttemptFails", false); }
+        }
+
+        public string SobjectFolder
+        {
+            get { return GetValue("SobjectFolder", MyFolder + "Sobject"); }
+        }
+
+        public bool HasToSerializeVideoToAMS
+        {
+            get { return GetValue("HasToSerializeVideoToAMS", false); }
+        }
+
+        public bool UseComponentIntegration
+        {
+            get { return GetValue("UseComponentIntegration", true); }
+        }
+
+        public int MillisecondsToCheckConnection
+        {
+            get { return GetValue("MillisecondsToCheckConnection", 5000); }
+        }
+
+        public int MaxAttemptsToCheckConnection
+        {
+            get { return GetValue("MaxAttemptsToCheckConnection", 5); }
+        }
+
+        public bool ShowMessagePanel
+        {
+            get { return GetValue("ShowMessagePanel", false); }
+        }
+
+        public string NVRSN_ConfigurationPath
+        {
+            get { return GetValue("NVRSN_ConfigurationPath", MyFolder + "Config"); }
+        }
+
+        #region Métodos de clase para obtener los valores del Appsettings
+
+        public static bool GetValue(string key, bool defaultValue)
+        {
+            if (GetAssemblyConfig().AppSettings.Settings.AllKeys.Contains(key))
+            {
+                bool value;
+
+                if (bool.TryParse(GetAssemblyConfig().AppSettings.Settings[key].Value, out value))
+                    return value;
+                else
+                    return defaultValue;
+            }
+            else
+            {
+                return defaultValue;
+            }
+        }
+
+        public static string GetValue(string key, string defaultValue)
+        {
+            if (GetAssemblyConfig().AppSettings.Settings.AllKeys.Contains(key))
+            {
+                return GetAssemblyConfig().AppSettings.Settings[key].Value;
+            }
+            else
+            {
+                return defaultValue;
+            }
+        }
+
+        public static double GetValue(string key, double defaultValue)
+        {
+            if (GetAssemblyConfig().AppSettings.Settings.AllKeys.Contains(key))
+            {
+                double value;
+
+                if (double.TryParse(GetAssemblyConfig().AppSettings.Settings[key].Value, out value))
+                    return value;
+                else
+                    return defaultValue;
+            }
+            else
+            {
+                return defaultValue;
+            }
+        }
+
+        public static int GetValue(string key, int defaultValue)
+        {
+            if (GetAssemblyConfig().AppSettings.Settings.AllKeys.Contains(key))
+            {
+                int value;
+
+                if (int.TryParse(GetAssemblyConfig().AppSettings.Settings[key].Value, out value))
+                    return value;
+                else
+                    return defaultValue;
+            }
+            else
+            {
+                return defaultValue;
+            }
+        }
+
+        public static int? GetNullableIntValue(string key, int? defaultValue)
+        {
+            if (GetAssemblyConfig().AppSettings.Settings.AllKeys.Contains(key))
+            {
+                int value;
+
+                if (int.TryParse(GetAssemblyConfig().AppSettings.Settings[key].Value, out value))
+                    return value;
+                else
+                    return defaultValue;
+            }
+            else
+            {
+                return defaultValue;
+            }
+        }
+
+        public static uint? GetNullableUintValue(string key, uint? defaultValue)
+        {
+            if (GetAssemblyConfig().AppSettings.Settings.AllKeys.Contains(key))
+            {
+                uint value;
+
+                if (uint.TryParse(GetAssemblyConfig().AppSettings.Settings[key].Value, out value))
+                    return value;
+                else
+                    return defaultValue;
+            }
+            else
+            {
+                return defaultValue;
+            }
+        }
+
+        public static System.Configuration.Configuration GetAssemblyConfig()
+        {
+            // Si esto se ejecuta en un entorno IIS es necesario seleccionar el fichero de configuración del 
+            // ejecutable porque la assembly siempre será TORDABEX.Utils y la configuración completa se habrá quedado
+            // en el Web.config
+            if (AppDomain.CurrentDomain.FriendlyName.Contains("W3SVC"))
+            {
+                string assemblyLocation = Assembly.GetExecutingAssembly().Location;
+                return System.Configuration.ConfigurationManager.OpenExeConfiguration(assemblyLocation);
+            }
+            else if (_currentAssembly != null)
+                return System.Configuration.ConfigurationManager.OpenExeConfiguration(_currentAssembly.Location);
+            else
+                return System.Configuration.ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+        }
+
+        #endregion
+    }
+}

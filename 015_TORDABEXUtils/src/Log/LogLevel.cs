@@ -1,0 +1,10 @@
+namespace TORDABEX.Utils.Log
+{
+    public enum LogLevel
+    {
+        Debug,
+        Info,
+        Error,
+        Fatal
+    } ;
+}
