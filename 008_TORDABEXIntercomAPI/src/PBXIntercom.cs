@@ -1789,7 +1789,7 @@ namespace TORDABEX.Intercom.API
 
         }
 
-        public void UpdateSIPAccount()
+        public void UpdateSIPAccount(string _extension)
         {
         }
 
@@ -1837,7 +1837,7 @@ namespace TORDABEX.Intercom.API
             }
         }
 
-        public void UpdatePaginggroup()
+        public void UpdatePaginggroup(string _extension = "")
         {
         }
 

@@ -7,7 +7,7 @@ using log4net.Config;
 using log4net.Repository;
 using System.Reflection;
 
-namespace TORDABEX.Utils.Log
+namespace TORDABEX.Utils
 {
   /// <summary>
   /// Class used for logging and tracing.
@@ -249,6 +249,23 @@ namespace TORDABEX.Utils.Log
       catch (Exception ex)
       {
         LogException(typeof(Logger), $"Error in LogDebug(source={source},message{message})", ex);
+      }
+    }
+
+    /// <summary>
+    /// Log a warning entry in the log4Net type logger
+    /// </summary>
+    /// <param name="source"></param>
+    /// <param name="message"></param>
+    public static void LogWarning(Type source, string message)
+    {
+      try
+      {
+        GetLog4netLogger(source).Warn(message);
+      }
+      catch (Exception ex)
+      {
+        LogException(typeof(Logger), $"Error in LogWarning(source={source},message{message})", ex);
       }
     }
 

@@ -326,7 +326,7 @@ namespace TORDABEX.Utils.Network
         }
         private void LogError(string message)
         {
-            m_simpleLog.Debug(message);
+            m_simpleLog.Error(message);
         }
         private void LogException(Exception exception)
         {
