@@ -52,6 +52,11 @@ namespace TORDABEX.Intercom.API
         public string JsonOutput { get { return this._jsonOutput; } set { this._jsonOutput = value; } }  //Almacena el contenido JSON del request o response antes de deserializar      
         public List<string> GroupExtensionsList { get { return this._groupExtensionsList; } set { this._groupExtensionsList = value; } } //Lista de extensiones de un grupo          
         public List<string> AccountExtensionsList { get { return this._accountExtensionsList; } set { this._accountExtensionsList = value; } } //Lista de extensiones de una cuenta  
+        public string ParamChannel { get { return this._paramChannel; } set { this._paramChannel = value; } }          //Parámetro del canal de la llamada (hangup, hold, unhold, mute, unmute, acceptCall, refuseCall, playPromptByOrg)  
+        public string ParamMembers { get { return this._paramMembers; } set { this._paramMembers = value; } }          //Parámetro de los miembros de un pagging group (addPaginggroup, updatePaginggroup)  
+        public string ParamPermission { get { return this._paramPermission; } set { this._paramPermission = value; } }    //Parámetro del permiso de una cuenta SIP (updateSIPAccount)  
+        public string ParamPromptType { get { return this._paramPromptType; } set { this._paramPromptType = value; } }    //Parámetro del tipo del prompt (playPromptByOrg)  
+        public string ParamPromptVariable { get { return this._paramPromptVariable; } set { this._paramPromptVariable = value; } }    //Parámetro de la variable del prompt (playPromptByOrg)  
         #region "Atributos privados"
         private string _pbxIpAddress = String.Empty;                //Almacena la ip para aplicar en la conexion
         private int? _pbxPort;                                      //Almacena el puerto para aplicar en la onexion  
@@ -78,6 +83,11 @@ namespace TORDABEX.Intercom.API
         private string _jsonOutput = String.Empty;                  //Almacena almacena el contenido JSON del request o response antes de deserializar   
         private List<string> _groupExtensionsList = new List<string>();  //Almacena la lista de extensiones de los grupos  
         private List<string> _accountExtensionsList = new List<string>(); //Almacena la lista de extensiones de las cuentas que tienen extensiones SIP 
+        private string _paramChannel = String.Empty;                //Almacena el parámetro del canal de la llamada  
+        private string _paramMembers = String.Empty;                //Almacena el parámetro de los miembros de un pagging group  
+        private string _paramPermission = String.Empty;             //Almacena el parámetro del permiso de una cuenta SIP  
+        private string _paramPromptType = String.Empty;             //Almacena el parámetro del tipo del prompt  
+        private string _paramPromptVariable = String.Empty;         //Almacena el parámetro de la variable del prompt  
         #endregion
         //Clases de uso
         #region"Clases de conexion"
@@ -142,6 +152,28 @@ namespace TORDABEX.Intercom.API
 
         public ListUnBridgedChannelsRequest ItemRequestListUnBridgedChannels { get { return this._itemRequestListUnBridgedChannels; } set { this._itemRequestListUnBridgedChannels = value; } }                         //Clase de la item request de la petición ListUnBridgedChannels   
         public ListUnBridgedChannelsResponse ItemResponseListUnBridgedChannels { get { return this._itemResponseListUnBridgedChannels; } set { this._itemResponseListUnBridgedChannels = value; } }                     //Clase de la item response de la petición ListUnBridgedChannels   
+
+        public SystemStatusResponse ItemResponseSystemStatus { get; set; }                         //Clase de la item response de la petición getSystemStatus
+        public SystemGeneralStatusResponse ItemResponseSystemGeneralStatus { get; set; }           //Clase de la item response de la petición getSystemGeneralStatus
+        public UpdateSIPAccountResponse ItemResponseUpdateSIPAccount { get; set; }                 //Clase de la item response de la petición updateSIPAccount
+        public ListOutboundRouteResponse ItemResponseListOutboundRoute { get; set; }               //Clase de la item response de la petición listOutboundRoute
+        public MulticastPagingResponse ItemResponseMulticastPaging { get; set; }                   //Clase de la item response de la petición MulticastPaging
+        public MulticastPagingHangupResponse ItemResponseMulticastPagingHangup { get; set; }       //Clase de la item response de la petición MulticastPagingHangup
+        public AddPaginggroupResponse ItemResponseAddPaginggroup { get; set; }                     //Clase de la item response de la petición addPaginggroup
+        public UpdatePaginggroupResponse ItemResponseUpdatePaginggroup { get; set; }               //Clase de la item response de la petición updatePaginggroup
+        public PlayPromptByOrgResponse ItemResponsePlayPromptByOrg { get; set; }                   //Clase de la item response de la petición playPromptByOrg
+        public HangupResponse ItemResponseHangup { get; set; }                                     //Clase de la item response de la petición Hangup
+        public UnholdResponse ItemResponseHold { get; set; }                                       //Clase de la item response de la petición hold (misma forma que unhold)
+        public UnholdResponse ItemResponseUnhold { get; set; }                                     //Clase de la item response de la petición unhold
+        public DialOutboundResponse ItemResponseDialOutbound { get; set; }                         //Clase de la item response de la petición dialOutbound
+        public DialOutboundTwoResponse ItemResponseDialOutboundTwo { get; set; }                   //Clase de la item response de la petición dialOutboundTwo
+        public AcceptCallResponse ItemResponseAcceptCall { get; set; }                             //Clase de la item response de la petición acceptCall
+        public RefuseCallResponse ItemResponseRefuseCall { get; set; }                             //Clase de la item response de la petición refuseCall
+        public MuteResponse ItemResponseMute { get; set; }                                         //Clase de la item response de la petición mute
+        public UnmuteResponse ItemResponseUnmute { get; set; }                                     //Clase de la item response de la petición unmute
+        public ApplyChangesResponse ItemResponseApplyChanges { get; set; }                         //Clase de la item response de la petición applyChanges
+        public ListExtensionGroupResponse ItemResponseListExtensionGroup { get; set; }             //Clase de la item response de la petición listExtensionGroup
+        public ListPinSetsResponse ItemResponseListPinSets { get; set; }                           //Clase de la item response de la petición listPinSets
         #endregion
 
         #region Constructor
@@ -178,6 +210,7 @@ namespace TORDABEX.Intercom.API
         {
             Exception _exception = default(Exception);
             this.JsonOutput = String.Empty;
+            this.ReturnedErrorStatusValue = null;   //Una petición fallida no deja el status de la anterior
             try
             {
                 if (String.IsNullOrEmpty(this.PbxUrl))
@@ -623,11 +656,87 @@ namespace TORDABEX.Intercom.API
                             }
                         }
                         break;
+                    case PBXCommands.getSystemStatus:
+                        this.SetItemRequest(new SystemStatusRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie } });
+                        break;
+                    case PBXCommands.getSystemGeneralStatus:
+                        this.SetItemRequest(new SystemGeneralStatusRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie } });
+                        break;
+                    case PBXCommands.updateSIPAccount:
+                        this.SetItemRequest(new UpdateSIPAccountRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie, Extension = this.ParamSIPAccount, Permission = this.ParamPermission } }, this.ParamSIPAccount, this.ParamPermission);
+                        break;
+                    case PBXCommands.listOutboundRoute:
+                        this.SetItemRequest(new ListOutboundRouteRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie } });
+                        break;
+                    case PBXCommands.MulticastPaging:
+                        this.SetItemRequest(new MulticastPagingRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie, Caller = this.ParamExtensionCaller, Pagingnum = this.ParamPaginggroup } }, this.ParamExtensionCaller, this.ParamPaginggroup);
+                        break;
+                    case PBXCommands.MulticastPagingHangup:
+                        this.SetItemRequest(new MulticastPagingHangupRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie, Pagingnum = this.ParamPaginggroup } }, this.ParamPaginggroup);
+                        break;
+                    case PBXCommands.addPaginggroup:
+                        this.SetItemRequest(new AddPaginggroupRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie, Extension = this.ParamPaginggroup, Members = this.ParamMembers, Paginggroup_Name = this.PaginggroupName, Paginggroup_Type = this.ParamPaginggroupType } }, this.ParamPaginggroup, this.PaginggroupName);
+                        break;
+                    case PBXCommands.updatePaginggroup:
+                        this.SetItemRequest(new UpdatePaginggroupRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie, Paginggroup = this.ParamPaginggroup, Members = this.ParamMembers, Paginggroup_Type = this.ParamPaginggroupType } }, this.ParamPaginggroup);
+                        break;
+                    case PBXCommands.playPromptByOrg:
+                        this.SetItemRequest(new PlayPromptByOrgRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie, Channel = this.ParamChannel, Type = this.ParamPromptType, Variable = this.ParamPromptVariable } }, this.ParamChannel, this.ParamPromptVariable);
+                        break;
+                    case PBXCommands.Hangup:
+                        this.SetItemRequest(new HangupRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie, Channel = this.ParamChannel } }, this.ParamChannel);
+                        break;
+                    case PBXCommands.hold:
+                    case PBXCommands.unhold:
+                        //hold no tiene clases propias: su petición tiene la misma forma que la de unhold
+                        this.SetItemRequest(new UnholdRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie, Channel = this.ParamChannel } }, this.ParamChannel);
+                        break;
+                    case PBXCommands.dialOubound:
+                        this.SetItemRequest(new DialOutboundRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie, Caller = this.ParamExtensionCaller, Outbound = this.ParamExtensionCallee } }, this.ParamExtensionCaller, this.ParamExtensionCallee);
+                        break;
+                    case PBXCommands.dialOutboundTwo:
+                        this.SetItemRequest(new DialOutboundTwoRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie, Outcaller = this.ParamExtensionCaller, Outcallee = this.ParamExtensionCallee } }, this.ParamExtensionCaller, this.ParamExtensionCallee);
+                        break;
+                    case PBXCommands.acceptCall:
+                        this.SetItemRequest(new AcceptCallRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie, Channel = this.ParamChannel } }, this.ParamChannel);
+                        break;
+                    case PBXCommands.refuseCall:
+                        this.SetItemRequest(new RefuseCallRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie, Channel = this.ParamChannel } }, this.ParamChannel);
+                        break;
+                    case PBXCommands.mute:
+                        this.SetItemRequest(new MuteRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie, Channel = this.ParamChannel } }, this.ParamChannel);
+                        break;
+                    case PBXCommands.unmute:
+                        this.SetItemRequest(new UnmuteRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie, Channel = this.ParamChannel } }, this.ParamChannel);
+                        break;
+                    case PBXCommands.applyChanges:
+                        this.SetItemRequest(new ApplyChangesRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie } });
+                        break;
+                    case PBXCommands.listExtensionGroup:
+                        this.SetItemRequest(new ListExtensionGroupRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie } });
+                        break;
+                    case PBXCommands.listPinSets:
+                        this.SetItemRequest(new ListPinSetsRequest { request = { Action = this.PbxCommandExecute, Cookie = this.Cookie } });
+                        break;
                 }
             }
             catch (Exception ex)
             {
                 throw ex;
+            }
+        }
+
+        //Guarda el request de los comandos que solo llevan action, cookie y sus parámetros; sin cookie o sin un parámetro obligatorio no hay request
+        private void SetItemRequest(object _itemRequest, params string[] _requiredParams)
+        {
+            if (!String.IsNullOrEmpty(this.Cookie) && _requiredParams.All(p => !String.IsNullOrEmpty(p)))
+            {
+                this.PbxItemRequestType = _itemRequest.GetType();
+                this.PbxItemRequest = _itemRequest;
+            }
+            else
+            {
+                Logger.LogException(this.GetType(), new System.Exception("[CreateItemRequest] --> " + this.PbxCommandExecute + ": The property Cookie or a parameter of the request is empty."));
             }
         }
         #endregion
@@ -1339,6 +1448,27 @@ namespace TORDABEX.Intercom.API
                                 }
                             }
                             break;
+                        case PBXCommands.getSystemStatus: this.ItemResponseSystemStatus = this.ReadItemResponse<SystemStatusResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.getSystemGeneralStatus: this.ItemResponseSystemGeneralStatus = this.ReadItemResponse<SystemGeneralStatusResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.updateSIPAccount: this.ItemResponseUpdateSIPAccount = this.ReadItemResponse<UpdateSIPAccountResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.listOutboundRoute: this.ItemResponseListOutboundRoute = this.ReadItemResponse<ListOutboundRouteResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.MulticastPaging: this.ItemResponseMulticastPaging = this.ReadItemResponse<MulticastPagingResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.MulticastPagingHangup: this.ItemResponseMulticastPagingHangup = this.ReadItemResponse<MulticastPagingHangupResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.addPaginggroup: this.ItemResponseAddPaginggroup = this.ReadItemResponse<AddPaginggroupResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.updatePaginggroup: this.ItemResponseUpdatePaginggroup = this.ReadItemResponse<UpdatePaginggroupResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.playPromptByOrg: this.ItemResponsePlayPromptByOrg = this.ReadItemResponse<PlayPromptByOrgResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.Hangup: this.ItemResponseHangup = this.ReadItemResponse<HangupResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.hold: this.ItemResponseHold = this.ReadItemResponse<UnholdResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.unhold: this.ItemResponseUnhold = this.ReadItemResponse<UnholdResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.dialOubound: this.ItemResponseDialOutbound = this.ReadItemResponse<DialOutboundResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.dialOutboundTwo: this.ItemResponseDialOutboundTwo = this.ReadItemResponse<DialOutboundTwoResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.acceptCall: this.ItemResponseAcceptCall = this.ReadItemResponse<AcceptCallResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.refuseCall: this.ItemResponseRefuseCall = this.ReadItemResponse<RefuseCallResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.mute: this.ItemResponseMute = this.ReadItemResponse<MuteResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.unmute: this.ItemResponseUnmute = this.ReadItemResponse<UnmuteResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.applyChanges: this.ItemResponseApplyChanges = this.ReadItemResponse<ApplyChangesResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.listExtensionGroup: this.ItemResponseListExtensionGroup = this.ReadItemResponse<ListExtensionGroupResponse>(methodName, ref sreturnedErrorStatusValue); break;
+                        case PBXCommands.listPinSets: this.ItemResponseListPinSets = this.ReadItemResponse<ListPinSetsResponse>(methodName, ref sreturnedErrorStatusValue); break;
                         default:
                             break;
                     }
@@ -1364,6 +1494,19 @@ namespace TORDABEX.Intercom.API
             {
                 ShowStatusResponse(sreturnedErrorStatusValue);
             }
+        }
+
+        //Lee el response de los comandos que solo devuelven su status y su objeto response
+        private T ReadItemResponse<T>(string methodName, ref string sreturnedErrorStatusValue) where T : StatusResponseBase
+        {
+            T _itemResponse = JsonConvert.DeserializeObject<T>(this.JsonOutput);
+            this.ReturnedErrorStatusValue = (_itemResponse != null) ? _itemResponse.Status : (int?)null;
+            sreturnedErrorStatusValue = (_itemResponse != null) ? _itemResponse.Status.ToString() : String.Empty;
+            if (_itemResponse == null || _itemResponse.Status != 0)
+            {
+                Logger.LogException(this.GetType(), new System.Exception("[CreateItemRequest] --> " + methodName + ": " + (_itemResponse == null ? "The property ItemResponse is null." : "The property Status it has not a zero status.")));
+            }
+            return _itemResponse;
         }
         #endregion
         #region"gestion de campos de extensiones"
@@ -1551,6 +1694,14 @@ namespace TORDABEX.Intercom.API
                         ServicePointManager.ServerCertificateValidationCallback = (ServicePointManager.ServerCertificateValidationCallback + ((ListUnBridgedChannelsResponse, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     break;
+                case PBXCommands.getSystemStatus: case PBXCommands.getSystemGeneralStatus: case PBXCommands.updateSIPAccount: case PBXCommands.listOutboundRoute:
+                case PBXCommands.MulticastPaging: case PBXCommands.MulticastPagingHangup: case PBXCommands.addPaginggroup: case PBXCommands.updatePaginggroup:
+                case PBXCommands.playPromptByOrg: case PBXCommands.Hangup: case PBXCommands.hold: case PBXCommands.unhold: case PBXCommands.dialOubound:
+                case PBXCommands.dialOutboundTwo: case PBXCommands.acceptCall: case PBXCommands.refuseCall: case PBXCommands.mute: case PBXCommands.unmute:
+                case PBXCommands.applyChanges: case PBXCommands.listExtensionGroup: case PBXCommands.listPinSets:
+                    ServicePointManager.ServerCertificateValidationCallback = (ServicePointManager.ServerCertificateValidationCallback - ((_itemRequest, cert, chain, sslPolicyErrors) => { return false; }));
+                    ServicePointManager.ServerCertificateValidationCallback = (ServicePointManager.ServerCertificateValidationCallback + ((_itemRequest, cert, chain, sslPolicyErrors) => { return true; }));
+                    break;
             }
         }
         #endregion
@@ -1704,10 +1855,10 @@ namespace TORDABEX.Intercom.API
         {
             try
             {
-                //Reudiza la contraseña si el crhallenge o la cookie no estan rellenos
-                if ((_challenge && String.IsNullOrEmpty(this.PbxChallenge)) || String.IsNullOrEmpty(this.PbxChallenge)) { this.Challenge(); } //Obtiene el crhallenge
-                if ((_token && String.IsNullOrEmpty(this.Token)) || String.IsNullOrEmpty(this.Token)) { this.CreateToken(); }  //Aplica o recalcula el token si fuése conveniente
-                if ((_cookie && String.IsNullOrEmpty(this.Cookie)) || String.IsNullOrEmpty(this.Cookie)) { this.Login(); } //Se conecta para obtener la cookie si fuése necesario
+                //Rehace cada paso pedido, o el que no esté relleno, así un reproceso no reenvía una cookie caducada
+                if (_challenge || String.IsNullOrEmpty(this.PbxChallenge)) { this.Challenge(); } //Obtiene el crhallenge
+                if (_token || String.IsNullOrEmpty(this.Token)) { this.CreateToken(); }  //Aplica o recalcula el token si fuése conveniente
+                if (_cookie || String.IsNullOrEmpty(this.Cookie)) { this.Login(); } //Se conecta para obtener la cookie si fuése necesario
                 this.SwitchboardIsConnected = (!String.IsNullOrEmpty(this.PbxChallenge) && !String.IsNullOrEmpty(this.Token) && !String.IsNullOrEmpty(this.Cookie));
             }
             catch (Exception ex)
@@ -1743,12 +1894,14 @@ namespace TORDABEX.Intercom.API
         }
         #endregion
         #region”Gestión de sistema”
-        public void GetSystemStatus()
+        public void GetSystemStatus(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.getSystemStatus, reprocess);
         }
 
-        public void GetSystemGeneralStatus()
+        public void GetSystemGeneralStatus(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.getSystemGeneralStatus, reprocess);
         }
         #endregion
         #region”Gestión de cuentas”
@@ -1789,12 +1942,15 @@ namespace TORDABEX.Intercom.API
 
         }
 
-        public void UpdateSIPAccount(string _extension)
+        public void UpdateSIPAccount(string _extension, bool reprocess = false)
         {
+            if (!String.IsNullOrEmpty(_extension)) { this.ParamSIPAccount = _extension; }
+            this.ExecuteCommand(PBXCommands.updateSIPAccount, reprocess);
         }
 
-        public void ListOutboundRoute()
+        public void ListOutboundRoute(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.listOutboundRoute, reprocess);
         }
 
         public void ListPaginggroup(bool reprocess = false)
@@ -1815,8 +1971,9 @@ namespace TORDABEX.Intercom.API
             }
         }
 
-        public void MulticastPaging()
+        public void MulticastPaging(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.MulticastPaging, reprocess);
         }
 
         public void GetPaginggroup(bool reprocess = false)
@@ -1837,20 +1994,25 @@ namespace TORDABEX.Intercom.API
             }
         }
 
-        public void UpdatePaginggroup(string _extension = "")
+        public void UpdatePaginggroup(string _extension = "", bool reprocess = false)
         {
+            if (!String.IsNullOrEmpty(_extension)) { this.ParamPaginggroup = _extension; }
+            this.ExecuteCommand(PBXCommands.updatePaginggroup, reprocess);
         }
 
-        public void MulticastPagingHangup()
+        public void MulticastPagingHangup(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.MulticastPagingHangup, reprocess);
         }
 
-        public void AddPaginggroup()
+        public void AddPaginggroup(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.addPaginggroup, reprocess);
         }
 
-        public void PlayPromptByOrg()
+        public void PlayPromptByOrg(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.playPromptByOrg, reprocess);
         }
 
         public void ListBridgedChannels(bool reprocess = false)
@@ -1889,16 +2051,19 @@ namespace TORDABEX.Intercom.API
             }
         }
 
-        public void Hangup()
+        public void Hangup(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.Hangup, reprocess);
         }
 
-        public void Hold()
+        public void Hold(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.hold, reprocess);
         }
 
-        public void Unhold()
+        public void Unhold(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.unhold, reprocess);
         }
 
         public void DialRinggroup(bool reprocess = false)
@@ -1921,16 +2086,19 @@ namespace TORDABEX.Intercom.API
             }
         }
 
-        public void DialOutboundTwo()
+        public void DialOutboundTwo(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.dialOutboundTwo, reprocess);
         }
 
-        public void RefuseCall()
+        public void RefuseCall(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.refuseCall, reprocess);
         }
 
-        public void AcceptCall()
+        public void AcceptCall(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.acceptCall, reprocess);
         }
 
         public void DialExtension(bool reprocess = false)
@@ -1951,28 +2119,54 @@ namespace TORDABEX.Intercom.API
             }
         }
 
-        public void DialOutbound()
+        public void DialOutbound(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.dialOubound, reprocess);
         }
 
-        public void Mute()
+        public void Mute(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.mute, reprocess);
         }
 
-        public void Unmute()
+        public void Unmute(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.unmute, reprocess);
         }
 
-        public void ApplyChanges()
+        public void ApplyChanges(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.applyChanges, reprocess);
         }
 
-        public void ListExtensionGroup()
+        public void ListExtensionGroup(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.listExtensionGroup, reprocess);
         }
 
-        public void ListPinSets()
+        public void ListPinSets(bool reprocess = false)
         {
+            this.ExecuteCommand(PBXCommands.listPinSets, reprocess);
+        }
+
+        //Cuerpo común de los comandos que solo envían su request y leen su response
+        private void ExecuteCommand(PBXCommands _pbxCommands, bool reprocess)
+        {
+            try
+            {
+                //Forza reprocesar los datos y claves de conexión
+                if (reprocess) { this.Conectar(); }
+                if (this.SwitchboardIsConnected)
+                {
+                    this.CreateWebRequest(_pbxCommands);
+                    //Sin request (falta la cookie o un parámetro) no se envía nada
+                    if (this.PbxItemRequest != null) { this.CreateWebResponse(_pbxCommands); }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.LogException(this.GetType(), ex);
+            }
         }
         #endregion
         #endregion

@@ -20,8 +20,8 @@ namespace TORDABEX.Intercom.API
         public const int MAX_COUNT_CONNECT_ATTEMPTS = 3;        
 
         /// <summary>
-        /// Shared by every command and never reset by a success that does not go through
-        /// ReprocessMethod, so earlier failures use up the retry budget of later calls.
+        /// Shared by every command; Start and CallMethod set it back to 0, so each command has its
+        /// own retry budget.
         /// </summary>
         private int? _internalExectionAttempts;
         public int? InternalExectionAttempts
@@ -127,7 +127,9 @@ namespace TORDABEX.Intercom.API
 
                 if (this.SwitchboardIsConnected)
                 {
+                    this.InternalExectionAttempts = 0;
                     this.GetAllGroups();
+                    this.InternalExectionAttempts = 0;
                     this.GetAllExtensions();
                 }
             }
@@ -152,7 +154,13 @@ namespace TORDABEX.Intercom.API
 
         /// <summary>
         /// For dialExtension and dialRinggroup, _paramSearchItem must be "caller;callee"; for
-        /// getPaginggroup and getSIPAccount it is the extension to look up.
+        /// getPaginggroup and getSIPAccount it is the extension to look up. The other commands take
+        /// their parameters the same way, separated by ';': updateSIPAccount "extension;permission",
+        /// MulticastPaging "caller;pagingnum", MulticastPagingHangup "pagingnum", addPaginggroup
+        /// "extension;name;type;members", updatePaginggroup "extension;members;type",
+        /// playPromptByOrg "channel;variable;type", dialOubound "caller;outbound", dialOutboundTwo
+        /// "outcaller;outcallee", and Hangup, hold, unhold, acceptCall, refuseCall, mute, unmute
+        /// "channel"; their answers stay in PbxIntercom's ItemResponse properties.
         /// </summary>
         public void CallMethod(PBXCommands _pbxCommands, string _paramSearchItem = "")
         {
@@ -165,6 +173,7 @@ namespace TORDABEX.Intercom.API
 
             if(this.PbxIntercom != null)
             {                         
+                this.InternalExectionAttempts = 0;
                 switch (_pbxCommands)
                 {
                     case PBXCommands.challenge:
@@ -208,6 +217,15 @@ namespace TORDABEX.Intercom.API
                         this.ListUnbridgedChannels();
                         break;
 
+                    case PBXCommands.getSystemStatus: case PBXCommands.getSystemGeneralStatus: case PBXCommands.updateSIPAccount:
+                    case PBXCommands.listOutboundRoute: case PBXCommands.MulticastPaging: case PBXCommands.MulticastPagingHangup:
+                    case PBXCommands.addPaginggroup: case PBXCommands.updatePaginggroup: case PBXCommands.playPromptByOrg:
+                    case PBXCommands.Hangup: case PBXCommands.hold: case PBXCommands.unhold: case PBXCommands.dialOubound:
+                    case PBXCommands.dialOutboundTwo: case PBXCommands.acceptCall: case PBXCommands.refuseCall: case PBXCommands.mute:
+                    case PBXCommands.unmute: case PBXCommands.applyChanges: case PBXCommands.listExtensionGroup: case PBXCommands.listPinSets:
+                        this.ExecuteCommand(_pbxCommands, _paramSearchItem);
+                        break;
+
                     default:
                         break;
                 }
@@ -244,6 +262,7 @@ namespace TORDABEX.Intercom.API
                 {
                     this.PbxIntercom.Conectar(_challenge, _token, _cookie);
                     this.SwitchboardIsConnected = this.PbxIntercom.SwitchboardIsConnected;
+                    this.ReturnedErrorStatusValue = this.PbxIntercom.ReturnedErrorStatusValue;
                 }
             }
             catch (Exception ex) { Logger.LogException(this.GetType(), ex, false); }
@@ -489,6 +508,85 @@ namespace TORDABEX.Intercom.API
             catch (Exception ex) { Logger.LogException(this.GetType(), ex, false); }
         }
 
+        /// <summary>
+        /// Runs the commands whose answers are read from PbxIntercom's ItemResponse properties;
+        /// _paramSearchItem holds their parameters as CallMethod describes.
+        /// </summary>
+        private void ExecuteCommand(PBXCommands _pbxCommands, string _paramSearchItem = "", bool _hasErrors = false)
+        {
+            try
+            {
+                if (this.PbxIntercom != null)
+                {
+                    string[] _params = (_paramSearchItem ?? String.Empty).Split(';').Select(p => p.Trim()).Concat(Enumerable.Repeat(String.Empty, 4)).ToArray();
+
+                    switch (_pbxCommands)
+                    {
+                        case PBXCommands.getSystemStatus: this.PbxIntercom.GetSystemStatus(_hasErrors); break;
+                        case PBXCommands.getSystemGeneralStatus: this.PbxIntercom.GetSystemGeneralStatus(_hasErrors); break;
+                        case PBXCommands.updateSIPAccount:
+                            this.PbxIntercom.ParamSIPAccount = _params[0];
+                            this.PbxIntercom.ParamPermission = _params[1];
+                            this.PbxIntercom.UpdateSIPAccount(_params[0], _hasErrors);
+                            break;
+                        case PBXCommands.listOutboundRoute: this.PbxIntercom.ListOutboundRoute(_hasErrors); break;
+                        case PBXCommands.MulticastPaging:
+                            this.PbxIntercom.ParamExtensionCaller = _params[0];
+                            this.PbxIntercom.ParamPaginggroup = _params[1];
+                            this.PbxIntercom.MulticastPaging(_hasErrors);
+                            break;
+                        case PBXCommands.MulticastPagingHangup:
+                            this.PbxIntercom.ParamPaginggroup = _params[0];
+                            this.PbxIntercom.MulticastPagingHangup(_hasErrors);
+                            break;
+                        case PBXCommands.addPaginggroup:
+                            this.PbxIntercom.ParamPaginggroup = _params[0];
+                            this.PbxIntercom.PaginggroupName = _params[1];
+                            this.PbxIntercom.ParamPaginggroupType = _params[2];
+                            this.PbxIntercom.ParamMembers = _params[3];
+                            this.PbxIntercom.AddPaginggroup(_hasErrors);
+                            break;
+                        case PBXCommands.updatePaginggroup:
+                            this.PbxIntercom.ParamPaginggroup = _params[0];
+                            this.PbxIntercom.ParamMembers = _params[1];
+                            this.PbxIntercom.ParamPaginggroupType = _params[2];
+                            this.PbxIntercom.UpdatePaginggroup(_params[0], _hasErrors);
+                            break;
+                        case PBXCommands.playPromptByOrg:
+                            this.PbxIntercom.ParamChannel = _params[0];
+                            this.PbxIntercom.ParamPromptVariable = _params[1];
+                            this.PbxIntercom.ParamPromptType = _params[2];
+                            this.PbxIntercom.PlayPromptByOrg(_hasErrors);
+                            break;
+                        case PBXCommands.dialOubound:
+                        case PBXCommands.dialOutboundTwo:
+                            this.PbxIntercom.ParamExtensionCaller = _params[0];
+                            this.PbxIntercom.ParamExtensionCallee = _params[1];
+                            if (_pbxCommands == PBXCommands.dialOubound) { this.PbxIntercom.DialOutbound(_hasErrors); } else { this.PbxIntercom.DialOutboundTwo(_hasErrors); }
+                            break;
+                        case PBXCommands.applyChanges: this.PbxIntercom.ApplyChanges(_hasErrors); break;
+                        case PBXCommands.listExtensionGroup: this.PbxIntercom.ListExtensionGroup(_hasErrors); break;
+                        case PBXCommands.listPinSets: this.PbxIntercom.ListPinSets(_hasErrors); break;
+                        case PBXCommands.Hangup: this.PbxIntercom.ParamChannel = _params[0]; this.PbxIntercom.Hangup(_hasErrors); break;
+                        case PBXCommands.hold: this.PbxIntercom.ParamChannel = _params[0]; this.PbxIntercom.Hold(_hasErrors); break;
+                        case PBXCommands.unhold: this.PbxIntercom.ParamChannel = _params[0]; this.PbxIntercom.Unhold(_hasErrors); break;
+                        case PBXCommands.acceptCall: this.PbxIntercom.ParamChannel = _params[0]; this.PbxIntercom.AcceptCall(_hasErrors); break;
+                        case PBXCommands.refuseCall: this.PbxIntercom.ParamChannel = _params[0]; this.PbxIntercom.RefuseCall(_hasErrors); break;
+                        case PBXCommands.mute: this.PbxIntercom.ParamChannel = _params[0]; this.PbxIntercom.Mute(_hasErrors); break;
+                        case PBXCommands.unmute: this.PbxIntercom.ParamChannel = _params[0]; this.PbxIntercom.Unmute(_hasErrors); break;
+                    }
+
+                    this.ReturnedErrorStatusValue = this.PbxIntercom.ReturnedErrorStatusValue;
+
+                    if (this.ReturnedErrorStatusValue.HasValue && this.ReturnedErrorStatusValue.Value != 0)
+                    {
+                        this.ReprocessMethod(_pbxCommands, this.ReturnedErrorStatusValue.Value, _paramSearchItem);
+                    }
+                }
+            }
+            catch (Exception ex) { Logger.LogException(this.GetType(), ex, false); }
+        }
+
         #endregion GettersAndSetters        
 
         #region PrivateHelpersMethos                
@@ -556,6 +654,15 @@ namespace TORDABEX.Intercom.API
 
                             case PBXCommands.listUnBridgedChannels:
                                 this.ListUnbridgedChannels(true);
+                                break;
+
+                            case PBXCommands.getSystemStatus: case PBXCommands.getSystemGeneralStatus: case PBXCommands.updateSIPAccount:
+                            case PBXCommands.listOutboundRoute: case PBXCommands.MulticastPaging: case PBXCommands.MulticastPagingHangup:
+                            case PBXCommands.addPaginggroup: case PBXCommands.updatePaginggroup: case PBXCommands.playPromptByOrg:
+                            case PBXCommands.Hangup: case PBXCommands.hold: case PBXCommands.unhold: case PBXCommands.dialOubound:
+                            case PBXCommands.dialOutboundTwo: case PBXCommands.acceptCall: case PBXCommands.refuseCall: case PBXCommands.mute:
+                            case PBXCommands.unmute: case PBXCommands.applyChanges: case PBXCommands.listExtensionGroup: case PBXCommands.listPinSets:
+                                this.ExecuteCommand(reprocesssMethodName, _paramSearchItem, true);
                                 break;
 
                             default:
