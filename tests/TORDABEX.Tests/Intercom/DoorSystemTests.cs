@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using TORDABEX.Intercom.API.Intercom;
 using Xunit;
 
@@ -6,17 +7,17 @@ namespace TORDABEX.Tests.Intercom
     public class DoorSystemTests
     {
         [Fact]
-        public void TheDoorOpensAndClosesWithItsPinAndNotWithAnother()
+        public async Task TheDoorOpensAndClosesWithItsPinAndNotWithAnother()
         {
             using (PbxStandIn unit = new PbxStandIn())
             {
                 DoorSystem door = new DoorSystem($"http://127.0.0.1:{unit.Server.Port}", "admin", "door123");
 
-                Assert.False(door.Open("9999").Result);
+                Assert.False(await door.Open("9999"));
                 Assert.Equal("closed", unit.Server.Door.State);
-                Assert.True(door.Open("1234").Result);
+                Assert.True(await door.Open("1234"));
                 Assert.Equal("open", unit.Server.Door.State);
-                Assert.True(door.Close("1234").Result);
+                Assert.True(await door.Close("1234"));
                 Assert.Equal("closed", unit.Server.Door.State);
             }
         }
