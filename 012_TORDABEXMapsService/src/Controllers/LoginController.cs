@@ -83,7 +83,7 @@ namespace TORDABEX.Maps.Service.Controllers
 
             if (mapId != null)
             {
-                return RedirectToAction("Map", "Viewer", new { mapId = mapId.Value });
+                return RedirectToAction("Map", "Viewer", new { id = mapId.Value });
             }
             else
             {

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.EntityFrameworkCore;
 using TORDABEX.Maps.Service.Data;
-using TORDABEX.Maps.Service.DTO.Integration;
 using TORDABEX.Maps.Service.Hubs;
 using TORDABEX.Maps.Service.Models;
 using Item = TORDABEX.Maps.Service.DTO.Integration.Item;

@@ -1,0 +1,8 @@
+namespace TORDABEX.Maps.Service.DTO.Integration;
+
+public class Map
+{
+    public Guid Id { get; set; }
+    public string Name { get; set; } = string.Empty;
+    public string? Description { get; set; }
+}

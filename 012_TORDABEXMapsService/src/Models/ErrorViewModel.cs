@@ -1,0 +1,6 @@
+namespace TORDABEX.Maps.Service.Models;
+
+public class ErrorViewModel
+{
+    public string? RequestId { get; set; }
+}
