@@ -1,6 +1,7 @@
 using System;
 using System.Configuration.Install;
 using TORDABEX.Dashboard.Installer.Steps;
+using TORDABEX.Maps.Service.Installer.Steps;
 using System.IO;
 
 namespace TORDABEX.Dashboard.Installer

@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlClient;
+using TORDABEX.Maps.Service.Installer.Steps;
 
 namespace TORDABEX.Dashboard.Installer.Steps
 {
