@@ -7,6 +7,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Linq;
 using TORDABEX.Core.Entities;
+using TORDABEX.Common.Entities;
+using TORDABEX.Common;
 
 namespace TORDABEX.Core
 {
@@ -77,7 +79,7 @@ namespace TORDABEX.Core
             if (parser != null) Parser = parser;
         }
 
-        public Communicator(int port, string ip = null, Generic input = null)
+        public Communicator(int port, string ip, Generic input)
         {
             Port = port;
             IP = ip;

@@ -8,6 +8,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using TORDABEX.Common.Entities;
+using TORDABEX.Common;
 
 namespace TORDABEX.Core
 {
@@ -205,9 +207,9 @@ namespace TORDABEX.Core
         {
             try
             {
-                List<KeyValuePair<string, string>> parameters = (input.Get("parameters",
+                List<KeyValuePair<string, string>> parameters = (List<KeyValuePair<string, string>>)(input.Get("parameters",
                     new List<KeyValuePair<string, string>>()));
-                ParserInstance _this = (input.Get("this", new ParserInstance()));
+                ParserInstance _this = (ParserInstance)(input.Get("this", new ParserInstance()));
                 var connectTo = _this.ConnectionString.Trim('/');
                 var routePath = _this.RoutePath.Trim('/');
                 // This substitution gives the file path that is checked and read; GetTFS repeats
@@ -256,9 +258,9 @@ namespace TORDABEX.Core
             Generic result,
             string content)
         {
-            List<KeyValuePair<string, string>> parameters = (input.Get("parameters",
+            List<KeyValuePair<string, string>> parameters = (List<KeyValuePair<string, string>>)(input.Get("parameters",
                     new List<KeyValuePair<string, string>>()));
-            ParserInstance _this = (input.Get("this", new ParserInstance()));
+            ParserInstance _this = (ParserInstance)(input.Get("this", new ParserInstance()));
             try
             {
                 var connectTo = _this.ConnectionString.Trim('/');

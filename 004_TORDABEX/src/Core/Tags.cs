@@ -1,5 +1,7 @@
 using TORDABEX.Core.Entities;
 using System.Linq;
+using TORDABEX.Common;
+using Notifications = TORDABEX.Core.Entities.Notifications;
 
 namespace TORDABEX.Core
 {

@@ -4,6 +4,7 @@ using TORDABEX.Core;
 using TORDABEX.Core.Entities;
 using TORDABEX.Core.Entities.DataLogic;
 using TORDABEX.Core.Entities.Detached;
+using TORDABEX.Common.Entities;
 
 namespace TORDABEX.DataLogic
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Security;
-using TORDABEX.Utils.Reflection;
 using TORDABEX.Core.Entities.DataLogic;
 
 namespace TORDABEX.Services

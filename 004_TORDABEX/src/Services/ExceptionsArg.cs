@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using TORDABEX.Core.Entities;
 using TORDABEX.Core.Entities.DataLogic;
 using TORDABEX.Core.Entities.Detached;
-using VideoOS.Platform;
 
 namespace TORDABEX.Services
 {

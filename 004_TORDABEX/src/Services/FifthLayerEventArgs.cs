@@ -1,6 +1,7 @@
 using System;
 using TORDABEX.Core.Entities.Detached;
 using TORDABEX.Core.Entities;
+using TORDABEX.Common.Entities;
 
 namespace TORDABEX.Services
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.IO;
 using System;
 using System.Collections.Generic;
+using TORDABEX.Common;
 
 namespace TORDABEX.Core.Entities
 {

@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using Microsoft.CSharp.RuntimeBinder;
 using TORDABEX.Utils;
+using TORDABEX.Common.Entities;
+using TORDABEX.Common;
 
 namespace TORDABEX.Core.Entities
 {
@@ -274,7 +276,7 @@ namespace TORDABEX.Core.Entities
 	            }
 				// The snippet must return "data". Excel output must be a byte array, and other
 				// output must be a string, to fit the write calls below.
-				var data = result.Get("data","");
+				dynamic data = result.Get("data","");
 
 				if (data == null)
 				{

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 
-namespace TORDABEX.Core.Entities
+namespace TORDABEX.Common.Entities
 {
     /// <summary>
     /// Generic Dictionary that can be converted to JSON easyly

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
 
-using TORDABEX.Core.Operation;
 
 namespace TORDABEX.Core.Entities.DataLogic
 {

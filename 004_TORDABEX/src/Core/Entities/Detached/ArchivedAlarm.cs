@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using TORDABEX.Core.Access;
-using TORDABEX.Core.Redes;
-using TORDABEX.Core.Data;
 
 
 using TORDABEX.Core.Entities.Notifications;

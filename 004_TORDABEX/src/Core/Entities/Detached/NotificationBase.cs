@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using TORDABEX.Core.Entities.PhotoVideo;
 using TORDABEX.Utils;
+using TORDABEX.Common;
 
 namespace TORDABEX.Core.Entities.Detached
 {
@@ -57,7 +58,7 @@ namespace TORDABEX.Core.Entities.Detached
         public List<VideoData> Videos = new List<VideoData>();
 
         public List<ProtocolResult> StateDatas = new List<ProtocolResult>();
-        public Archetype ExtendedData = new Archetype(null);
+        public Archetype ExtendedData = new Archetype((Guid?)null);
         /// <summary>
         /// True while video is still expected but the file has not yet appeared.
         /// </summary>

@@ -1,5 +1,6 @@
 using System;
 using TORDABEX.Core.Entities.Detached;
+using TORDABEX.Common.Entities;
 
 namespace TORDABEX.Core.Entities.Detached
 {

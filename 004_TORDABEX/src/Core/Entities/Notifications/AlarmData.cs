@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using TORDABEX.Utils;
+using TORDABEX.Common;
 
 namespace TORDABEX.Core.Entities.Notifications
 {

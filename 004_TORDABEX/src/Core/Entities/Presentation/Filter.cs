@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using TORDABEX.Common;
 
 namespace TORDABEX.Core.Entities.Presentation
 {

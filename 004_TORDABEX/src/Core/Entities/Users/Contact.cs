@@ -1,11 +1,9 @@
-using TORDABEX.Core.Entities.Redes;
 using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using TORDABEX.Core.Entities.Users;
-using TORDABEX.Core.Entities.Common;
 using TORDABEX.Core.Configuration.Attributes;
 
 namespace TORDABEX.Core.Entities.Users
