@@ -14,6 +14,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using TORDABEX.Common.Entities;
 using TORDABEX.Utils;
 
@@ -281,9 +282,15 @@ namespace TORDABEX.Common
             return JsonConvert.SerializeObject(value);
         }
 
+        /// <summary>
+        /// A type that builds itself from JSON (a constructor taking a JToken, as Archetype has) is
+        /// made through that constructor; any other is deserialized as usual.
+        /// </summary>
         public static List<T> JsonListOf<T>(string json)
         {
-            return JsonConvert.DeserializeObject<List<T>>(json) ?? new List<T>();
+            var fromToken = typeof(T).GetConstructor(new[] { typeof(JToken) });
+            if (fromToken == null) return JsonConvert.DeserializeObject<List<T>>(json) ?? new List<T>();
+            return JArray.Parse(json).Select(token => (T)fromToken.Invoke(new object[] { token })).ToList();
         }
 
         /// <summary>

@@ -381,7 +381,6 @@ namespace TORDABEX.Core
                     JobCheckIn(job);
                     if (job.MayDisconnect) Console.WriteLine("Job data is Zero and may disconnect !");
                     Receiving.Set();
-                    handler.EndReceive(ar);
                 }
                 else
                 {

@@ -107,7 +107,7 @@ namespace TORDABEX.Core
         }
 
 
-        public static readonly CultureInfo English = CultureInfo.GetCultureInfo("en-EN");
+        public static readonly CultureInfo English = CultureInfo.GetCultureInfo("en-GB");
         public static readonly CultureInfo Español = CultureInfo.GetCultureInfo("es-ES");
         public static readonly CultureInfo French = CultureInfo.GetCultureInfo("fr-FR");
         public static readonly CultureInfo Euskara = CultureInfo.GetCultureInfo("eu-ES");

@@ -173,7 +173,7 @@ namespace TORDABEX.Core.Entities
                     this.Add(key, new Archetype((Guid?)null));
                 }
 
-                this.SetByPath(path.Substring(key.Length + 1), item);
+                ((Archetype)this[key]).SetByPath(path.Substring(key.Length + 1), item);
             } else
             {
                 if (this.ContainsKey(path))

@@ -30,10 +30,9 @@ namespace TORDABEX.Core.Entities.Detached
 				string text = "";
 				foreach (KeyValuePair<string, List<ElegibleOption>> record in Records)
 				{
-					// TrimStart removes any leading characters that belong to this set, not the
-					// exact prefix. For protocol "AB", the key "AB|Bx" becomes "x".
-					char[] trimChars = (ProtocolName + "|").ToCharArray();
-					text = text + " >> " + record.Key.TrimStart(trimChars) + ": {" + string.Join(" | ", record.Value.Select((ElegibleOption o) => o.Caption).ToList()) + "}";
+					// The protocol-name prefix is cut from the key: for protocol "AB", "AB|Bx" shows as "Bx".
+					string prefix = ProtocolName + "|";
+					text = text + " >> " + (record.Key.StartsWith(prefix) ? record.Key.Substring(prefix.Length) : record.Key) + ": {" + string.Join(" | ", record.Value.Select((ElegibleOption o) => o.Caption).ToList()) + "}";
 				}
 				return text;
 			}
@@ -58,10 +57,10 @@ namespace TORDABEX.Core.Entities.Detached
 				Reason = Reason,
 				User = User
 			};
-			char[] trimChars = (ProtocolName + "|").ToCharArray();
+			string prefix = ProtocolName + "|";
 			foreach (KeyValuePair<string, List<ElegibleOption>> record in Records)
 			{
-				ElegibleAction action = proto.GetAction(record.Key.TrimStart(trimChars));
+				ElegibleAction action = proto.GetAction(record.Key.StartsWith(prefix) ? record.Key.Substring(prefix.Length) : record.Key);
 				if (action != null)
 				{
 					protocolResult.Records.Add(new ActionResult(action, record.Value));
