@@ -641,11 +641,11 @@ namespace TORDABEX.Common.Entities
                 var parentgeneric = (Generic)parent;
                 if (parentgeneric.ContainsKey(lastkey))
                 {
-                    // Only List<Generic> is handled by index. A List<object>, as FromJson
-                    // produces, is removed from the parent as a whole.
-                    if (lisitem > -1 && parentgeneric[lastkey].GetType() == typeof(List<Generic>))
+                    // An indexed path removes that item of the list, as FromJson (List<object>) or
+                    // FromFile (List<Generic>) builds it.
+                    if (lisitem > -1 && parentgeneric[lastkey] is System.Collections.IList)
                     {
-                        var items = (List<Generic>)parentgeneric[lastkey];
+                        var items = (System.Collections.IList)parentgeneric[lastkey];
                         if (items.Count > lisitem)
                         {
                             items.RemoveAt(lisitem);

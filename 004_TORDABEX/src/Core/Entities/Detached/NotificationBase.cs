@@ -62,7 +62,7 @@ namespace TORDABEX.Core.Entities.Detached
         /// <summary>
         /// True while video is still expected but the file has not yet appeared.
         /// </summary>
-        public bool MustRetry { get { return MayHasVideo && !Globals.FileExists(VideoFile); } }
+        public bool MustRetry { get { return MayHasVideo && !Globals.FileExists(VideoFile + ".mp4") && !System.IO.Directory.Exists(VideoFile); } }
 
         /// <summary>
         /// Two notifications count as the same event when event, device, image and event date
