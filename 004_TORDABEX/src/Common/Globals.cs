@@ -207,7 +207,8 @@ namespace TORDABEX.Common
             var usings = new[] { "System", "System.Collections.Generic", "System.Linq", "TORDABEX.Common", "TORDABEX.Common.Entities", "TORDABEX.Core", "TORDABEX.Core.Entities" }
                 .Concat(Snippets.Keys.Select(t => t.Namespace).Where(n => n != null)).Distinct();
             var results = Compile(string.Concat(usings.Select(u => "using " + u + ";\n"))
-                + "public static class SnippetCode { public static object Run(Dictionary<string, object> input) {\n" + code + "\n} }");
+                + "public static class SnippetCode { public static object Run(Dictionary<string, object> input) {\n" + code + "\n} }",
+                Snippets.Keys.Select(t => t.Assembly).Distinct().ToArray());
             if (results.Errors.HasErrors)
             {
                 foreach (CompilerError error in results.Errors)
@@ -228,14 +229,15 @@ namespace TORDABEX.Common
         }
 
         /// <summary>
-        /// Compiles to a file named by the source's hash in the temporary folder, or loads that file
-        /// when it is already there. The loaded assemblies and the snippets' are referenced.
+        /// Compiles to a file named by the hash of the source and of the snippet assemblies it uses,
+        /// in the temporary folder, or loads that file when it is already there. The loaded
+        /// assemblies are referenced.
         /// </summary>
-        private static CompilerResults Compile(string source)
+        private static CompilerResults Compile(string source, params Assembly[] snippets)
         {
             string hash;
             using (var sha = SHA1.Create())
-                hash = BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(source))).Replace("-", "");
+                hash = BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(source + string.Join(",", snippets.Select(a => a.FullName))))).Replace("-", "");
             var output = Path.Combine(Path.GetTempPath(), "tordabex-snippets", hash + ".dll");
             var results = new CompilerResults(new TempFileCollection());
             if (File.Exists(output))
@@ -247,7 +249,7 @@ namespace TORDABEX.Common
             var parameters = new CompilerParameters { GenerateInMemory = false, OutputAssembly = output };
             parameters.ReferencedAssemblies.AddRange(AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a => !a.IsDynamic && a.Location != "" && !a.Location.StartsWith(Path.GetDirectoryName(output)))
-                .Concat(Snippets.Keys.Select(t => t.Assembly))
+                .Concat(snippets)
                 .GroupBy(a => a.GetName().Name).Select(g => g.First().Location).ToArray());
             using (var provider = new Microsoft.CSharp.CSharpCodeProvider())
                 return provider.CompileAssemblyFromSource(parameters, source);
