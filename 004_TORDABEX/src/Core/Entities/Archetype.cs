@@ -4,6 +4,7 @@ using System.Linq;
 using System.IO;
 using System;
 using System.Collections.Generic;
+using TORDABEX.Common;
 
 namespace TORDABEX.Core.Entities
 {
@@ -172,7 +173,7 @@ namespace TORDABEX.Core.Entities
                     this.Add(key, new Archetype((Guid?)null));
                 }
 
-                this.SetByPath(path.Substring(key.Length + 1), item);
+                ((Archetype)this[key]).SetByPath(path.Substring(key.Length + 1), item);
             } else
             {
                 if (this.ContainsKey(path))
