@@ -19,7 +19,7 @@ namespace TORDABEX.Galaxy.Communication
 
     internal bool Send_Ack(string data, out string errorMessage)
     {
-      if (SIAMessageBuilder.CreateMessage(BlockCodes.ACK, data, out byte[] message, out string ackMessageError, true))
+      if (SIAMessageBuilder.CreateMessage(BlockCodes.Ack, data, out byte[] message, out string ackMessageError, true))
       {
         socket.Send(message);
         errorMessage = "";
@@ -32,17 +32,17 @@ namespace TORDABEX.Galaxy.Communication
 
     internal bool Receive_EventDescriptor(out SIAMessage response, out string errorMessage)
     {
-      return Receive(new[] { BlockCodes.PROPERTIES_REQUEST }, out response, out errorMessage);
+      return Receive(new[] { BlockCodes.EventDescriptor }, out response, out errorMessage);
     }
 
     internal bool Receive_NewOrOldEvent(out SIAMessage response, out string errorMessage)
     {
-      return Receive(new[] { BlockCodes.EVENT, BlockCodes.EVENT_NEW }, out response, out errorMessage);
+      return Receive(new[] { BlockCodes.OldEvent, BlockCodes.NewEvent }, out response, out errorMessage);
     }
 
     internal bool Receive_IdMessage(out SIAMessage response, out string errorMessage)
     {
-      return Receive(new[] { BlockCodes.IDMESSAGE }, out response, out errorMessage);
+      return Receive(new[] { BlockCodes.Id }, out response, out errorMessage);
     }
 
     internal bool Send(BlockCodes blockCode, string data, out SIAMessage messageSent, out string errorMessage)
@@ -80,12 +80,12 @@ namespace TORDABEX.Galaxy.Communication
 
     internal bool Receive_ControlExtendAckOrNack(out SIAMessage response, out string errorMessage)
     {
-      return Receive(new[] { BlockCodes.CONTROL_EXTEND, BlockCodes.CONTROL_EXTEND_NACK, BlockCodes.ACK, BlockCodes.NACK }, out response, out errorMessage);
+      return Receive(new[] { BlockCodes.Control, BlockCodes.Extend, BlockCodes.Ack, BlockCodes.Reject }, out response, out errorMessage);
     }
 
     internal bool Receive_Config(out SIAMessage response, out string errorMessage)
     {
-      return Receive(new[] { BlockCodes.CONNECTION_CONFIG }, out response, out errorMessage);
+      return Receive(new[] { BlockCodes.Config }, out response, out errorMessage);
     }
 
     internal bool Receive(out int bytesCount, out byte[] bytes, out SIAMessage siaMessage)
@@ -148,7 +148,7 @@ namespace TORDABEX.Galaxy.Communication
         errorMessage = string.Format("Message received correctly, block code: '{0}'", (char)firstBuffer[1]);
         return true;
       }
-      else if (response.BlockCode == BlockCodes.NACK)
+      else if (response.BlockCode == BlockCodes.Reject)
       {
         errorMessage = "Operation rejected";
       }
@@ -192,7 +192,7 @@ namespace TORDABEX.Galaxy.Communication
 
       // A rejection is reported separately only when NACK is not among the expected codes; when it
       // is expected, as in the control-extend receive, it returns true.
-      if (response.BlockCode == BlockCodes.NACK)
+      if (response.BlockCode == BlockCodes.Reject)
       {
         errorMessage = "Operation rejected";
       }

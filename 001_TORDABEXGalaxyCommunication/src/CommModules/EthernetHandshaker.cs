@@ -1,8 +1,6 @@
 using TORDABEX.Galaxy.Common;
 using TORDABEX.Galaxy.Common.Configurations;
-using TORDABEX.Galaxy.Common.CRCUtils;
-using TORDABEX.Galaxy.Common.Helpers;
-using TORDABEX.Galaxy.Common.LoggerDefinitions;
+using static TORDABEX.Galaxy.Common.LoggerDefinitions;
 using TORDABEX.Galaxy.Communication.ClientCommunication;
 using TORDABEX.Galaxy.Communication.CommModules.RS232;
 using TORDABEX.SIA.Constants;

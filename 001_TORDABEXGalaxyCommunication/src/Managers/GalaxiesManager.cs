@@ -1,8 +1,7 @@
 using TORDABEX.Galaxy.Common;
 using TORDABEX.Galaxy.Common.Configurations;
-using TORDABEX.Galaxy.Common.Configurations.GalaxyModelsConfigurations;
-using TORDABEX.Galaxy.Common.Helpers;
-using TORDABEX.Galaxy.Common.LoggerDefinitions;
+using static TORDABEX.Galaxy.Common.Configurations.GalaxyModelsConfigurations;
+using static TORDABEX.Galaxy.Common.LoggerDefinitions;
 using TORDABEX.Galaxy.Communication.ClientCommunication;
 using TORDABEX.Galaxy.Communication.CommModules;
 using TORDABEX.Galaxy.Communication.CommModules.EthernetModules;

@@ -13,7 +13,7 @@ using TORDABEX.Galaxy.Common.Configurations;
 using TORDABEX.Galaxy.Common.Definitions;
 using TORDABEX.Galaxy.Communication.Managers;
 using TORDABEX.Galaxy.Communication.Utils;
-using TORDABEX.Galaxy.Common.Configurations.GalaxyModelsConfigurations;
+using static TORDABEX.Galaxy.Common.Configurations.GalaxyModelsConfigurations;
 using TORDABEX.SIA.SIACommands;
 
 namespace TORDABEX.Galaxy.Communication.Milestone {

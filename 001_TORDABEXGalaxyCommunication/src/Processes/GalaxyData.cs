@@ -17,16 +17,16 @@ namespace TORDABEX.Galaxy.Communication.Processes
             // goes into IP and Port stays zero.
             switch (settings.CommunicationModuleType)
             {
-                case CommunicationModuleType.Ethernet_SIA:
+                case CommunicationModuleType.Ethernet:
                     IP = settings.Ethernet_GalaxyIP;
                     Port = settings.Ethernet_ListenerPort;
                     break;
 
-                case CommunicationModuleType.RS232:
+                case CommunicationModuleType.RS232Directly:
                     IP = settings.RS232_PortName;
                     break;
 
-                case CommunicationModuleType.SocketRS232:
+                case CommunicationModuleType.RS232WithSocket:
                     IP = settings.RS232_Socket_IP;
                     Port = settings.RS232_Socket_Port;
                     break;

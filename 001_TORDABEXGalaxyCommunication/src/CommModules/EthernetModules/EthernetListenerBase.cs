@@ -1,6 +1,6 @@
 using TORDABEX.Galaxy.Common;
 using TORDABEX.Galaxy.Common.Configurations;
-using TORDABEX.Galaxy.Common.LoggerDefinitions;
+using static TORDABEX.Galaxy.Common.LoggerDefinitions;
 using TORDABEX.Galaxy.Communication.ListenerCommunication;
 using TORDABEX.Galaxy.Communication.Processes;
 using System;

@@ -85,7 +85,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules.EthernetModules
                 // was NewEvent or OldEvent
                 if (!siaOk || bytesReceived == 0 || bytesReceivedData == null || bytesReceivedData.Length == 0)
                 {
-                    siaMsgReceived = new SIAMessage(BlockCodes.N__Nack);
+                    siaMsgReceived = new SIAMessage(BlockCodes.NewEvent);
                     msgInfo += $"\tGalaxy didn't send NewEvent or OldEvent message. It will send alarm to Milestone anyway.{Environment.NewLine}";
                 }
                 else

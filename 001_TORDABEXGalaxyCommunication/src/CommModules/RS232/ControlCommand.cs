@@ -1,11 +1,9 @@
 using TORDABEX.Galaxy.Common;
 using TORDABEX.Galaxy.Common.Configurations;
-using TORDABEX.Galaxy.Common.CRCUtils;
-using TORDABEX.Galaxy.Common.LoggerDefinitions;
+using static TORDABEX.Galaxy.Common.LoggerDefinitions;
 using TORDABEX.Galaxy.Communication.ClientCommunication;
 using TORDABEX.SIA;
 using TORDABEX.SIA.Constants;
-using TORDABEX.SIA.Encoder;
 using System;
 using System.Threading;
 

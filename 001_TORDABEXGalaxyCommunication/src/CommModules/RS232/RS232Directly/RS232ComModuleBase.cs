@@ -1,6 +1,6 @@
 using TORDABEX.Galaxy.Common;
 using TORDABEX.Galaxy.Common.Configurations;
-using TORDABEX.Galaxy.Common.LoggerDefinitions;
+using static TORDABEX.Galaxy.Common.LoggerDefinitions;
 using TORDABEX.Galaxy.Communication.Processes;
 using TORDABEX.SIA;
 using TORDABEX.SIA.Constants;
@@ -237,7 +237,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232Directly
                             SIAMessage messageRejected;
                             string errorMessage;
                             // The message is incomplete, so it is rejected.
-                            Send(BlockCodes._9__Reject, String.Empty, out messageRejected, out errorMessage);
+                            Send(BlockCodes.Reject, String.Empty, out messageRejected, out errorMessage);
                         }
 
                         LogDebug("It readed all the buffer");
