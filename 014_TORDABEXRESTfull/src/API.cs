@@ -16,7 +16,7 @@ namespace TORDABEX.RESTfull
     /// </summary>
     public class API
     {
-        private bool close = false;
+        private volatile bool close = false;
 
         /// <summary>
         /// Close the current open API
@@ -52,6 +52,7 @@ namespace TORDABEX.RESTfull
                 // server is disposed once it exits.
                 while (!close)
                 {
+                    System.Threading.Thread.Sleep(100);
                 }
             }
         }
