@@ -35,10 +35,17 @@ namespace FlySenseMonitor
 
         public flysense_plugin() : base()
         {
-            // The "Actions" handler accepts responses but does nothing with them.
+            // The "Actions" handler takes a posted alert: its "camera" names the camera item, and the
+            // notification built for the alert's type is raised through EventManager.
             responses = new Dictionary<string, Action<TORDABEX.Common.Entities.Generic>>()
             {
-                { "Actions", n => { } }
+                { "Actions", n =>
+                    {
+                        var camera = MyItems.FirstOrDefault(i => i.Name == n.Get("camera") as string);
+                        var notification = camera == null ? null : GetNotificationEvent(n, camera);
+                        if (notification != null) EventManager.ProcessEvent(EventIdPropName, camera, notification);
+                    }
+                }
             };
 
             // Setting the calling assembly first lets shared helpers resolve settings and

@@ -22,6 +22,11 @@ namespace PluginHost
                 return 2;
             }
             Configuration.Instance.Load(args[0]);
+            // What a plug-in brings is looked for beside it.
+            var folders = args.Skip(1).Select(f => Path.GetDirectoryName(Path.GetFullPath(f))).Distinct().ToList();
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => folders
+                .Select(folder => Path.Combine(folder, new AssemblyName(e.Name).Name + ".dll"))
+                .Where(File.Exists).Select(Assembly.LoadFrom).FirstOrDefault();
 
             var definitions = new List<PluginDefinition>();
             var background = new List<BackgroundPlugin>();

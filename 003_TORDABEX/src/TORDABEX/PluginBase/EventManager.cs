@@ -29,7 +29,7 @@ namespace TORDABEX.PluginBase
             List<string> ret = new List<string>();
             foreach (var i in Definition.DeviceEvents)
             {
-                foreach(string k in ((List<string>)i.Value))
+                foreach(string k in ((List<object>)i.Value))
                 {
                     if (HasToSendEvent(k)) ret.Add(k);
                 }
@@ -52,7 +52,7 @@ namespace TORDABEX.PluginBase
         {
             foreach (var i in Definition.DeviceEvents)
             {
-                foreach (string k in ((List<string>)i.Value))
+                foreach (string k in ((List<object>)i.Value))
                 {
                     if (k.ToLower().Trim() == ev.ToLower().Trim())
                         return Globals.GetUIDFromString(i.Key);
