@@ -9,7 +9,7 @@ namespace RestExample
     /// <summary>
     /// Runs the self-hosted REST API with two callbacks under /api: "hello" answers a GET with the
     /// query's name, "sum" answers a POST with the sum of the JSON body's a and b.
-    /// Usage: RestExample.exe URL (e.g. http://127.0.0.1:9121); Enter or the end of input stops it.
+    /// Usage: RestExample.exe URL (e.g. http://127.0.0.1:9121); runs until stopped.
     /// </summary>
     internal class Program
     {
@@ -30,7 +30,7 @@ namespace RestExample
             new Thread(() => new API(args[0], responses, "api")) { IsBackground = true }.Start();
             Console.WriteLine($"serving {args[0]}/api/hello and {args[0]}/api/sum");
 
-            Console.ReadLine();
+            Thread.Sleep(Timeout.Infinite);
             return 0;
         }
     }

@@ -72,7 +72,6 @@ namespace PluginHost
             background.ForEach(p => p.Close());
             definitions.ForEach(d => d.Close());
             Console.WriteLine("[host] stopped");
-            Environment.Exit(0);
             return 0;
         }
     }
