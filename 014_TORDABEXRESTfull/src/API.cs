@@ -43,6 +43,9 @@ namespace TORDABEX.RESTfull
             }
 
             this.Config = new HttpSelfHostConfiguration(host);
+            // Mono's self-host keeps a pool thread waiting for each request it may take at once: with the
+            // default (100 per processor) the pool runs dry within minutes and the API stops answering.
+            this.Config.MaxConcurrentRequests = 4;
             this.AddControllers(rootname);
             using (var server = new HttpSelfHostServer(this.Config))
             {

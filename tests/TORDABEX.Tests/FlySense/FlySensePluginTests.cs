@@ -1,15 +1,15 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using FlySenseMonitor;
 using TORDABEX.Common;
-using TORDABEX.PluginBase;
 using TORDABEX.Tests.RESTfull;
 using VideoOS.Platform;
-using VideoOS.Platform.Proxy.Alarm;
 using Xunit;
 
 namespace TORDABEX.Tests.FlySense
@@ -34,55 +34,77 @@ namespace TORDABEX.Tests.FlySense
             return file;
         }
 
+        /// <summary>Waits until the host has printed the pattern; returns its first match.</summary>
+        private static Match Printed(StringBuilder output, string pattern)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                Match match;
+                lock (output) match = Regex.Match(output.ToString(), pattern, RegexOptions.Multiline);
+                if (match.Success) return match;
+                Thread.Sleep(100);
+            }
+            lock (output) throw new TimeoutException(pattern + " not in:\n" + output);
+        }
+
         [Fact]
         public void APostedAlertRaisesEventAlarmAndIconOnItsDeviceAndClosingTheAlarmsResetsTheIcons()
         {
-            var output = new StringWriter();
-            TextWriter console = Console.Out;
-            try
+            // The README's run: the plug-in host with the items and the plug-in, its API at hosturl.
+            string bin = Path.GetDirectoryName(new Uri(typeof(flysense_plugin).Assembly.CodeBase).LocalPath);
+            string items = LoadItems(Globals.GetUIDFromString(typeof(flysense_plugin).FullName));
+            string url = "http://127.0.0.1:" + APITests.FreePort();
+            File.WriteAllText(Path.Combine(bin, "FlySenseMonitor.dll.config"),
+                $"<configuration><appSettings><add key=\"hosturl\" value=\"{url}\" /></appSettings></configuration>");
+            var start = new ProcessStartInfo("mono", $"\"{Path.Combine(bin, "PluginHost.exe")}\" \"{items}\" \"{Path.Combine(bin, "FlySenseMonitor.dll")}\"")
             {
-                LoadItems(Globals.GetUIDFromString(typeof(flysense_plugin).FullName));
-                string url = "http://127.0.0.1:" + APITests.FreePort();
-                File.WriteAllText(typeof(flysense_plugin).Assembly.Location + ".config",
-                    $"<configuration><appSettings><add key=\"hosturl\" value=\"{url}\" /></appSettings></configuration>");
-                Console.SetOut(output);
-
-                // As the host starts a plug-in.
-                var plugin = new flysense_plugin();
-                plugin.Init();
-                plugin.BackgroundPlugins.ForEach(p => p.Init());
-                APITests.WaitFor(url);
-
-                using (var client = new HttpClient())
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                WorkingDirectory = Path.GetTempPath()
+            };
+            var output = new StringBuilder();
+            using (Process host = Process.Start(start))
+            {
+                host.OutputDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); };
+                host.BeginOutputReadLine();
+                try
                 {
-                    foreach (string type in new[] { "vape", "tampering", "smoke" })
+                    APITests.WaitFor(url);
+                    using (var client = new HttpClient())
                     {
-                        client.PostAsync(url + "/api/actions", new StringContent("{\"type\":\"" + type + "\",\"camera\":\"Cam3\"}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+                        foreach (string type in new[] { "vape", "tampering", "smoke" })
+                        {
+                            client.PostAsync(url + "/api/actions", new StringContent("{\"type\":\"" + type + "\",\"camera\":\"Cam3\"}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+                        }
                     }
-                }
-                string sent = output.ToString();
-                Assert.Contains("[event] 'FlySense vape' from 'Mic1 (Cam3-Vape) @ ", sent);
-                Assert.Contains($"[status] 'Mic1' (0f000000-0000-0000-0000-000000000031) map icon {Globals.GetUIDFromString("Vape_icon")}", sent);
-                string vape = Regex.Match(sent, @"\[alarm\] (\S+) 'FlySense vape' from 'Mic1' .* cameras \[Hall camera\]").Groups[1].Value;
-                string tamper = Regex.Match(sent, @"\[alarm\] (\S+) 'FlySense tampering' from 'Tamper1' .* cameras \[\]").Groups[1].Value;
-                Assert.Contains("[event] 'FlySense tampering' from 'Tamper1 (Cam3-Tampering) @ ", sent);
-                // The unknown type sends nothing.
-                Assert.Equal(2, Regex.Matches(sent, @"^\[event\]", RegexOptions.Multiline).Count);
-                Assert.Equal(2, Regex.Matches(sent, @"^\[alarm\]", RegexOptions.Multiline).Count);
+                    Printed(output, @"^\[event\] 'FlySense vape' from 'Mic1 \(Cam3-Vape\) @ ");
+                    Printed(output, $@"^\[status\] 'Mic1' \(0f000000-0000-0000-0000-000000000031\) map icon {Globals.GetUIDFromString("Vape_icon")}");
+                    string vape = Printed(output, @"^\[alarm\] (\S+) 'FlySense vape' from 'Mic1' .* cameras \[Hall camera\]").Groups[1].Value;
+                    Printed(output, @"^\[event\] 'FlySense tampering' from 'Tamper1 \(Cam3-Tampering\) @ ");
+                    string tamper = Printed(output, @"^\[alarm\] (\S+) 'FlySense tampering' from 'Tamper1' .* cameras \[\]").Groups[1].Value;
+                    // The unknown type sends nothing.
+                    Printed(output, "Item has no childrens");
+                    lock (output)
+                    {
+                        Assert.Equal(2, Regex.Matches(output.ToString(), @"^\[event\]", RegexOptions.Multiline).Count);
+                        Assert.Equal(2, Regex.Matches(output.ToString(), @"^\[alarm\]", RegexOptions.Multiline).Count);
+                    }
 
-                // The camera item keeps its icon while one of its devices still has an open alarm.
-                output.GetStringBuilder().Clear();
-                Assert.True(AlarmClient.Instance.CloseAlarm(Guid.Parse(vape)));
-                Assert.Contains($"[status] 'Mic1' (0f000000-0000-0000-0000-000000000031) map icon {Definition.DefaultKindIcon(Globals.GetUIDFromString("vapper"))}", output.ToString());
-                Assert.DoesNotContain("'Cam3'", output.ToString());
-                Assert.True(AlarmClient.Instance.CloseAlarm(Guid.Parse(tamper)));
-                Assert.Contains($"[status] 'Tamper1' (0f000000-0000-0000-0000-000000000032) map icon {Definition.DefaultKindIcon(Globals.GetUIDFromString("tamper"))}", output.ToString());
-                Assert.Contains("[status] 'Cam3'", output.ToString());
-            }
-            finally
-            {
-                Console.SetOut(console);
-                Globals.CallingAssembly = null;
+                    // Closed by the operator, each sensor goes back to its kind's icon; the camera item
+                    // only once none of its sensors has an open alarm.
+                    host.StandardInput.WriteLine("close " + vape);
+                    Printed(output, $@"^\[status\] 'Mic1' .* map icon {Globals.GetUIDFromString("vapper_icon")}");
+                    host.StandardInput.WriteLine("close " + tamper);
+                    Printed(output, $@"^\[status\] 'Tamper1' .* map icon {Globals.GetUIDFromString("tamper_icon")}\s+.*\s+\[status\] 'Cam3'");
+                    lock (output) Assert.Single(Regex.Matches(output.ToString(), @"^\[status\] 'Cam3'", RegexOptions.Multiline).Cast<Match>());
+                    host.StandardInput.WriteLine("quit");
+                    Assert.True(host.WaitForExit(20000));
+                }
+                finally
+                {
+                    if (!host.HasExited) host.Kill();
+                }
             }
         }
     }

@@ -44,14 +44,22 @@ namespace TORDABEX.Tests.RESTfull
             throw new TimeoutException(url);
         }
 
-        private static string Start(Dictionary<string, Action<Generic>> responses)
+        /// <summary>One API for the tests, on a free port of 127.0.0.1, with the tests' callbacks.</summary>
+        private static readonly Lazy<string> Url = new Lazy<string>(() =>
         {
             string url = "http://127.0.0.1:" + FreePort();
+            var responses = new Dictionary<string, Action<Generic>>
+            {
+                { "Hello", input => input.Add("response", "Hello " + input.Get("name")) },
+                { "sum", input => input.Add("response", new Generic().Add("sum", (long)input.Get("a") + (long)input.Get("b"))) },
+                { "quiet", input => { } },
+                { "boom", input => { throw new InvalidOperationException(); } }
+            };
             // The API serves from its constructor, so a program runs it in a thread of its own.
             new Thread(() => new API(url, responses, "api")) { IsBackground = true }.Start();
             WaitFor(url);
             return url;
-        }
+        });
 
         private static string Post(HttpClient client, string url, string json)
         {
@@ -61,11 +69,7 @@ namespace TORDABEX.Tests.RESTfull
         [Fact]
         public void AGetReachesItsCallbackWithTheQueryAndAPostWithTheJsonBody()
         {
-            string url = Start(new Dictionary<string, Action<Generic>>
-            {
-                { "Hello", input => input.Add("response", "Hello " + input.Get("name")) },
-                { "sum", input => input.Add("response", new Generic().Add("sum", (long)input.Get("a") + (long)input.Get("b"))) }
-            });
+            string url = Url.Value;
             using (var client = new HttpClient())
             {
                 // Names are matched without regard to case.
@@ -77,11 +81,7 @@ namespace TORDABEX.Tests.RESTfull
         [Fact]
         public void NoResponseAnUnknownNameAndAFailingCallbackAnswerTheirFixedTexts()
         {
-            string url = Start(new Dictionary<string, Action<Generic>>
-            {
-                { "quiet", input => { } },
-                { "boom", input => { throw new InvalidOperationException(); } }
-            });
+            string url = Url.Value;
             using (var client = new HttpClient())
             {
                 Assert.Equal("Action quiet done", Post(client, url + "/api/quiet", "{}"));
