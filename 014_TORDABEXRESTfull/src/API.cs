@@ -16,7 +16,7 @@ namespace TORDABEX.RESTfull
     /// </summary>
     public class API
     {
-        private bool close = false;
+        private volatile bool close = false;
 
         /// <summary>
         /// Close the current open API
@@ -43,6 +43,9 @@ namespace TORDABEX.RESTfull
             }
 
             this.Config = new HttpSelfHostConfiguration(host);
+            // Mono's self-host keeps a pool thread waiting for each request it may take at once: with the
+            // default (100 per processor) the pool runs dry within minutes and the API stops answering.
+            this.Config.MaxConcurrentRequests = 4;
             this.AddControllers(rootname);
             using (var server = new HttpSelfHostServer(this.Config))
             {
@@ -52,6 +55,7 @@ namespace TORDABEX.RESTfull
                 // server is disposed once it exits.
                 while (!close)
                 {
+                    System.Threading.Thread.Sleep(100);
                 }
             }
         }
