@@ -40,12 +40,12 @@ namespace TORDABEX.Galaxy.Communication
         /// <value>
         /// The shared queue.
         /// </value>
-        public ConcurrentQueue<SIAMessage> SharedQueue { get; private set; }
+        public ConcurrentQueue<Processes.InterProcessMessage> SharedQueue { get; private set; }
 
         /// <summary>
         /// Gets the MRE listener and processor.
         /// </summary>
-        public ManualResetEvent MREListenerAndProcessor { get; private set; }
+        public EventWaitHandle MREListenerAndProcessor { get; private set; }
 
         /// <summary>
         /// Cancellation token source
@@ -64,7 +64,7 @@ namespace TORDABEX.Galaxy.Communication
         /// <param name="galaxyItem">The galaxy item.</param>
         /// <param name="queues">The queues.</param>
         /// <param name="mreListenerAndProcessor">The MRE listener and processor.</param>
-        public GalaxyMessageProcessor(string galaxyIp, Item galaxyItem, ConcurrentQueue<SIAMessage> queues, ManualResetEvent mreListenerAndProcessor)
+        public GalaxyMessageProcessor(string galaxyIp, Item galaxyItem, ConcurrentQueue<Processes.InterProcessMessage> queues, EventWaitHandle mreListenerAndProcessor)
         {
             this.GalaxyIp = galaxyIp;
             this.GalaxyItem = galaxyItem;
@@ -119,7 +119,7 @@ namespace TORDABEX.Galaxy.Communication
                 // messages.
                 while (!SharedQueue.IsEmpty)
                 {
-                    if (SharedQueue.TryDequeue(out SIAMessage msg))
+                    if (SharedQueue.TryDequeue(out Processes.InterProcessMessage msg))
                     {
                         // A failing message is logged and skipped so the loop keeps processing the
                         // rest.
@@ -127,7 +127,7 @@ namespace TORDABEX.Galaxy.Communication
                         {
                             if (msg.Parse(out string error))
                             {
-                                MilestoneManager.Instance.SendMessageToMilestone(GalaxyIp, GalaxyItem, msg);
+                                MilestoneEventSender.Instance.SendMessageToMilestone(GalaxyIp, GalaxyItem, msg);
                             }
                             else
                             {
@@ -145,8 +145,8 @@ namespace TORDABEX.Galaxy.Communication
                     }
                 }
 
-                // The event is never reset here, so once set Run keeps looping without blocking
-                // until someone resets it.
+                // The process's handle resets itself when it lets Run through, so Run blocks
+                // here again until the next message is signalled.
                 this.MREListenerAndProcessor.WaitOne();
             }
 

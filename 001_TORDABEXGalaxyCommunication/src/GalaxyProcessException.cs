@@ -8,12 +8,12 @@ namespace TORDABEX.Galaxy.Communication
     public class GalaxyProcessException : Exception
     {
         /// <summary>
-        /// Gets or sets the galaxy ip.
+        /// Gets or sets the galaxy id.
         /// </summary>
         /// <value>
-        /// The galaxy ip.
+        /// The galaxy id.
         /// </value>
-        public string GalaxyIP { get; internal set; }
+        public string GalaxyId { get; internal set; }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="GalaxyProcessException"/> class.

@@ -35,6 +35,9 @@ namespace TORDABEX.Galaxy.Communication.Integration
         {
             Dictionary<string, string> galaxySettingsDict = new Dictionary<string, string>();
 
+            // The manager keeps the panel's link under its id.
+            galaxySettingsDict.Add(GalaxyItemPropertiesKeys.Id.ToString(), gp.Id.ToString());
+            galaxySettingsDict.Add(GalaxyItemPropertiesKeys.IsOutputsStartIn000.ToString(), gp.SwithRIO.ToString());
             GalaxyItemPropertiesKeys key = GalaxyItemPropertiesKeys.COMMUNICATION_MODULE;
             // Every key is added with Dictionary.Add, so each key may appear only once; adding a
             // key twice throws ArgumentException.

@@ -237,18 +237,20 @@ namespace TORDABEX.Galaxy.Communication.Managers
         }
 
         /// <summary>
-        /// Throws GalaxyProcessException when the galaxy is unknown or has no commander, and does
-        /// not return false in that case. The same applies to every GetCommander caller below.
+        /// A command to an unknown galaxy returns false with NoResult; one without a commander throws
+        /// GalaxyProcessException, as every status read below does for an unknown galaxy too.
         /// </summary>
         public bool SendCommandToGroup(string galaxyId, GroupCommands command, out CommandState state, string groupId = null)
         {
             state = CommandState.NoResult;
+            if (!galaxyProcesses.ContainsKey(galaxyId)) return false;
             return GetCommander(galaxyId).SetGroupSetUnsetReset(command, out state, groupId);
         }
 
         public bool SendCommandToZone(string galaxyId, ZoneCommands command, string zoneId, out CommandState state)
         {
             state = CommandState.NoResult;
+            if (!galaxyProcesses.ContainsKey(galaxyId)) return false;
             IGalaxyCommander commander = GetCommander(galaxyId);
             switch (command)
             {
@@ -268,6 +270,7 @@ namespace TORDABEX.Galaxy.Communication.Managers
         public bool SendCommandToOutput(string galaxyId, OuputCommands command, string outputId, out CommandState state)
         {
             state = CommandState.NoResult;
+            if (!galaxyProcesses.ContainsKey(galaxyId)) return false;
             IGalaxyCommander commander = GetCommander(galaxyId);
             switch (command)
             {

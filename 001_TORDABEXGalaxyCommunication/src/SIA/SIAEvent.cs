@@ -17,6 +17,8 @@ namespace TORDABEX.SIA
         TA, TR,
         XJ, XW, Xe,
         YZ,
+        /// <summary>No panel code: the event the link raises when the panel has been silent too long.</summary>
+        RemoteLogon,
     }
 
     public static class SIAEventHelper

@@ -35,7 +35,7 @@ namespace TORDABEX.Tests.FlySense
         }
 
         /// <summary>Waits until the host has printed the pattern; returns its first match.</summary>
-        private static Match Printed(StringBuilder output, string pattern)
+        internal static Match Printed(StringBuilder output, string pattern)
         {
             for (int i = 0; i < 100; i++)
             {

@@ -22,8 +22,6 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232
     {
         protected static readonly TimeSpan ELAPSED_TIME_TO_RESEND_EVENT = TimeSpan.FromSeconds(10);
 
-        protected static readonly string PARAMETER__PIN = "543210";
-
         /// <summary>
         /// These collections are static, so every module instance in the process shares the same
         /// event queue, dedup table and command queue.
@@ -168,13 +166,13 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232
 
                 SIAMessage siaMessage;
 
-                // The PIN is sent before the request is queued, so a Config reply that arrives
-                // very quickly finds no pending request and is logged as after timeout.
-                Send(BlockCodes.Pin, PARAMETER__PIN, out var send_pin, out var errorSentPin);
+                // The request is queued before the PIN is sent, so that the panel's Config reply,
+                // however quick, finds it.
+                _controlCommands.Enqueue(request);
+
+                Send(BlockCodes.Pin, _settings.ProtocolPIN, out var send_pin, out var errorSentPin);
 
                 request.HandshakeMessages.Add(HandshakeStep.B__Send_Pin, new Tuple<SIAMessage, string>(send_pin, errorSentPin));
-
-                _controlCommands.Enqueue(request);
 
                 // Signalled by the receive side (the Config handler calls Continue on the request)
                 // from the read thread.
@@ -228,6 +226,8 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232
         public bool ProcessMessageReceived(SIAMessage response)
         {
             var bOk = false;
+            // Any frame from the panel shows that it is there.
+            GalaxyTimer?.Reset();
 
             try
             {
@@ -384,6 +384,8 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232
                 id = eventDescriptor;
                 eventArrivedMessage = eventDescriptorSiaMessage;
             }
+            // Kept on the frame too, since the message processor parses it again.
+            eventArrivedMessage.EventDescriptor = eventDescriptor;
 
             if (_eventsProcessed.ContainsKey(id))
             {

@@ -82,7 +82,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232Directly
             }
 
             currentCommand.HandshakeMessages.Add(HandshakeStep.E__Receive_ControlExtendAckOrNack, new Tuple<SIAMessage, string>(response, ""));
-            currentCommand.End();
+            currentCommand.End(true, "");
             return true;
         }
 
@@ -96,7 +96,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232Directly
             }
 
             currentCommand.HandshakeMessages.Add(HandshakeStep.E__Receive_ControlExtendAckOrNack, new Tuple<SIAMessage, string>(response, ""));
-            currentCommand.End();
+            currentCommand.End(true, "");
             return true;
         }
 
@@ -110,7 +110,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232Directly
             }
 
             currentCommand.HandshakeMessages.Add(HandshakeStep.E__Receive_ControlExtendAckOrNack, new Tuple<SIAMessage, string>(response, ""));
-            currentCommand.End();
+            currentCommand.End(true, "");
             return true;
         }
     }
