@@ -7,21 +7,13 @@ using System.Threading;
 using TORDABEX.Common;
 using TORDABEX.Common.Entities;
 using TORDABEX.Core;
+using TORDABEX.Tests.RESTfull;
 using Xunit;
 
 namespace TORDABEX.Tests.Core
 {
     public class CommunicatorTests
     {
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         private static string Receive(NetworkStream stream)
         {
             var buffer = new byte[256];
@@ -31,7 +23,7 @@ namespace TORDABEX.Tests.Core
         [Fact]
         public void ServerAnswersCommandsFromItsInputAndStopsOnTheEndCommand()
         {
-            int port = FreePort();
+            int port = APITests.FreePort();
             var input = new Generic().Add("PING", "PONG").Add("EndCommand", "BYE");
             var server = new Communicator(port, "127.0.0.1", input) { JobCheckIn = job => job.EndOfTransmision = job.Data.Count > 0 };
             Globals.CallingAssembly = GetType().Assembly;          // its config binds Listen to MyIP 127.0.0.1

@@ -7,6 +7,7 @@ using System.Threading;
 using TORDABEX.Utils.Log;
 using TORDABEX.Utils.Network;
 using TORDABEX.Utils.Network.Sockets;
+using TORDABEX.Tests.RESTfull;
 using Xunit;
 
 namespace TORDABEX.Tests.Utils
@@ -16,7 +17,7 @@ namespace TORDABEX.Tests.Utils
         [Fact]
         public void SynchronousServerDeliversTheClientsDataAndTheCloseOfTheConnection()
         {
-            int port = FreePort();
+            int port = APITests.FreePort();
             var server = new SocketServer("127.0.0.1", port.ToString());
             var seen = Watch(server);
             server.Escuchar();
@@ -40,7 +41,7 @@ namespace TORDABEX.Tests.Utils
         [Fact]
         public void AsynchronousServerDeliversEachReceive()
         {
-            int port = FreePort();
+            int port = APITests.FreePort();
             var server = new SocketServerAsync("127.0.0.1", port.ToString(), new SimpleLogger(GetType(), LogLevel.Fatal));
             var seen = Watch(server);
             server.Escuchar();
@@ -88,15 +89,6 @@ namespace TORDABEX.Tests.Utils
             byte[] bytes = Encoding.ASCII.GetBytes(text);
             client.GetStream().Write(bytes, 0, bytes.Length);
             Thread.Sleep(200);
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         private static TcpClient Connect(int port)
