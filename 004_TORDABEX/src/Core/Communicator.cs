@@ -413,6 +413,9 @@ namespace TORDABEX.Core
                     }
                 }
             }
+            // A socket closed here while its receive was pending: signalled so that the connection
+            // loop ends and gives the lock back.
+            else Receiving.Set();
         }
 
         public Socket Socket { get { return GetSocket(Port); } }
