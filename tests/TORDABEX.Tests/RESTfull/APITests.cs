@@ -28,7 +28,7 @@ namespace TORDABEX.Tests.RESTfull
         {
             using (var client = new HttpClient())
             {
-                for (int i = 0; i < 100; i++)
+                for (int i = 0; i < 300; i++)
                 {
                     try
                     {
