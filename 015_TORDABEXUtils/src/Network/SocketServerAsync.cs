@@ -203,7 +203,10 @@ namespace TORDABEX.Utils.Network
                 // Log has to be before the Start of the thread.
                 // Because in the Close method you can have a KeyNotFoundException since
                 // the dictionary couldn't have the key yet, for example in a quick close.
-                clientes.Add(remoteEndPoint, state);
+                lock (this)
+                {
+                    clientes.Add(remoteEndPoint, state);
+                }
 
                 NuevaConexion(remoteEndPoint);
 
@@ -235,7 +238,10 @@ namespace TORDABEX.Utils.Network
             bool terminar = false;
 
             ipIdClienteActual = (IPEndPoint)IdClienteActual;
-            infoClienteActual = clientes[ipIdClienteActual];
+            lock (this)
+            {
+                infoClienteActual = clientes[ipIdClienteActual];
+            }
 
             while (!terminar)
             {
@@ -253,7 +259,10 @@ namespace TORDABEX.Utils.Network
                             infoClienteActual.UltimosDatosRecibidos = ultimosDatosRecibidos;
 
                             //Update our infoDeUnCliente element
-                            clientes[ipIdClienteActual] = infoClienteActual;
+                            lock (this)
+                            {
+                                clientes[ipIdClienteActual] = infoClienteActual;
+                            }
 
                             DatosRecibidos(ipIdClienteActual, ultimosDatosRecibidos);
 
@@ -278,7 +287,10 @@ namespace TORDABEX.Utils.Network
                 {
                     //Desconexión del cliente
                     infoClienteActual.socket.Close();
-                    clientes.Remove(ipIdClienteActual);
+                    lock (this)
+                    {
+                        clientes.Remove(ipIdClienteActual);
+                    }
                 }
             } //Fin del while
 
@@ -286,7 +298,10 @@ namespace TORDABEX.Utils.Network
 
             CerrarThread(ipIdClienteActual);
 
-            clientes.Remove(ipIdClienteActual);
+            lock (this)
+            {
+                clientes.Remove(ipIdClienteActual);
+            }
         }
 
         public void Cerrar(IPEndPoint IdCliente)

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -60,6 +63,59 @@ namespace TORDABEX.Tests.Utils
             finally
             {
                 Stop(server);
+            }
+        }
+
+        [Fact]
+        public void ExamplesAsynchronousServerServesClientsThatConnectAtTheSameMoment()
+        {
+            // The example as the README starts it, a process of its own: in the test host the accept callbacks run one after another.
+            string bin = Path.GetDirectoryName(new Uri(GetType().Assembly.CodeBase).LocalPath);
+            for (int run = 0; run < 3; run++)   // the fault shows in most fresh starts, not in all
+            {
+                int asyncPort = APITests.FreePort();
+                var start = new ProcessStartInfo("mono", $"UtilsExample.exe {APITests.FreePort()} {asyncPort}")
+                {
+                    UseShellExecute = false,
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true,
+                    WorkingDirectory = bin
+                };
+                using (Process example = Process.Start(start))
+                {
+                    try
+                    {
+                        var lines = new BlockingCollection<string>();
+                        example.OutputDataReceived += (sender, line) => lines.Add(line.Data ?? "");
+                        example.BeginOutputReadLine();
+                        while (!Next(lines).StartsWith("listening")) { }
+                        Thread.Sleep(1000);   // the listeners are bound on a task of their own
+
+                        var together = new Barrier(16);
+                        foreach (int i in Enumerable.Range(0, 16))
+                        {
+                            new Thread(() =>
+                            {
+                                together.SignalAndWait();
+                                using (TcpClient client = Connect(asyncPort))
+                                {
+                                    Send(client, "C" + i);
+                                }
+                            }) { IsBackground = true }.Start();
+                        }
+                        var sent = Enumerable.Range(0, 3 * 16).Select(i => Next(lines)).Where(line => line.Contains(" sent: "));
+                        Assert.Equal(Enumerable.Range(0, 16).Select(i => "C" + i).OrderBy(t => t), sent.Select(line => line.Substring(line.IndexOf(" sent: ") + 7)).OrderBy(t => t));
+
+                        Thread.Sleep(500);   // as in Stop
+                        example.StandardInput.WriteLine();
+                        Assert.True(example.WaitForExit(10000));
+                        Assert.Equal(0, example.ExitCode);
+                    }
+                    finally
+                    {
+                        if (!example.HasExited) example.Kill();
+                    }
+                }
             }
         }
 
