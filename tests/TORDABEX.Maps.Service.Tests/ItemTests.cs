@@ -49,6 +49,10 @@ public class ItemTests(MapsServiceFixture service)
         Assert.True(await hub.ReceivedAsync("UpdateItem"));
         Assert.Contains(await service.GetAsync<List<ItemSummary>>("/api/Integration/Item/Summary"), x => x.Id == second && x.Name == "Cam 2 renamed" && !x.InAlarm);
         Assert.Contains(await service.GetAsync<List<Item>>("/api/Integration/Item"), x => x.Id == first && x.Icon == "shared-icon");
+        // An item without icon data, updated by a body without its id.
+        var plain = (await service.SendAsync<Item>(HttpMethod.Post, "/api/Integration/Item", new { typeId, name = "Cam 3" })).Id;
+        var renamed = await service.SendAsync<Item>(HttpMethod.Put, $"/api/Integration/Item/{plain}", new { typeId, name = "Cam 3 renamed" });
+        Assert.Equal(("Cam 3 renamed", ""), (renamed.Name, renamed.Icon));
 
         Assert.Equal(HttpStatusCode.NoContent, (await service.Admin.DeleteAsync($"/api/Integration/Item/{first}")).StatusCode);
         Assert.True(await hub.ReceivedAsync("RemoveItem"));
@@ -67,6 +71,7 @@ public class ItemTests(MapsServiceFixture service)
         var updated = await service.SendAsync<ItemType>(HttpMethod.Put, $"/api/Integration/ItemType/{created.Id}", new { id = created.Id, name = "Gate", description = "Gates" });
         Assert.Equal(("Gate", "Gates"), (updated.Name, updated.Description));
         Assert.Contains(await service.GetAsync<List<ItemType>>("/api/Integration/ItemType"), x => x.Id == created.Id && x.Name == "Gate");
+        Assert.Equal("Portal", (await service.SendAsync<ItemType>(HttpMethod.Put, $"/api/Integration/ItemType/{created.Id}", new { name = "Portal" })).Name);
 
         var itemId = await service.CreateItemAsync(created.Id!.Value, "Gate 1");
         Assert.Equal(HttpStatusCode.NoContent, (await service.Admin.DeleteAsync($"/api/Integration/ItemType/{created.Id}")).StatusCode);

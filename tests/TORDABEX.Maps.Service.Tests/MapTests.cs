@@ -25,7 +25,11 @@ public class MapTests(MapsServiceFixture service)
         Assert.Equal(itemId, Assert.Single(updated.Items).Item);
         Assert.Contains(await service.GetAsync<List<DTO.Map>>("/api/Map"), x => x.Id == building && x.Items.Count == 1);
         Assert.Equal(HttpStatusCode.NotFound, (await service.Admin.GetAsync($"/api/Map/{Guid.NewGuid()}")).StatusCode);
+        // A body without the id updates the route's map.
+        Assert.Equal("Building B", (await service.SendAsync<DTO.Map>(HttpMethod.Put, $"/api/Map/{building}", new { name = "Building B" })).Name);
 
+        // Only the admin deletes a map, as only the admin creates and updates one.
+        Assert.Equal(HttpStatusCode.Forbidden, (await (await service.GuestAsync()).DeleteAsync($"/api/Map/{building}")).StatusCode);
         Assert.Equal(HttpStatusCode.NoContent, (await service.Admin.DeleteAsync($"/api/Map/{building}")).StatusCode);
         Assert.Equal(new[] { floor }, (await service.TreeEntryAsync(site))!.Submaps.Select(x => x.Id));
         Assert.Empty(await service.GetAsync<List<DTO.Integration.Map>>($"/api/Integration/Item/{itemId}/Map"));

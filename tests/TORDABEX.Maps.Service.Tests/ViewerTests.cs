@@ -21,8 +21,15 @@ public class ViewerTests(MapsServiceFixture service)
         Assert.Contains($"'{parent}'", page);
         Assert.Contains($"'{child}'", page);
 
-        // The service's own blank background stands in for a camera's snapshot.
+        // The service's own blank background stands in for a camera's snapshot; only the URL of an
+        // item (a camera) is fetched.
         var url = new Uri(service.ClientOptions.BaseAddress, "/img/").ToString();
+        var typeId = await service.CreateTypeAsync("Viewer camera");
+        foreach (var file in new[] { "blanco.png", "none.png" })
+        {
+            await service.SendAsync<DTO.Integration.Item>(HttpMethod.Post, "/api/Integration/Item", new { typeId, name = file, icon = "viewer-icon", previewURL = url + file });
+        }
+        Assert.Equal(HttpStatusCode.NotFound, (await guest.GetAsync("/Viewer/GetUrl?url=" + Uri.EscapeDataString(url + "blanco.png?v=1"))).StatusCode);
         var snapshot = await guest.GetByteArrayAsync("/Viewer/GetUrl?url=" + Uri.EscapeDataString(url + "blanco.png"));
         Assert.Equal(await guest.GetByteArrayAsync("/img/blanco.png"), snapshot);
         Assert.Equal(HttpStatusCode.NotFound, (await guest.GetAsync("/Viewer/GetUrl?url=" + Uri.EscapeDataString(url + "none.png"))).StatusCode);

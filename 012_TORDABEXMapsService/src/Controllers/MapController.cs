@@ -125,6 +125,7 @@ namespace TORDABEX.Maps.Service.Controllers
             {
                 return NotFound();
             }
+            map.Id = id;
             mapToUpdate = TransformDTOToModel(map, mapToUpdate);
             _context.Maps.Update(mapToUpdate);
             await _context.SaveChangesAsync();
@@ -134,6 +135,7 @@ namespace TORDABEX.Maps.Service.Controllers
             return await GetByIdAsync(id);
         }
              
+        [Authorize(Roles = "Admin")]
         [HttpDelete("{id}")]
         public async Task<IActionResult> DeleteAsync(Guid id)
         {

@@ -5,7 +5,9 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
+using TORDABEX.Maps.Service.Data;
 using TORDABEX.Maps.Service.Models;
 
 namespace TORDABEX.Maps.Service.Controllers
@@ -15,16 +17,18 @@ namespace TORDABEX.Maps.Service.Controllers
     {
         private readonly SignInManager<IdentityUser> _signInManager;
         private readonly ILogger<ViewerController> _logger;
+        private readonly MapsContext _context;
 
         private static readonly HttpClientHandler handler = new HttpClientHandler();
 
         private static readonly HttpClient _httpClient = new HttpClient(handler);
 
         public ViewerController(
-            SignInManager<IdentityUser> signInManager, ILogger<ViewerController> logger)
+            SignInManager<IdentityUser> signInManager, ILogger<ViewerController> logger, MapsContext context)
         { 
             _signInManager = signInManager;
             _logger = logger;
+            _context = context;
         }
 
         public IActionResult Index()
@@ -57,9 +61,13 @@ namespace TORDABEX.Maps.Service.Controllers
             return View("Viewer", vm);
         }
     
-        //Get URL for listening to Strems
+        //Get URL for listening to Strems: only an item's preview URL, as the viewer asks for
         public async Task<IActionResult> GetUrl(string url)
         {
+            if (!await _context.Items.AnyAsync(x => x.PreviewURL == url))
+            {
+                return NotFound();
+            }
             HttpResponseMessage response = await _httpClient.GetAsync(url);
             if (response.IsSuccessStatusCode)
             {

@@ -184,9 +184,8 @@ namespace TORDABEX.Maps.Service.Controllers.Integration
 
             var icon = await GetOrCreateIcon(item.Icon);
 
-            // Also copies the body's Id onto the tracked entity; a body Id that differs from the
-            // route id, or is missing (Guid.Empty), changes the key of a tracked entity and the
-            // save fails.
+            // The route names the item; a missing or other Id in the body must not change the key.
+            item.Id = id;
             itemToUpdate = TransformDTOToModel(item, icon, itemToUpdate);
 
             _context.Items.Update(itemToUpdate);
@@ -256,6 +255,8 @@ namespace TORDABEX.Maps.Service.Controllers.Integration
 
         private async Task<Models.Icon> GetOrCreateIcon(string? data)
         {
+			// An item without icon data gets the empty icon.
+			data ??= string.Empty;
 			// Is the icon already in the database?
 			var icon = await _context.Icons.FirstOrDefaultAsync(x => x.Hash == MD5(data));
 

@@ -89,8 +89,8 @@ namespace TORDABEX.Maps.Service.Controllers.Integration
                 return NotFound();
             }
 			
-            // Also copies the body's Id onto the tracked entity; a body Id that differs from the
-            // route id, or is missing (Guid.Empty), changes the key and the save fails.
+            // The route names the type; a missing or other Id in the body must not change the key.
+            item.Id = id;
             itemTypeToUpdate = TransformDTOToModel(item, itemTypeToUpdate);
 
             _context.ItemTypes.Update(itemTypeToUpdate);
