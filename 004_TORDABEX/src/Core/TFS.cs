@@ -92,6 +92,14 @@ namespace TORDABEX.Core
                 if (serverfilepath != "")
                 {
                     var localpath = ws.TryGetLocalItemForServerItem(serverfilepath);
+                    if (localpath == null)
+                    {
+                        // No mapping covers the item (a new workspace has none), so it is mapped to
+                        // a file of its own under the temporary folder.
+                        localpath = Path.Combine(Path.GetTempPath(), workspace, Guid.NewGuid().ToString("N"), Path.GetFileName(serverfilepath));
+                        Directory.CreateDirectory(Path.GetDirectoryName(localpath));
+                        ws.Map(serverfilepath, localpath);
+                    }
                     var exists = vcs.ServerItemExists(serverfilepath, ItemType.Any);
                     if (!exists)
                     {
@@ -109,11 +117,11 @@ namespace TORDABEX.Core
                         if (content != null) File.WriteAllText(localpath, content);
                     }
                     Conflict[] conflicts = ws.QueryConflicts(new string[] { localpath }, true);
-                    // Without resolveconflicts any conflict leaves the change pending and returns
-                    // the workspace, which the caller counts as success.
+                    // Without resolveconflicts any conflict leaves the change pending and nothing is
+                    // checked in, so the commit fails.
                     if (!resolveconflicts && conflicts.Count() > 0)
                     {
-                        return ws;
+                        return null;
                     }
                     foreach (Conflict c in conflicts)
                     {
@@ -282,7 +290,7 @@ namespace TORDABEX.Core
                 try
                 {
                     // Commit is called with default comment and resolveconflicts false, so an
-                    // unresolved conflict still counts as success here.
+                    // unresolved conflict fails here.
                     if (!Commit(tfs, routePath, content))
                     {
                         Globals.IncludeError("SetToTFS fails", result);

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization;
 using System.Text;
+using Newtonsoft.Json;
 using TORDABEX.Common;
 using TORDABEX.Core;
 using TORDABEX.Core.Entities;
@@ -38,14 +42,34 @@ namespace TORDABEX.Tests.Core
         }
 
         [Fact]
-        public void UserPasswordIsKeptAsItsSha256()
+        public void UserPasswordIsKeptAsItsSha256AndOnlyTheHashIsWrittenOutAndReadBack()
         {
-            var user = new User { Password_Plain = "secret" };
+            var user = new User { UserName = "ana", Password_Plain = "secret" };
             user.Encrypt();
+            string json = JsonConvert.SerializeObject(user);
+            var contract = new StringWriter();
+            using (var writer = new System.Xml.XmlTextWriter(contract))
+                new DataContractSerializer(typeof(User)).WriteObject(writer, user);
 
             Assert.Equal("K7gNU3sdo+OL0wNhqoVWhr3g6s1xYv72ol/pe/Unols=", user.Password);
-            user.Password = null;
-            Assert.Equal("47DEQpj8HBSa+/TImW+5JCeuQeRkm5NMpJWZG3hSuFU=", user.Password);
+            Assert.DoesNotContain("secret", json);
+            Assert.DoesNotContain("secret", contract.ToString());
+            Assert.Equal(user.Password, JsonConvert.DeserializeObject<User>(json).Password);   // a loaded user is not hashed again
+            user.Password_Plain = null;
+            user.Encrypt();
+            Assert.Equal("47DEQpj8HBSa+/TImW+5JCeuQeRkm5NMpJWZG3hSuFU=", user.Password);        // no password: the empty one's hash
+        }
+
+        [Fact]
+        public void ArchetypeFromADictionaryTakesNullValuesAndReadsAnIdThatIsNoStringAsText()
+        {
+            Guid id = Guid.NewGuid();
+            var record = new Archetype(new Dictionary<string, object> { { "Id", id.ToString() }, { "Name", null } });
+
+            Assert.Equal(id, record.Id);
+            Assert.Null(record["Name"]);
+            Assert.Null(new Archetype(new Dictionary<string, object> { { "id", null } }).Id);
+            Assert.Equal(7, new Archetype(new Dictionary<string, object> { { "id", 7 } })["id"]);
         }
 
         [Fact]
@@ -80,6 +104,7 @@ namespace TORDABEX.Tests.Core
             Assert.True(counter.Modified > DateTime.UtcNow.AddMinutes(-1));
             Assert.Equal(new[] { a, b, c }, command.Nextings);
             Assert.Empty(new CommandData { NextCommands = "", OnErrorCommands = "|" }.Nextings);
+            Assert.Equal(new[] { a }, new CommandData { NextCommands = a.ToString() }.Nextings);   // no error steps
         }
     }
 }

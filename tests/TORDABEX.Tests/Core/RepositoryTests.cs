@@ -30,6 +30,7 @@ namespace Tests.Parsers
     {
         public static Generic Get(Dictionary<string, object> input) { return Generic.FromJson((string)input[""data""]); }
         public static Generic Set(Dictionary<string, object> input) { return new Generic().Add(""data"", ((Generic)input[""value""]).ToJson()); }
+        public static Generic NoData(Dictionary<string, object> input) { return new Generic(); }
     }
 }";
 
@@ -97,6 +98,8 @@ namespace Tests.Parsers
             Assert.Equal("{\"door1\":\"closed\"}", parser.Get(site).ToJson());
             Assert.Equal(new[] { "Camera", "Door" }, parser.GetArchetypes().Split(',').OrderBy(n => n));
             Assert.Equal("{}", parser.Get(Parameters("site", "bilbao")).ToJson());       // a missing file is created empty
+            parser.SetMethod = "Json.NoData";
+            Assert.False(parser.Set(new Generic(), Parameters("site", "bilbao")));       // a snippet that gives no data writes nothing
         }
 
         [Fact]
@@ -117,11 +120,13 @@ namespace Tests.Parsers
         {
             Generic repeated = Parser(RepositorySourceType.LocalFile, "repo").Get(Parameters("site", "a", "site", "b"));
             Generic noCredentials = Parser(RepositorySourceType.TeamFoundationService, ServerUri).Get(Parameters("site", "madrid"));
+            Generic noParameters = Parser(RepositorySourceType.TeamFoundationService, ServerUri).Get();
             var badSnippet = Parser(RepositorySourceType.LocalFile, "repo");
             badSnippet.GetMethod = "Json.Missing";
 
             Assert.Equal(2, ((List<string>)repeated["ERRORS"]).Count(e => e.Contains("@site esta replicado 2 veces")));
             Assert.Equal(2, ((List<string>)noCredentials["ERRORS"]).Count(e => e.Contains("tfsuser") || e.Contains("tfspass")));
+            Assert.Equal(2, ((List<string>)noParameters["ERRORS"]).Count(e => e.Contains("tfsuser") || e.Contains("tfspass")));
             Assert.Contains("Missing", ((List<string>)badSnippet.Get(Parameters("site", "madrid"))["ERRORS"]).Single());
         }
 

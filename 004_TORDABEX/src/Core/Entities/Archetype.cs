@@ -52,12 +52,12 @@ namespace TORDABEX.Core.Entities
                 this.Id = Guid.NewGuid();
             else
             {
-                if (that[idKey].GetType() != typeof(Guid?) && that[idKey].GetType() != typeof(Guid))
+                if (that[idKey]?.GetType() != typeof(Guid?) && that[idKey]?.GetType() != typeof(Guid))
                 {
                     Guid id;
-                    // A value that is not a Guid is read as text. If it does not parse, Id stays
-                    // null.
-                    if (Guid.TryParse((string)that[idKey], out id))
+                    // A value that is not a Guid is read as text. If it does not parse, or is null,
+                    // Id stays null.
+                    if (Guid.TryParse(Convert.ToString(that[idKey]), out id))
                         this.Id = id;
                 }
                 else
@@ -69,7 +69,7 @@ namespace TORDABEX.Core.Entities
             {
                 // Only values whose exact type is Dictionary<string, object> are wrapped as nested
                 // records. Subclasses, including Archetype, are stored as they are.
-                if (that[key].GetType() == typeof(Dictionary<string, object>))
+                if (that[key]?.GetType() == typeof(Dictionary<string, object>))
                 {
                     this.Add(key, new Archetype((Dictionary<string, object>)that[key]));
                 }

@@ -166,10 +166,10 @@ namespace TORDABEX.Core.Entities
             {
 	            // Missing credentials are recorded, but GetFromTFS still runs. The return after it
 	            // picks up these errors along with any of its own.
-	            if (!parameters.Any(a => a.Key == "tfsuser"))
+	            if (parameters == null || !parameters.Any(a => a.Key == "tfsuser"))
 		            Globals.IncludeError(My.Literal.Get($"El parámetro tfsuser no se encuentra, incluya el nombre de usuario de TFS como parámetro tfsuser para su configurador."), result);
 
-	            if (!parameters.Any(a => a.Key == "tfspass"))
+	            if (parameters == null || !parameters.Any(a => a.Key == "tfspass"))
 		            Globals.IncludeError(My.Literal.Get($"El parámetro tfspass no se encuentra, incluya su clave de usuario de TFS como parámetro tfspass para su configurador."), result);
 
 	            data = TFS.GetFromTFS(resultParams, result);
@@ -276,7 +276,7 @@ namespace TORDABEX.Core.Entities
 	            }
 				// The snippet must return "data". Excel output must be a byte array, and other
 				// output must be a string, to fit the write calls below.
-				dynamic data = result.Get("data","");
+				dynamic data = result.Get("data");
 
 				if (data == null)
 				{

@@ -54,8 +54,8 @@ namespace TORDABEX.Core.Entities.DataLogic
 			{
 				List<Guid> result = new List<Guid>();
 				// Both lists are read together, with no difference made between success and error
-				// steps. Either being null throws. Example: "a|" and "b" give "a|b".
-				string text = NextCommands.TrimEnd('|') + "|" + OnErrorCommands.TrimEnd('|');
+				// steps. A null list reads as empty. Example: "a|" and "b" give "a|b".
+				string text = (NextCommands ?? "").TrimEnd('|') + "|" + (OnErrorCommands ?? "").TrimEnd('|');
 				text = text.TrimEnd('|').TrimStart('|');
 				if (string.IsNullOrEmpty(text))
 				{

@@ -88,12 +88,11 @@ namespace TORDABEX.Core.Entities.Users
         public string Password
         {
             get { return _password; }
-            set { _password = EncryptOneWay(value ?? ""); }
+            set { _password = value; }
         }
 
         [NotMapped]
-        [DataMember]
-        [JsonProperty]
+        [JsonIgnore]
         [Visible(false)]
         [ReadOnly(true)]
         public string Password_Plain { get; set; }
@@ -134,7 +133,7 @@ namespace TORDABEX.Core.Entities.Users
 
         public void Encrypt()
         {
-            Password = Password_Plain;
+            Password = EncryptOneWay(Password_Plain ?? "");
         }
 
     }
