@@ -56,6 +56,10 @@ namespace TORDABEX.Core
         private bool skipListening = false;
         public IPEndPoint MyEndPoint = null;
         /// <summary>
+        /// The socket Listen accepts on. StopListening closes it.
+        /// </summary>
+        private Socket Listener = null;
+        /// <summary>
         /// Set by RecursiveRead when a job ends, which lets the connection loop start the next
         /// receive.
         /// </summary>
@@ -96,11 +100,12 @@ namespace TORDABEX.Core
 
         /// <summary>
         /// Clears the loop flag before closing, so the listen loop does not issue another accept
-        /// once the socket is gone.
+        /// once the socket is gone. Closing the listening socket ends the accept it waits on.
         /// </summary>
         public void StopListening()
         {
             continueListening = false;
+            Listener?.Close();
             bool Closing = Close(Port);
             if (Closing) Globals.Log("Socket closed", Input);
             else
@@ -123,7 +128,7 @@ namespace TORDABEX.Core
             try
             {
                 Console.WriteLine(String.Format("Async-listening at {0}:{1}", myIP, Port));
-                Socket sok = new Socket(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+                Socket sok = Listener = new Socket(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                 sok.Bind(localEndPoint);
                 sok.Listen(100);
 
@@ -239,16 +244,14 @@ namespace TORDABEX.Core
                 Console.WriteLine(string.Format("Connected to {0} #{1}", socket.RemoteEndPoint, DateTime.Now));
                 Port = MyEndPoint.Port;
                 IP = MyEndPoint.Address.ToString();
-                // Registered before Connect, so a failed connect leaves the unconnected socket in
-                // the map under Port.
-                AddSocket(Port, socket);
                 socket.Connect(MyEndPoint);
+                AddSocket(Port, socket);
                 if (OnConnect != null)
                 {
                     OnConnect();
                 }
             }
-            catch (Exception er) { Console.WriteLine("ERROR: " + er.ToString()); return false; }
+            catch (Exception er) { if (!socket.Connected) socket.Dispose(); Console.WriteLine("ERROR: " + er.ToString()); return false; }
             return true;
         }
 
@@ -294,6 +297,8 @@ namespace TORDABEX.Core
                             break;
                         }
                     }
+                    // Closed here, so that the Listen loop sees the connection dropped and ends.
+                    Close(Port);
                 }
             }
             catch (Exception er)  { Console.WriteLine("ERROR: " + er.ToString()); }
@@ -405,6 +410,8 @@ namespace TORDABEX.Core
                         if (sender != null) sender(transmission);
                         Receiving.Set();
                     }
+                    // The peer shut down before the message was complete: nothing more will come.
+                    else if (job.BytesRead == 0) Receiving.Set();
                     else
                     {
                         Console.WriteLine(String.Format("Continue reading #{0}", DateTime.Now));
@@ -477,19 +484,20 @@ namespace TORDABEX.Core
         }
 
         /// <summary>
-        /// Uses the first address DNS returns for ip. The socket is registered under port before
-        /// connecting, so a failed connect still leaves the entry in place.
+        /// Uses the first IPv4 address DNS returns for ip. The socket is registered under port
+        /// once it has connected; a failed connect disposes it and throws.
         /// </summary>
         public static Socket CreateSocket(string ip, int port, int timeout = 30000)
         {
             IPHostEntry ipHostInfo = Dns.GetHostEntry(ip);
-            IPAddress ipAddress = ipHostInfo.AddressList[0];
+            IPAddress ipAddress = ipHostInfo.AddressList.First(a => a.AddressFamily == AddressFamily.InterNetwork);
             IPEndPoint remoteEP = new IPEndPoint(ipAddress, port);
             Socket sok = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            AddSocket(port, sok);
             sok.ReceiveTimeout = timeout;
             sok.SendTimeout = timeout;
-            sok.Connect(remoteEP);
+            try { sok.Connect(remoteEP); }
+            catch { sok.Dispose(); throw; }
+            AddSocket(port, sok);
             return sok;
         }
 
@@ -522,7 +530,9 @@ namespace TORDABEX.Core
             Socket sok = GetSocket(port);
 
             if (sok == null ) return null;
-            Console.WriteLine("Remote EndPoint:" + string.Format("{0}", sok.RemoteEndPoint));
+            // Taken now, because closing the socket below disposes it.
+            var remote = (IPEndPoint)sok.RemoteEndPoint;
+            Console.WriteLine("Remote EndPoint:" + string.Format("{0}", remote));
             byte[] alldata = new byte[0];
             byte[] bytes = new byte[buffersize];
             int totalbytes = 0;
@@ -560,7 +570,7 @@ namespace TORDABEX.Core
             if (totalbytes == 0) return null;
             else
             {
-                string receptorIP = ((IPEndPoint)sok.RemoteEndPoint).Address.ToString();
+                string receptorIP = remote.Address.ToString();
                 return new Transmission("")
                 {
                     Bytes = alldata,
@@ -589,8 +599,8 @@ namespace TORDABEX.Core
         }
 
         /// <summary>
-        /// Returns true even when nothing is registered for port. The entry is removed only when
-        /// every step of the shutdown succeeds.
+        /// Returns true even when nothing is registered for port. The socket is closed and its
+        /// entry removed even when its shutdown fails, which returns false.
         /// </summary>
         public static bool Close(int port)
         {
@@ -599,11 +609,17 @@ namespace TORDABEX.Core
                 if (Sockets.ContainsKey(port))
                 {
                     var socket = GetSocket(port);
-                    socket.Shutdown(SocketShutdown.Both);
-                    socket.Disconnect(true);
-                    socket.Close();
-                    socket.Dispose();
-                    Sockets.Remove(port);
+                    try
+                    {
+                        socket.Shutdown(SocketShutdown.Both);
+                        socket.Disconnect(true);
+                    }
+                    finally
+                    {
+                        socket.Close();
+                        socket.Dispose();
+                        Sockets.Remove(port);
+                    }
                     Console.WriteLine(String.Format("Socket on port {0} closed #", port) + DateTime.Now.ToString());
                 }
                 return true;

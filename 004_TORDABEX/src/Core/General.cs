@@ -20,7 +20,8 @@ namespace TORDABEX.Core
     }
     /// <summary>
     /// A list mirrored to a JSON file. A file that does not exist is created from the empty list.
-    /// Constructor errors are swallowed, so a bad path leaves Items empty.
+    /// Constructor errors are swallowed, so a bad path leaves Items empty; a file that exists but
+    /// cannot be read throws, so that a later Save cannot overwrite it.
     /// </summary>
     public class Fileable<T>
     {
@@ -34,9 +35,9 @@ namespace TORDABEX.Core
                 if (relativefile) FileName = Globals.RelativeFile(jsonfile);
                 else FileName = jsonfile;
 
-                Reload();
+                if (!Reload() && File.Exists(FileName)) throw new InvalidDataException("Cannot read " + FileName);
             }
-            catch
+            catch (Exception) when (!File.Exists(FileName))
             {
 
             }
@@ -87,9 +88,8 @@ namespace TORDABEX.Core
         }
 
         /// <summary>
-        /// A null culture is looked up as the current culture but stored as null. Such an entry
-        /// never matches later lookups and throws in their Culture.Name access. The key match here
-        /// is case-sensitive, unlike Get. Changes stay in memory until Save.
+        /// A null culture stands for the current culture. The key match here is case-sensitive,
+        /// unlike Get. Changes stay in memory until Save.
         /// </summary>
         public void Set(string keybase, CultureInfo culture, string value)
         {
@@ -101,7 +101,7 @@ namespace TORDABEX.Core
             else Items.Add(new Literal
             {
                 Value = value,
-                Culture = culture,
+                Culture = culture ?? CultureInfo.CurrentCulture,
                 KeyBase = keybase
             });
         }

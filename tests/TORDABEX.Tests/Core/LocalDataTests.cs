@@ -84,11 +84,22 @@ namespace TORDABEX.Tests.Core
                 Assert.Equal("Farewell", reloaded.Get("Farewell"));
                 CultureInfo.CurrentCulture = Literals.English;
                 Assert.Equal("Hello", reloaded.Get("Greeting"));
+                reloaded.Set("Farewell", null, "Goodbye");               // null: the current culture
+                Assert.Equal("Goodbye", reloaded.Get("Farewell"));
             }
             finally
             {
                 CultureInfo.CurrentCulture = before;
             }
+        }
+
+        [Fact]
+        public void AFileThatCannotBeReadIsReportedAndNotOverwritten()
+        {
+            string file = TempFile();
+            File.WriteAllText(file, "[{\"Name\":");
+            Assert.ThrowsAny<Exception>(() => new LocalData(file).Save());
+            Assert.Equal("[{\"Name\":", File.ReadAllText(file));
         }
     }
 }
