@@ -36,12 +36,11 @@ namespace TORDABEX.Intercom.API.Intercom
         }        
 
         /// <summary>
-        /// Static, so creating a second DoorSystem replaces the URL and credentials used by every
-        /// existing instance.
+        /// The door unit's URL and credentials, each instance its own.
         /// </summary>
-        private static string _url;
-        private static string _username;
-        private static string _password;
+        private string _url;
+        private string _username;
+        private string _password;
 
         #endregion Properties        
 

@@ -21,5 +21,20 @@ namespace TORDABEX.Tests.Intercom
                 Assert.Equal("closed", unit.Server.Door.State);
             }
         }
+
+        [Fact]
+        public async Task EachDoorSystemKeepsItsOwnUnitAndCredentials()
+        {
+            using (PbxStandIn first = new PbxStandIn())
+            using (PbxStandIn second = new PbxStandIn())
+            {
+                DoorSystem door = new DoorSystem($"http://127.0.0.1:{first.Server.Port}", "admin", "door123");
+                new DoorSystem($"http://127.0.0.1:{second.Server.Port}", "other", "other");
+
+                Assert.True(await door.Open("1234"));
+                Assert.Equal("open", first.Server.Door.State);
+                Assert.Equal("closed", second.Server.Door.State);
+            }
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Net;
 using Newtonsoft.Json.Linq;
 using TORDABEX.Intercom.API;
 using TORDABEX.Intercom.API.Classes;
@@ -21,6 +22,19 @@ namespace TORDABEX.Tests.Intercom
                 Assert.Contains(manager.PbxIntercom.Cookie, pbx.Server.Pbx.Cookies);
                 Assert.Equal(new[] { "6300" }, manager.GroupExtensionsList);
                 Assert.Equal(new[] { "1005", "1006", "1007", "6408" }, manager.AccountExtensionsList);
+            }
+        }
+
+        [Fact]
+        public void ThePbxCertificateIsAcceptedForThePbxRequestsAloneAndNotForOtherRequestsOfTheProcess()
+        {
+            using (PbxStandIn pbx = new PbxStandIn())
+            {
+                PBXIntercomManager manager = pbx.StartedManager();
+                Assert.True(manager.SwitchboardIsConnected);
+
+                WebException other = Assert.Throws<WebException>(() => WebRequest.Create($"https://127.0.0.1:{pbx.Server.Port}/api").GetResponse());
+                Assert.Equal(WebExceptionStatus.TrustFailure, other.Status);
             }
         }
 
