@@ -91,9 +91,9 @@ namespace TORDABEX.RESTfull
 
         internal static object Response(string myname, string data)
         {
-            // Outer braces are trimmed and put back so both "a:1" and "{a:1}" parse as the same
-            // object.
-            var o = Generic.FromJson("{" + data.TrimEnd('}').TrimStart('{') + "}");
+            // Outer braces are put around data that has none, so both "a:1" and "{a:1}" parse as
+            // the same object.
+            var o = Generic.FromJson(data.StartsWith("{") ? data : "{" + data + "}");
             return Response(myname, o);
         }
 
