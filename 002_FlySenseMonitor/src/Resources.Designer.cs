@@ -25,7 +25,8 @@ namespace FlySenseMonitor {
 
         public static Guid DeviceItemKind {
             get {
-                return Globals.GetUIDFromString(MainText);
+                // From the fixed name, not the translated MainText, so that stored items keep their kind.
+                return Globals.GetUIDFromString("FlySense");
             }
         }
 

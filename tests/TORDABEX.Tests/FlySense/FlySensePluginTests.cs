@@ -48,6 +48,13 @@ namespace TORDABEX.Tests.FlySense
         }
 
         [Fact]
+        public void TheDeviceKindDoesNotDependOnTheTextsRead()
+        {
+            // Read here without the plug-in's texts (as under a language without them): the kind stays that of its items.
+            Assert.Equal(Globals.GetUIDFromString("FlySense"), FlySenseMonitor.Resources.DeviceItemKind);
+        }
+
+        [Fact]
         public void APostedAlertRaisesEventAlarmAndIconOnItsDeviceAndClosingTheAlarmsResetsTheIcons()
         {
             // The README's run: the plug-in host with the items and the plug-in, its API at hosturl.
