@@ -62,6 +62,28 @@ namespace TORDABEX.Tests.PluginBase
         }
 
         [Fact]
+        public void AnIconPutBackToItsDefaultIsNotReplacedByTheAlarmsIconWhenTheItemIsReloaded()
+        {
+            try
+            {
+                new flysense_plugin().Init();
+                FlySensePluginTests.LoadItems(Definition.PluginId);
+                Item cam = Definition.MyItems.First(i => i.Name == "Cam3"), mic = Definition.MyItems.First(i => i.Name == "Mic1");
+                mic.Properties.Add(mic.FQID.ObjectId.ToString(), mic.FQID.ObjectId.ToString());
+                EventManager.UpdateIconFromEvent(new NotificationEvent { Device = mic, Event = "Vape" });
+                EventManager.SetDefaultMapIcon(mic);
+
+                EventManager.EnsureIconFromItem(new TORDABEX.PluginBase.Admin.ItemControl.ItemData { Id = mic.FQID.ObjectId, RecordKind = mic.FQID.Kind }, cam);
+
+                Assert.Equal(Globals.GetUIDFromString("vapper_icon"), mic.MapIconKey);
+            }
+            finally
+            {
+                Globals.CallingAssembly = null;
+            }
+        }
+
+        [Fact]
         public void TypedReadsOfItemPropertiesFallBackToTheirDefault()
         {
             var item = new Item(new FQID(EnvironmentManager.Instance.MasterSite.ServerId, Guid.NewGuid(), Guid.Empty), "Sensor");

@@ -79,8 +79,8 @@ namespace TORDABEX.PluginBase
     public class EventManager
     {
         /// <summary>
-        /// Last icon applied per device ObjectId, kept so EnsureIconFromItem can reapply it after
-        /// the item is reloaded.
+        /// Last event icon applied per device ObjectId, kept so EnsureIconFromItem can reapply it
+        /// after the item is reloaded; dropped when the device goes back to its default icon.
         /// </summary>
         public static Dictionary<Guid, Guid> MappedIcons = new Dictionary<Guid, Guid>();
         public static string EVENT_HEADER_TYPE { get; set; }
@@ -184,6 +184,7 @@ namespace TORDABEX.PluginBase
         public static void SetDefaultMapIcon(Item thiitem)
         {
             thiitem.MapIconKey = Definition.DefaultKindIcon(thiitem.FQID.Kind);
+            MappedIcons.Remove(thiitem.FQID.ObjectId);
             EventServerControl.Instance.ItemStatusChanged(thiitem);
             EnvironmentManager.Instance.Log(false, LOCATION, "Icon changed to default " + thiitem.MapIconKey.ToString() + " in " + thiitem.Name);
 
