@@ -183,17 +183,16 @@ namespace TORDABEX.Grandstream.Dashboard.Installer.Steps
                                                                 SELECT 'Llamadas atendidas por contestador' TYPE, CONVERT(date, start) start, count(id) count FROM DASHBOARD_CALL_VM GROUP BY CONVERT(date, start)";
 
         /// <summary>
-        /// Because TYPE and date are grouped again over a view with one row per type and day,
-        /// count(1) is 1 for every row. A day of today also appears in all three groups, since the
-        /// 7- and 30-day windows include today.
+        /// Each row sums the day's count of its TYPE from the count view. A day of today also
+        /// appears in all three groups, since the 7- and 30-day windows include today.
         /// </summary>
         public static string ScriptCreateCallsDatesGraphView = @"CREATE OR ALTER VIEW DASHBOARD_CALLS_GRAPH_DATES
                                                                 AS
-                                                                SELECT 'Hoy' [GROUP], TYPE, CONVERT(date, start) start, count(1) count FROM DASHBOARD_CALLS_GRAPH_COUNT WHERE convert(date, start) = convert(date, getdate()) GROUP BY CONVERT(date, start), TYPE
+                                                                SELECT 'Hoy' [GROUP], TYPE, CONVERT(date, start) start, sum(count) count FROM DASHBOARD_CALLS_GRAPH_COUNT WHERE convert(date, start) = convert(date, getdate()) GROUP BY CONVERT(date, start), TYPE
                                                                 UNION
-                                                                SELECT 'Ultimos 7 dias' [GROUP], TYPE, CONVERT(date, start) start, count(1) count FROM DASHBOARD_CALLS_GRAPH_COUNT CG WHERE convert(date, start) >= DATEADD(DD, -7, convert(date, getdate())) GROUP BY CONVERT(date, start), TYPE
+                                                                SELECT 'Ultimos 7 dias' [GROUP], TYPE, CONVERT(date, start) start, sum(count) count FROM DASHBOARD_CALLS_GRAPH_COUNT CG WHERE convert(date, start) >= DATEADD(DD, -7, convert(date, getdate())) GROUP BY CONVERT(date, start), TYPE
                                                                 UNION
-                                                                SELECT 'Ultimos 30 dias' [GROUP], TYPE, CONVERT(date, start) start, count(1) count FROM DASHBOARD_CALLS_GRAPH_COUNT CG WHERE convert(date, start) >= DATEADD(DD, -30, convert(date, getdate())) GROUP BY CONVERT(date, start), TYPE";
+                                                                SELECT 'Ultimos 30 dias' [GROUP], TYPE, CONVERT(date, start) start, sum(count) count FROM DASHBOARD_CALLS_GRAPH_COUNT CG WHERE convert(date, start) >= DATEADD(DD, -30, convert(date, getdate())) GROUP BY CONVERT(date, start), TYPE";
 
         /// <summary>
         /// Each "Zone bypass" of a source is paired with the earliest "Zone unset" at or after it,

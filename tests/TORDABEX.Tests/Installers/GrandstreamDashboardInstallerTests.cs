@@ -24,6 +24,8 @@ namespace TORDABEX.Tests.Installers
                 Assert.Equal(12, views.Length);
                 Assert.Equal("DASHBOARD_ALARMS", views[0]);
                 Assert.Equal("DASHBOARD_EVENTS_PANEL", views[11]);
+                // The dates graph adds up each type's calls of the day (the stand-in doesn't run views).
+                Assert.Equal(3, Regex.Matches(run.Record, @"sum\(count\) count FROM DASHBOARD_CALLS_GRAPH_COUNT").Count);
 
                 var uninstall = run.InstallUtil(Exe, "/u", installPath);
 
