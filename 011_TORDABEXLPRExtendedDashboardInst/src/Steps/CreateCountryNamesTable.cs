@@ -55,10 +55,11 @@ namespace TORDABEX.LPRExtended.Dashboard.Installer.Steps
                                                     END";
 
         /// <summary>
-        /// A plain insert: running setup again on a filled table breaks the primary key at the
-        /// first duplicate row.
+        /// A row whose key is already there is skipped, so running setup again on a filled table
+        /// adds only the missing rows.
         /// </summary>
-        public static string InsertData = @"INSERT INTO [dbo].[CountryNames]
+        public static string InsertData = @"IF NOT EXISTS (SELECT * FROM [dbo].[CountryNames] WHERE ISO2 = @ISO2 AND ISO3 = @ISO3 AND Locale = @LOCALE)
+                                            INSERT INTO [dbo].[CountryNames]
                                             (ISO2, ISO3, Locale, Name)
                                             VALUES(@ISO2, @ISO3, @LOCALE, @NAME)";
         #endregion
@@ -77,8 +78,10 @@ namespace TORDABEX.LPRExtended.Dashboard.Installer.Steps
                 }
                 try
                 {
-                    CreateTable(connection);
-                    InsertValues(connection);
+                    if (!CreateTable(connection) || !InsertValues(connection))
+                    {
+                        return false;
+                    }
                 }
                 finally
                 {

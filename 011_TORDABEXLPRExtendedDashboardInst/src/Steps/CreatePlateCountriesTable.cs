@@ -50,10 +50,11 @@ namespace TORDABEX.LPRExtended.Dashboard.Installer.Steps
                                                     END";
 
         /// <summary>
-        /// A plain insert: running setup again on a filled table fails at the first plate already
-        /// present.
+        /// A plate already there is skipped, so running setup again on a filled table adds only the
+        /// missing plates.
         /// </summary>
-        public static string InsertData = @"INSERT INTO [dbo].[PlateCountries]
+        public static string InsertData = @"IF NOT EXISTS (SELECT * FROM [dbo].[PlateCountries] WHERE Plate = @PLATE)
+                                            INSERT INTO [dbo].[PlateCountries]
                                             (Plate, Country, ISO2, ISO3)
                                             VALUES(@PLATE, @COUNTRY, @ISO2, @ISO3)";
         #endregion
@@ -71,8 +72,10 @@ namespace TORDABEX.LPRExtended.Dashboard.Installer.Steps
                 }
                 try
                 {
-                    CreateTable(connection);
-                    InsertValues(connection);
+                    if (!CreateTable(connection) || !InsertValues(connection))
+                    {
+                        return false;
+                    }
                 }
                 finally
                 {

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -32,6 +33,27 @@ namespace TORDABEX.Tests.Installers
                 Assert.Equal(0, uninstall.ExitCode);
                 Assert.False(run.HasApplication("ExtendedLPRDashboard"));
                 Assert.True(run.Sql.Catalog.Exists("TABLE", "PlateCountries"));   // uninstall leaves the database
+            }
+        }
+
+        [Fact]
+        public void AnInstallThatCanNotFillATableFailsInsteadOfReportingSuccess()
+        {
+            // The installer with no definitions beside it, then with the plate countries' alone.
+            foreach (string[] definitions in new[] { new string[0], new[] { "PlateCountries.json" } })
+            {
+                using (var run = new InstallerRun())
+                {
+                    string exe = Path.Combine(run.Folder, Exe);
+                    File.Copy(Path.Combine(InstallerRun.Bin, Exe), exe);
+                    Directory.CreateDirectory(Path.Combine(run.Folder, "Definitions"));
+                    foreach (string file in definitions) File.Copy(Path.Combine(InstallerRun.Bin, "Definitions", file), Path.Combine(run.Folder, "Definitions", file));
+
+                    var install = run.InstallUtil(exe, run.Parameter("installPath", run.Folder + "/lpr"), run.ConnectionString("Surveillance"));
+
+                    Assert.Equal(1, install.ExitCode);
+                    Assert.Contains(definitions.Length == 0 ? "Error creating plate countries table" : "Error creating country names table", install.Output);
+                }
             }
         }
     }
