@@ -232,7 +232,10 @@ namespace TORDABEX.Galaxy.Communication
                     return true;
                 case CommunicationModuleType.RS232:
                     // RS232 clients are keyed by port name rather than galaxy id, so commands for
-                    // an RS232 galaxy are looked up by that port name.
+                    // an RS232 galaxy are looked up by that port name. Its event and queue are
+                    // keyed by galaxy id, as the message processor looks them up.
+                    mreListenerAndProcessors[galaxyId] = new ManualResetEvent(false);
+                    queues[galaxyId] = new ConcurrentQueue<SIAMessage>();
                     return AddClientAndListenerForRS232(settings, out message);
                 default:
                     throw new NotImplementedException();
@@ -259,8 +262,7 @@ namespace TORDABEX.Galaxy.Communication
 
                 // Processor
                 Logger.LogInfo(Common.LoggerDefinitions.LogSources.GalaxiesManager, string.Format("Galaxy {0} - creating message processor", galaxyId));
-                // These lookups need the Ethernet branch of StartGalaxy to have run for this
-                // galaxy id.
+                // These lookups need StartGalaxy to have run for this galaxy id.
                 ManualResetEvent mre = mreListenerAndProcessors[galaxyId];
                 ConcurrentQueue<SIAMessage> queue = queues[galaxyId];
                 GalaxyMessageProcessor msgProcessor = new GalaxyMessageProcessor(galaxyId, galaxyItem, queue, mre);
@@ -282,10 +284,16 @@ namespace TORDABEX.Galaxy.Communication
                 Logger.LogInfo(Common.LoggerDefinitions.LogSources.GalaxiesManager, string.Format("Galaxy {0} - creating connection timer", galaxyId));
                 GalaxyTimer connTimer = new GalaxyTimer(galaxyId, galaxyItem);
                 connTimer.Start();
-                // Add throws if the galaxy already has a timer, so restarting a galaxy through
-                // this method ends in the catch below after client, queue and processor have
-                // already been replaced.
-                connTimers.Add(galaxyId, connTimer);
+                // A restarted galaxy's old timer is stopped and replaced, as its processor is.
+                if (connTimers.ContainsKey(galaxyId))
+                {
+                    connTimers[galaxyId].Stop();
+                    connTimers[galaxyId] = connTimer;
+                }
+                else
+                {
+                    connTimers.Add(galaxyId, connTimer);
+                }
                 Logger.LogInfo(Common.LoggerDefinitions.LogSources.GalaxiesManager, string.Format("Galaxy {0} - started.", galaxyId));
                 message = "ok";
                 return true;
@@ -396,6 +404,13 @@ namespace TORDABEX.Galaxy.Communication
                     Logger.LogException(Common.LoggerDefinitions.LogSources.GalaxiesManager, ex);
                 }
             }
+
+            // Connection timers
+            foreach (GalaxyTimer connTimer in connTimers.Values)
+            {
+                connTimer.Stop();
+            }
+            connTimers.Clear();
         }
 
         #endregion
@@ -518,9 +533,9 @@ namespace TORDABEX.Galaxy.Communication
 
             SortedList<int, GroupStates> dynState;
             bool retVal = clients[galaxyId].GetGroupsStatus(out dynState, groupId);
-            // Throws when the client returns an empty list, because index 0 is the sorted key 0,
-            // not the first entry.
-            state = dynState[0];
+            // The list is keyed by group number, as in GetStatusOfGroups; it throws when the
+            // client's list lacks the group.
+            state = dynState[int.Parse(GalaxyGroupUtils.ConvertCharacterAndNumberToNumber(groupId))];
             return retVal;
         }
 
@@ -646,9 +661,7 @@ namespace TORDABEX.Galaxy.Communication
 
             bool retVal = clients[galaxyId].GetOutputStates(out SortedList<int, OuputStates> states, out errorMessage);
             int oId = GalaxyOutputUtils.ConvertIdToNumber(outputId);
-            // Requires one entry beyond the output number; for output number 3 the list needs at
-            // least 5 entries before key 3 is read.
-            if(states.Count > oId + 1)
+            if(states.ContainsKey(oId))
             {
                 state = states[oId];
             }

@@ -31,6 +31,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules
         public bool DoHandShake(BlockCodes blockCode, string data, out Dictionary<int, Tuple<SIA.SIAMessage, string>> handshakeMessages)
         {
             handshakeMessages = new Dictionary<int, Tuple<SIA.SIAMessage, string>>();
+            Socket clientSocket = null;
             try
             {
                 #region Connecting
@@ -38,7 +39,6 @@ namespace TORDABEX.Galaxy.Communication.CommModules
                 string message = "<not initialized>";
                 SIA.SIAMessage receivedMessage, messageSent;
                 string resultDescription = "Command handshake with Ethernet module:" + Environment.NewLine;
-                Socket clientSocket;
                 if (!Connect(out clientSocket, out message))
                 {
                     // Key 0 is used only for a connection failure, and nothing else is added.
@@ -54,7 +54,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules
                 EthernetMessenger em = new EthernetMessenger(clientSocket);
 
                 /* Send pin*/
-                em.Send(BlockCodes.DataContinuation, GalaxyPIN, out messageSent, out message);
+                em.Send(BlockCodes.Pin, GalaxyPIN, out messageSent, out message);
                 handshakeMessages.Add(1, new Tuple<SIA.SIAMessage, string>(messageSent, "Pin " + GalaxyPIN + " sent"));
                 resultDescription += $"\tStep 1, send pin ok       : {messageSent}.{Environment.NewLine}";
 
@@ -77,7 +77,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules
 
                 Logger.LogDebug(LogSources.CommListenerEthernet, $"{resultDescription}");
 
-                // Closed only on the success path. If a step throws, the socket is left open.
+                // Closed here on the success path, and in the catch below if a step throws.
                 clientSocket.Close();
 
                 return res;
@@ -85,6 +85,10 @@ namespace TORDABEX.Galaxy.Communication.CommModules
             catch (Exception exc)
             {
                 Logger.LogException(LogSources.CommListenerEthernet, exc);
+                if (clientSocket != null)
+                {
+                    clientSocket.Close();
+                }
                 return false;
             }
         }

@@ -184,8 +184,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules
             string errorMessage;
             if(!Connect(out errorMessage))
             {
-                // This entry is not cleared on this path and stays in the dictionary for the next
-                // call's result.
+                // This entry is not cleared on this path; the next call clears it before its PIN.
                 _tempHandshakeMessages.TryAdd(HandshakeStep.A__Connect, new Tuple<SIAMessage, string>(null, errorMessage));
                 Logger.LogError(LogSources.CommListenerRS232, $"Can't connect to RS232 module, can't process message: blockcode '{blockCode}', data <<{data}>>.");
                 handshakeMessages = new Dictionary<int, Tuple<SIAMessage, string>>();
@@ -199,6 +198,10 @@ namespace TORDABEX.Galaxy.Communication.CommModules
 
             #region Send pin
 
+            // drop what arrived between handshakes, so only this handshake's replies end the wait
+            _tempHandshakeMessages.Clear();
+            _mre.Reset();
+
             // store message in queues to use when the module raise DataReceived event
             _tempCommandInProcess = new Tuple<BlockCodes,string>(blockCode, data);
 
@@ -206,7 +209,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules
 
             SIAMessage messageSent;
             // send pin
-            if(Send(BlockCodes.DataContinuation, GalaxyPIN, out messageSent, out errorMessage))
+            if(Send(BlockCodes.Pin, GalaxyPIN, out messageSent, out errorMessage))
             {
                 _tempHandshakeMessages.TryAdd(HandshakeStep.B__Send_Pin, new Tuple<SIAMessage,string>(messageSent, "Pin " + GalaxyPIN + " sent ok"));
             }

@@ -161,6 +161,7 @@ namespace TORDABEX.Galaxy.Communication.ListenerCommunication
             // loop listening in any address for connections until cancellation requested
             LogInfo("Starting endless loop");
             strSocket = "";
+            var pendingAccepts = new Dictionary<Socket, IAsyncResult>();
 
             while (!cts.IsCancellationRequested)
             {
@@ -172,8 +173,10 @@ namespace TORDABEX.Galaxy.Communication.ListenerCommunication
                if (showedFirstTime) strSocket += "\t";
                foreach (var s in listenerSockets)
                {
+                  // Only a socket whose last accept has completed is armed again
+                  if (pendingAccepts.ContainsKey(s) && !pendingAccepts[s].IsCompleted) continue;
                   // Prepare listener to accept in any address every new connection
-                  s.BeginAccept(AcceptAsyncCallback, new StateForAsyncCallbacks(s));
+                  pendingAccepts[s] = s.BeginAccept(AcceptAsyncCallback, new StateForAsyncCallbacks(s));
                   if (showedFirstTime)
                      strSocket += $"{s.LocalEndPoint}; ";
                   else
@@ -200,7 +203,8 @@ namespace TORDABEX.Galaxy.Communication.ListenerCommunication
                try
                {
                   LogInfo($"\tSocket shutting down - LocalEndPoint: {s.LocalEndPoint}, AddressFamily: {s.AddressFamily}, ProtocolType: {s.ProtocolType}.");
-                  s.Shutdown(SocketShutdown.Both);
+                  // A listening socket is never connected, and Shutdown would throw on it
+                  if (s.Connected) s.Shutdown(SocketShutdown.Both);
 
                   LogInfo($"\tSocket closing - LocalEndPoint: {s.LocalEndPoint}, AddressFamily: {s.AddressFamily}, ProtocolType: {s.ProtocolType}.");
                   s.Close();
@@ -256,9 +260,9 @@ namespace TORDABEX.Galaxy.Communication.ListenerCommunication
                s = serverSocket.EndAccept(out buffer, out tempBytesRead, ar);
                debugInfoMessage += $"\tConnection accepted from: {s.RemoteEndPoint}{Environment.NewLine}";
 
-               // The key is the remote endpoint text before the first colon. It must match the
-               // keys used for the timers and queues.
-               var ip = s.RemoteEndPoint.ToString().Split(':')[0];
+               // The key is the remote address, IPv4 or IPv6. It must match the keys used for the
+               // timers and queues.
+               var ip = ((IPEndPoint)s.RemoteEndPoint).Address.ToString();
 
                // Any accepted connection from a panel counts as activity and restarts its
                // disconnection countdown, even if the handshake then fails.
@@ -425,7 +429,14 @@ namespace TORDABEX.Galaxy.Communication.ListenerCommunication
             if (s != null)
             {
                debugInfoMessage += $"\tShutting down and closing for socket {state.LocalEndPoint}.{Environment.NewLine}";
-               s.Shutdown(SocketShutdown.Both);
+               try
+               {
+                  s.Shutdown(SocketShutdown.Both);
+               }
+               catch (SocketException)
+               {
+                  // The panel has already reset or closed the connection; the socket is closed below.
+               }
                s.Close();
             }
 

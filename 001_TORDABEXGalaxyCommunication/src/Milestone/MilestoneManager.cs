@@ -95,19 +95,21 @@ namespace TORDABEX.Galaxy.Communication.Milestone
             {
                 EventTypes eventType = SIAEvents.GetEventType(message.EventCode);
                 string messageId = eventType.ToString();
-                // The configured format takes ten placeholders, {0} to {9}, in this order; a
-                // format with a higher index throws FormatException before any event is sent.
+                // The configured format takes the ten placeholders that CustomTagFormat_ForSIAMessage
+                // documents, {0} to {9}, in this order; a format with a higher index throws
+                // FormatException before any event is sent.
                 string customTag = string.Format(
                     GalaxySettings.Default.CustomTagFormat_ForSIAMessage,
                     galaxyId,
                     galaxyItem.Name,
-                    message.BlockCode.ToString(),
                     message.EventCode,
+                    messageId,
                     message.GroupNumber,
                     message.ZoneNumber,
+                    message.UserNumber,
                     message.EventDescriptor,
-                    message.DataAsString,
-                    message.RawMessageAsString);
+                    message.BlockCode.ToString(),
+                    (char)message.BlockCode + message.DataAsString);
 
                 Item sourceItem;
                 Item zoneItem = null;

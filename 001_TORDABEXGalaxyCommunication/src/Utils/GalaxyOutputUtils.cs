@@ -22,7 +22,8 @@ namespace TORDABEX.Galaxy.Communication.Utils
       }
 
       /// <summary>
-      /// This returns the entry at zero-based index number in the SP20 output list.
+      /// This returns the entry at 1-based position number in the SP20 output list, the inverse of
+      /// ConvertIdToNumber.
       /// </summary>
       internal static string ConvertNumberToId(int number)
       {
@@ -30,11 +31,11 @@ namespace TORDABEX.Galaxy.Communication.Utils
          var count = outputs.Count();
          for (var i = 0; i < count; i++)
          {
-            if (i == number)
+            if (i + 1 == number)
                return outputs[i];
          }
 
-         // Any number outside 0 to count-1 ends up here.
+         // Any number outside 1 to count ends up here.
          throw new ArgumentException($"Can't find output number {number}");
       }
 
