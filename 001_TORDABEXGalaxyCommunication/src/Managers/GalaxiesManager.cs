@@ -79,9 +79,9 @@ namespace TORDABEX.Galaxy.Communication.Managers
         }
 
         /// <summary>
-        /// Full start: connection, then message processor, then connection timer. Both extra steps
-        /// run again even when the process already existed, because StartGalaxyProcess returns the
-        /// running module in that case.
+        /// Full start: connection, then message processor, then connection timer. For a process that
+        /// already existed, StartGalaxyProcess returns the running module and the process refuses a
+        /// second processor, so the start fails before its processor or timer runs.
         /// </summary>
         public bool StartGalaxy(Item galaxyItem, GalaxySettings settings, out string message)
         {
@@ -95,10 +95,11 @@ namespace TORDABEX.Galaxy.Communication.Managers
                 // 1) Start listening Manager
                 LogInfo("Galaxy " + galaxyId + " - creating message processor");
                 // The processor consumes the process's queue and wait handle, so it must be
-                // created after the process exists.
+                // created after the process exists. It starts only once the process has taken it,
+                // as a process that already has one refuses it.
                 GalaxyMessageProcessor messageProcessor = new GalaxyMessageProcessor(galaxyId, galaxyItem, galaxyProcess.MessagesQueue, galaxyProcess.EventWaitHandler);
-                messageProcessor.Start();
                 galaxyProcess.Add(messageProcessor);
+                messageProcessor.Start();
 
                 // 2) Start connection timer
                 LogInfo("Galaxy " + galaxyId + " - creating connection timer");
@@ -225,6 +226,8 @@ namespace TORDABEX.Galaxy.Communication.Managers
                         // process stays in the table.
                         GalaxyProcess galaxyProcess = galaxyProcesses[galaxyId];
                         galaxyProcess.Stop();
+                        // The connection timer of a full start stops with its galaxy.
+                        galaxyProcess.CommunicationModule.GalaxyTimer?.Stop();
                         galaxyProcesses.TryRemove(galaxyId, out galaxyProcess);
                     }
                 }

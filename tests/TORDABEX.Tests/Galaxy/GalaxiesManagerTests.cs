@@ -1,14 +1,20 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using System.Threading;
 using GalaxyPanel;
+using TORDABEX.Common;
 using TORDABEX.Galaxy.Common.Configurations;
+using TORDABEX.Galaxy.Communication;
 using TORDABEX.Galaxy.Communication.ClientCommunication;
 using TORDABEX.Galaxy.Communication.Managers;
 using TORDABEX.SIA.SIACommands;
 using TORDABEX.Tests.RESTfull;
+using VideoOS.Platform;
 using Xunit;
 using static TORDABEX.Galaxy.Common.Configurations.GalaxyModelsConfigurations;
 using Integration = TORDABEX.Galaxy.Communication.Integration;
@@ -158,6 +164,107 @@ namespace TORDABEX.Tests.Galaxy
             finally
             {
                 silent.Stop();
+            }
+        }
+
+        /// <summary>The console, read while the link writes to it.</summary>
+        private class ConsoleLines : StringWriter
+        {
+            public override void Write(char value) { lock (GetStringBuilder()) base.Write(value); }
+            public override void Write(string value) { lock (GetStringBuilder()) base.Write(value); }
+            public override void Write(char[] buffer, int index, int count) { lock (GetStringBuilder()) base.Write(buffer, index, count); }
+            public override string ToString() { lock (GetStringBuilder()) return base.ToString(); }
+        }
+
+        /// <summary>The plug-in's panel items (name, galaxy id, name of its zone 1001) on this panel, through the configuration.</summary>
+        private List<Item> PanelItems(int listenerPort, params (string Name, string Id, string Zone)[] panels)
+        {
+            string Kind(string name) => Globals.GetUIDFromString(name).ToString();
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "[" + string.Join(",", panels.Select(p => $@"{{ ""Name"": ""{p.Name}"", ""ObjectId"": ""{Guid.NewGuid()}"", ""Kind"": ""{Kind("Galaxy")}"", ""PluginId"": ""{Kind(typeof(GalaxyMainPlugin).FullName)}"",
+  ""Properties"": {{ ""Id"": ""{p.Id}"", ""COMMUNICATION_MODULE"": ""Ethernet"", ""MODEL_CODE"": ""Galaxy500"", ""GALAXY_IP"": ""127.0.0.1"", ""LISTENER_PORT"": ""{listenerPort}"", ""CLIENT_PORT"": ""{panel.Port}"", ""PROTOCOL_PIN"": ""112233"" }},
+  ""Children"": [ {{ ""Name"": ""{p.Zone}"", ""ObjectId"": ""{Guid.NewGuid()}"", ""Kind"": ""{Kind("GalaxyZone")}"", ""Properties"": {{ ""Id"": ""1001"", ""Address"": ""1001"", ""ZoneType"": ""Departamental_de_Volume"" }} }} ] }}")) + "]");
+            Configuration.Instance.Load(file);
+            File.Delete(file);
+            return Configuration.Instance.GetItemConfigurations(Globals.GetUIDFromString(typeof(GalaxyMainPlugin).FullName), null, Globals.GetUIDFromString("Galaxy"));
+        }
+
+        [Fact]
+        public void ASecondStartIsRefusedWithoutTakingEventsAndAStoppedPanelRaisesNoMoreDisconnections()
+        {
+            TimeSpan interval = GalaxySettings.Default.DevMode_CheckGalaxyConnectionInterval;
+            TextWriter console = Console.Out;
+            var output = new ConsoleLines();
+            int listenerPort = APITests.FreePort();
+            panel.StartEthernet(0, listenerPort);
+            string id = (++lastId).ToString();
+            List<Item> items = PanelItems(listenerPort, ("Panel A", id, "Hall PIR"), ("Panel B", id, "Hall PIR of B"));
+            GalaxySettings.Default.DevMode_CheckGalaxyConnectionInterval = TimeSpan.FromMilliseconds(300);
+            Console.SetOut(output);
+            try
+            {
+                Assert.True(manager.StartGalaxy(items[0], GalaxySettings.From(items[0].Properties), out string message), message);
+                // The galaxy has its processor: a second start with another item is refused.
+                Assert.False(manager.StartGalaxy(items[1], GalaxySettings.From(items[1].Properties), out message));
+                for (int i = 1; i <= 4; i++)
+                {
+                    for (int wait = 0; wait < 50 && !panel.SendEvent('N', "ri1/id12/BA1001", "Intruder hall"); wait++) Thread.Sleep(100);
+                    Printed(output, i, @"^\[event\] 'BA' from 'Hall PIR");
+                }
+                Assert.DoesNotContain("from 'Hall PIR of B", output.ToString());
+
+                // The timer raised the disconnection while the panel was silent; once stopped, it raises none.
+                Printed(output, 1, @"^\[event\] 'RemoteLogon' from 'Panel A'");
+                manager.Stop();
+                Thread.Sleep(200);
+                int raised = Regex.Matches(output.ToString(), "'RemoteLogon'").Count;
+                Thread.Sleep(1000);
+                Assert.Equal(raised, Regex.Matches(output.ToString(), "'RemoteLogon'").Count);
+            }
+            finally
+            {
+                Console.SetOut(console);
+                GalaxySettings.Default.DevMode_CheckGalaxyConnectionInterval = interval;
+            }
+        }
+
+        /// <summary>Waits until the console holds count lines that match pattern.</summary>
+        private static void Printed(ConsoleLines output, int count, string pattern)
+        {
+            for (int i = 0; i < 100 && Regex.Matches(output.ToString(), pattern, RegexOptions.Multiline).Count < count; i++)
+                Thread.Sleep(100);
+            Assert.True(Regex.Matches(output.ToString(), pattern, RegexOptions.Multiline).Count >= count, pattern + " not in:\n" + output);
+        }
+
+        [Fact]
+        public void AnEventConnectionArmsTheNextAcceptOnItsOwnAddressOnly()
+        {
+            var log = new List<string>();
+            TORDABEX.Utils.Logger.LogInMilestone(true, (isError, where, text) => { lock (log) log.Add(text); });
+            try
+            {
+                int port = APITests.FreePort();
+                var settings = new GalaxySettings { GalaxyId = (++lastId).ToString(), CommunicationModuleType = CommunicationModuleType.Ethernet, ModelCode = GalaxyModelCodes.Galaxy500, Ethernet_GalaxyIP = "127.0.0.1", Ethernet_ListenerPort = port };
+                Assert.True(manager.StartGalaxy(settings, out string message), message);
+                // Each pass of the listener's loop logs the sockets it arms an accept on.
+                List<string> Armed()
+                {
+                    lock (log) return log.Where(l => l.Contains("Accepting connections for sockets"))
+                        .SelectMany(l => Regex.Matches(l, $@"[^\s;]+:{port}\b").Cast<Match>().Select(m => m.Value)).ToList();
+                }
+                for (int i = 0; i <= 4; i++)
+                {
+                    if (i > 0) using (var client = new TcpClient("127.0.0.1", port)) { }
+                    for (int wait = 0; wait < 100 && Armed().Count(a => a == "127.0.0.1:" + port) <= i; wait++) Thread.Sleep(100);
+                }
+
+                List<string> armed = Armed();
+                Assert.Equal(5, armed.Count(a => a == "127.0.0.1:" + port));
+                Assert.All(armed.Where(a => a != "127.0.0.1:" + port).GroupBy(a => a), other => Assert.Single(other));
+            }
+            finally
+            {
+                TORDABEX.Utils.Logger.LogInMilestone(false, null);
             }
         }
 

@@ -202,6 +202,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules.EthernetModules
                 mre = new ManualResetEvent(false);
                 LogInfo("Starting endless loop");
                 msg = "";
+                Dictionary<Socket, IAsyncResult> pendingAccepts = new Dictionary<Socket, IAsyncResult>();
                 while (!cts.IsCancellationRequested)
                 {
                     mre.Reset();
@@ -214,7 +215,10 @@ namespace TORDABEX.Galaxy.Communication.CommModules.EthernetModules
 
                     foreach (Socket socket in sockets)
                     {
-                        socket.BeginAccept(AcceptAsyncCallback, new StateForAsyncCallbacks(socket));
+                        // Only a socket whose last accept has completed is armed again.
+                        if (pendingAccepts.ContainsKey(socket) && !pendingAccepts[socket].IsCompleted)
+                            continue;
+                        pendingAccepts[socket] = socket.BeginAccept(AcceptAsyncCallback, new StateForAsyncCallbacks(socket));
                         if (showedFirstTime)
                         {
                             msg += $"{socket.LocalEndPoint}; ";
