@@ -19,11 +19,10 @@ namespace TORDABEX.Common.Entities
         /// </summary>
         public byte[] Bytes
         {
-            // ASCII encoding turns every non-ASCII character in the JSON into '?', so these bytes
-            // hold only plain ASCII text.
+            // UTF-8, so accented and other non-ASCII characters keep their bytes.
             get
             {
-                return Encoding.ASCII.GetBytes(this.ToJson());
+                return Encoding.UTF8.GetBytes(this.ToJson());
             }
         }
 
@@ -49,9 +48,8 @@ namespace TORDABEX.Common.Entities
 
             foreach (var value in this)
             {
-                // Only an exact Generic counts as a reference here. A null value throws at
-                // GetType, so every value in this instance must be non-null.
-                if (value.Value.GetType() == typeof(Generic))
+                // Only an exact Generic counts as a reference here; a null value is copied as it is.
+                if (value.Value?.GetType() == typeof(Generic))
                 {
                     // An empty child Generic acts as a placeholder: its content is taken from the
                     // masters entry with the same key, matched case-insensitively through Get.
@@ -121,9 +119,8 @@ namespace TORDABEX.Common.Entities
                         var push = new List<object>();
                         foreach (var arritem in childData)
                         {
-                            // A null array element throws here; the catch below then returns the
-                            // entries parsed so far.
-                            if (arritem.GetType().Name.ToLower() == "jobject")
+                            // A null array element is kept as null.
+                            if (arritem?.GetType().Name.ToLower() == "jobject")
                             {
                                 push.Add(FromJson(arritem.ToString()));
                             }
@@ -157,9 +154,9 @@ namespace TORDABEX.Common.Entities
             var newone = new Generic();
             foreach (var item in this)
             {
-                // The first pass copies scalar values so they come before all nested values when
-                // the result is enumerated. A null value throws here.
-                if (!item.Value.GetType().Equals(typeof(Generic)) && !item.Value.GetType().Name.StartsWith("List"))
+                // The first pass copies scalar and null values so they come before all nested values
+                // when the result is enumerated.
+                if (item.Value == null || !item.Value.GetType().Equals(typeof(Generic)) && !item.Value.GetType().Name.StartsWith("List"))
                 {
                     newone.Add(item.Key, item.Value);
                 }
@@ -169,6 +166,7 @@ namespace TORDABEX.Common.Entities
             // relative order. Lists are passed on as they are, not reordered.
             foreach (var item in this)
             {
+                if (item.Value == null) continue;
                 if (item.Value.GetType().Equals(typeof(Generic)))
                 {
                     var value = ((Generic)item.Value).ReArrange();
@@ -248,10 +246,9 @@ namespace TORDABEX.Common.Entities
             try
             {
                 outvalue = Get(key);
-                // The result of ChangeType is thrown away. This call only acts as a convertibility
-                // test that sends failures to the catch; the raw stored value is returned through
-                // dynamic.
-                Convert.ChangeType(outvalue, typeof(T));
+                // The stored value is converted to T, so a JSON number (a long) reads as an int; a
+                // value that cannot be converted sends the call to the catch.
+                outvalue = Convert.ChangeType(outvalue, typeof(T));
                 return outvalue;
             }
             catch
@@ -384,7 +381,7 @@ namespace TORDABEX.Common.Entities
             string possible = "";
             // Paths use '|' between keys and "key[n]" for list positions, for example "a|b[2]|c".
             // The root itself is "this". An empty string means the node was not found.
-            if (node.Equals(this))
+            if (this.Equals(node))
             {
                 return "this";
             }
@@ -401,7 +398,7 @@ namespace TORDABEX.Common.Entities
                 {
                     return possible = item.Key;
                 }
-                if (item.Value.GetType() == typeof(Generic))
+                if (item.Value?.GetType() == typeof(Generic))
                 {
                     if (item.Value.Equals(node))
                     {
@@ -414,7 +411,7 @@ namespace TORDABEX.Common.Entities
                         return item.Key + "|" + processed;
                     }
                 }
-                else if (item.Value.GetType().Name.ToLower().StartsWith("list"))
+                else if (item.Value != null && item.Value.GetType().Name.ToLower().StartsWith("list"))
                 {
 
                     var value = PathOfList(item, node);
@@ -441,7 +438,7 @@ namespace TORDABEX.Common.Entities
                 var pair = (KeyValuePair<string, object>)node;
                 if (pair.Key == x.Key)
                 {
-                    if(pair.Value.GetType() == x.Value.GetType())
+                    if(pair.Value?.GetType() == x.Value?.GetType())
                     {
                         if (pair.Value.GetType() == typeof(Generic))
                         {
@@ -470,7 +467,7 @@ namespace TORDABEX.Common.Entities
         {
             int count = 0;
             object fromx = null;
-            if (node.GetType() == typeof(KeyValuePair<string, object>))
+            if (node?.GetType() == typeof(KeyValuePair<string, object>))
             {
                 fromx = ((KeyValuePair<string, object>)node).Value;
             }
@@ -478,11 +475,11 @@ namespace TORDABEX.Common.Entities
             foreach (var item in (System.Collections.IEnumerable)x.Value)
             {
                 // When the node is a pair, its value can also be found directly as a list element.
-                if (item.Equals(node) || item.Equals(fromx))
+                if (item != null && (item.Equals(node) || item.Equals(fromx)))
                 {
                     return $"{x.Key}[{count}]";
                 }
-                if (item.GetType() == typeof(Generic))
+                if (item?.GetType() == typeof(Generic))
                 {
                     var deeper = ((Generic)item).PathOf(node);
                     if (deeper != "")
@@ -492,7 +489,7 @@ namespace TORDABEX.Common.Entities
                 }
                 // For a nested list the call below receives a list with no Key; the dynamic access
                 // on Key fails at run time.
-                if (item.GetType().Name.ToLower().StartsWith("list"))
+                if (item != null && item.GetType().Name.ToLower().StartsWith("list"))
                 {
                     var deeper = PathOfList(item, node);
                     if (deeper != "")
@@ -548,14 +545,14 @@ namespace TORDABEX.Common.Entities
                 else
                 {
                     var child = this[nextask];
-                    if (lisitem > -1 && child.GetType().Name.ToLower().StartsWith("list"))
+                    if (lisitem > -1 && child != null && child.GetType().Name.ToLower().StartsWith("list"))
                     {
                         // An index past the end leaves the child as the whole list; since that is
                         // not a Generic, null is returned.
                         if (((dynamic)child).Count > lisitem)
                             child = ((dynamic)child)[lisitem];
                     }
-                    if (child.GetType() == typeof(Generic))
+                    if (child?.GetType() == typeof(Generic))
                     {
                         if (path.Length - nextask.Length > 1) depht++;
                         var nexttask = path.Substring(path.IndexOf('|') + 1);
@@ -576,7 +573,7 @@ namespace TORDABEX.Common.Entities
                     if (path.Contains("["))
                     {
                         int lisitem = Int32.Parse(path.Substring(path.IndexOf("[") + 1).TrimEnd(']'));
-                        if (lisitem > -1 && this[revpath2].GetType().Name.ToLower().StartsWith("list"))
+                        if (lisitem > -1 && this[revpath2] != null && this[revpath2].GetType().Name.ToLower().StartsWith("list"))
                         {
                             if (((dynamic)this[revpath2]).Count > lisitem)
                                 return ((dynamic)this[revpath2])[lisitem];
@@ -598,10 +595,9 @@ namespace TORDABEX.Common.Entities
         /// <param name="nodePath">The path of the node to delete</param>
         public void Delete(string nodePath)
         {
-            // Shortcut: when the last segment is a top-level key, that top-level key is removed
-            // even if the path pointed to a nested node with the same name.
+            // Shortcut: a path of a single top-level key removes that key.
             string lastkey = nodePath.Split('|').Last();
-            if (ContainsKey(lastkey))
+            if (lastkey == nodePath && ContainsKey(lastkey))
             {
                 Remove(lastkey);
                 return;
@@ -610,7 +606,7 @@ namespace TORDABEX.Common.Entities
             if (ContainsKey(firstkey))
             {
                 dynamic firstnode = this[firstkey];
-                if (firstnode.GetType().Name.StartsWith("List"))
+                if (firstnode != null && firstnode.GetType().Name.StartsWith("List"))
                 {
                     // A path such as "list|2" removes item 2 of a top-level list.
                     if (Globals.IsNumeric(lastkey))
@@ -636,7 +632,7 @@ namespace TORDABEX.Common.Entities
                 lisitem = Int32.Parse(lastkey.Substring(lastkey.IndexOf("[") + 1).TrimEnd(']'));
                 lastkey = lastkey.Split('[')[0];
             }
-            if (parent.GetType() == typeof(Generic))
+            if (parent?.GetType() == typeof(Generic))
             {
                 var parentgeneric = (Generic)parent;
                 if (parentgeneric.ContainsKey(lastkey))
@@ -682,7 +678,7 @@ namespace TORDABEX.Common.Entities
             {
                 parent = ((KeyValuePair<string, object>)parent).Value;
             }
-            bool islist = parent.GetType().Name.ToLower().StartsWith("list");
+            bool islist = parent != null && parent.GetType().Name.ToLower().StartsWith("list");
             int lisitem = -1;
             if (lastkey.Contains("["))
             {
@@ -695,12 +691,12 @@ namespace TORDABEX.Common.Entities
                 // non-numeric segment throws here.
                 if (lastkey != "") lisitem = Int32.Parse(lastkey);
             }
-            if (parent.GetType() == typeof(Generic))
+            if (parent?.GetType() == typeof(Generic))
             {
                 var parentgeneric = (Generic)parent;
                 if (parentgeneric.ContainsKey(lastkey))
                 {
-                    if (lisitem > -1 && parentgeneric[lastkey].GetType().Name.ToLower().StartsWith("list"))
+                    if (lisitem > -1 && parentgeneric[lastkey] != null && parentgeneric[lastkey].GetType().Name.ToLower().StartsWith("list"))
                     {
                         // The cast requires a List<object>. A List<Generic>, as FromFile produces,
                         // throws here.
@@ -809,14 +805,14 @@ namespace TORDABEX.Common.Entities
             // their values, so each value appears both inside its pair and on its own.
             List<Object> outvalue = new List<object>();
             outvalue.Add(item);
-            if (item.GetType() == typeof(Generic))
+            if (item?.GetType() == typeof(Generic))
             {
                 foreach (var gitem in (Generic)item)
                 {
                     outvalue.AddRange(All(gitem));
                 }
             }
-            else if (item.GetType().Name.ToLower().StartsWith("list"))
+            else if (item != null && item.GetType().Name.ToLower().StartsWith("list"))
             {
                 // Only List<object> can be traversed; another list type whose name starts with
                 // "list" throws on the cast.
@@ -825,7 +821,7 @@ namespace TORDABEX.Common.Entities
                     outvalue.AddRange(All(gitem));
                 }
             }
-            else if (item.GetType() == typeof(KeyValuePair<string, Object>))
+            else if (item?.GetType() == typeof(KeyValuePair<string, Object>))
             {
                 var kv = (KeyValuePair<string, Object>)item;
                 outvalue.AddRange(All(kv.Value));
@@ -840,9 +836,8 @@ namespace TORDABEX.Common.Entities
         public List<object> ParentsAll(string regex)
         {
             var items = FindByKey(regex);
-            // Each match must sit under a path containing '|'. A top-level match gives LastIndexOf
-            // -1 and Substring throws.
-            return items.Select(i => new { i, x = PathOf(i) }).Select(a => Find(a.x.Substring(0, a.x.LastIndexOf('|')))).Distinct().ToList();
+            // A match with no '|' in its path (a top-level key, or the root) has the root as parent.
+            return items.Select(i => new { i, x = PathOf(i) }).Select(a => Find(a.x.Contains("|") ? a.x.Substring(0, a.x.LastIndexOf('|')) : "this")).Distinct().ToList();
         }
 
         /// <summary>
@@ -880,13 +875,19 @@ namespace TORDABEX.Common.Entities
             var parent = ParentOf(g);
             if (parent == null)
                 return "";
+            // ParentOf gives the pair of the parent, or a top-level child's own pair.
+            if (parent.GetType() == typeof(KeyValuePair<string, object>))
+            {
+                var pair = (KeyValuePair<string, object>)parent;
+                if (g.Equals(pair.Value)) return pair.Key;
+                parent = pair.Value;
+            }
             if (parent.GetType() == typeof(Generic))
             {
-                // The loop checks this instance's direct entries, not the parent's, so only
-                // top-level children are found by key.
-                foreach (var item in this)
+                // The parent's direct entries are checked for the child.
+                foreach (var item in (Generic)parent)
                 {
-                    if (item.Value.Equals(g))
+                    if (g.Equals(item.Value))
                         return item.Key;
                 }
             }
@@ -951,15 +952,14 @@ namespace TORDABEX.Common.Entities
                 var pagedata = worksheet.GetDataRange();
                 int columns = pagedata.ColumnCount;
                 int rows = pagedata.RowCount;
-                // Starts one row before the top of the data range because the loop increments
-                // before reading. The loop runs until currentrow reaches rows - 1 counted from row
-                // zero, so with a range starting below row 0 its last rows are skipped.
-                currentrow = pagedata.TopRowIndex - 1;
+                // Rows are counted from the top of the data range, as its indexer takes them; the
+                // count starts one row before it because the loop increments before reading.
+                currentrow = -1;
                 int firstcolumn = pagedata.LeftColumnIndex;
                 while (currentrow < rows - 1)
                 {
                     currentrow += 1;
-                    if (!readheader && currentrow == pagedata.TopRowIndex)
+                    if (!readheader && currentrow == 0)
                         continue;
                     // The array is padded by the left column offset, so row values keep their
                     // absolute column positions for the parsers.
@@ -1049,7 +1049,7 @@ namespace TORDABEX.Common.Entities
             List<List<object>> outvalue = new List<List<object>>();
             // A node with at least one non-Generic value is one row, which leafparser receives
             // with its key path; otherwise each child adds its key and recurses.
-            if (item.Any(i => i.Value.GetType() != typeof(Generic)))
+            if (item.Any(i => i.Value?.GetType() != typeof(Generic)))
             {
                 outvalue.Add(leafparser(row, item));
             }
@@ -1151,18 +1151,18 @@ namespace TORDABEX.Common.Entities
             bool outvalue = true;
             // Only List<object> counts as a list here. Items in the list are ORed, so a list
             // passes when any Generic child passes; an empty list fails.
-            if (item.Value.GetType() == typeof(List<object>))
+            if (item.Value?.GetType() == typeof(List<object>))
             {
                 var value = (List<object>)item.Value;
                 outvalue = false;
                 foreach (var citem in value)
                 {
-                    if (citem.GetType() == typeof(Generic))
+                    if (citem?.GetType() == typeof(Generic))
                         foreach (var child in (Generic)citem)
                             outvalue = outvalue | CheckTree(child, logic, tocheck);
                 }
             }
-            else if (item.Value.GetType() == typeof(Generic))
+            else if (item.Value?.GetType() == typeof(Generic))
             {
                 var value = (Generic)item.Value;
                 // A Generic node passes only when logic passes for itself and all of its children.
@@ -1193,10 +1193,10 @@ namespace TORDABEX.Common.Entities
 
                 if (item.IsPublic)
                 {
-                    if (item.FieldType.Equals(typeof(String)) || item.FieldType.IsPrimitive)
+                    if (item.FieldType.Equals(typeof(String)) || item.FieldType.IsValueType)
                     {
-                        // Primitive fields get their default values; strings take the instance's
-                        // value and "" when that is null.
+                        // Value-type fields (numbers, decimals, dates, enums) get their default
+                        // values; strings take the instance's value and "" when that is null.
                         var newfield = item.FieldType.IsValueType ? Activator.CreateInstance(item.FieldType) : item.GetValue(instance);
                         if (newfield == null && item.FieldType.Equals(typeof(String))) newfield = "";
                         outvalue.Add(item.Name, newfield);
