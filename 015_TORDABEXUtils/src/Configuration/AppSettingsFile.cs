@@ -10,7 +10,7 @@ namespace TORDABEX.Utils.Configuration
     /// </summary>
     public class AppSettingsFile
     {
-        private static System.Reflection.Assembly _currentAssembly;
+        private System.Reflection.Assembly _currentAssembly;
         public static AppSettingsFile FromAssembly<T>() {
             Assembly assembly = typeof(T).Assembly;
             return new AppSettingsFile(assembly);
@@ -20,7 +20,7 @@ namespace TORDABEX.Utils.Configuration
             _currentAssembly = assembly;
 
         }
-        public static string MyFolder
+        public string MyFolder
         {
             get { return GetValue("myfolder", "C:\\TORDABEX\\Data\\").TrimEnd("\\".ToCharArray()) + "\\"; }
         }
@@ -105,9 +105,9 @@ namespace TORDABEX.Utils.Configuration
             get { return GetValue("NVRSN_ConfigurationPath", MyFolder + "Config"); }
         }
 
-        #region Métodos de clase para obtener los valores del Appsettings
+        #region Métodos para obtener los valores del Appsettings
 
-        public static bool GetValue(string key, bool defaultValue)
+        public bool GetValue(string key, bool defaultValue)
         {
             if (GetAssemblyConfig().AppSettings.Settings.AllKeys.Contains(key))
             {
@@ -124,7 +124,7 @@ namespace TORDABEX.Utils.Configuration
             }
         }
 
-        public static string GetValue(string key, string defaultValue)
+        public string GetValue(string key, string defaultValue)
         {
             if (GetAssemblyConfig().AppSettings.Settings.AllKeys.Contains(key))
             {
@@ -136,7 +136,7 @@ namespace TORDABEX.Utils.Configuration
             }
         }
 
-        public static double GetValue(string key, double defaultValue)
+        public double GetValue(string key, double defaultValue)
         {
             if (GetAssemblyConfig().AppSettings.Settings.AllKeys.Contains(key))
             {
@@ -153,7 +153,7 @@ namespace TORDABEX.Utils.Configuration
             }
         }
 
-        public static int GetValue(string key, int defaultValue)
+        public int GetValue(string key, int defaultValue)
         {
             if (GetAssemblyConfig().AppSettings.Settings.AllKeys.Contains(key))
             {
@@ -170,7 +170,7 @@ namespace TORDABEX.Utils.Configuration
             }
         }
 
-        public static int? GetNullableIntValue(string key, int? defaultValue)
+        public int? GetNullableIntValue(string key, int? defaultValue)
         {
             if (GetAssemblyConfig().AppSettings.Settings.AllKeys.Contains(key))
             {
@@ -187,7 +187,7 @@ namespace TORDABEX.Utils.Configuration
             }
         }
 
-        public static uint? GetNullableUintValue(string key, uint? defaultValue)
+        public uint? GetNullableUintValue(string key, uint? defaultValue)
         {
             if (GetAssemblyConfig().AppSettings.Settings.AllKeys.Contains(key))
             {
@@ -204,15 +204,15 @@ namespace TORDABEX.Utils.Configuration
             }
         }
 
-        public static System.Configuration.Configuration GetAssemblyConfig()
+        public System.Configuration.Configuration GetAssemblyConfig()
         {
             // Si esto se ejecuta en un entorno IIS es necesario seleccionar el fichero de configuración del 
             // ejecutable porque la assembly siempre será TORDABEX.Utils y la configuración completa se habrá quedado
             // en el Web.config
             if (AppDomain.CurrentDomain.FriendlyName.Contains("W3SVC"))
             {
-                string assemblyLocation = Assembly.GetExecutingAssembly().Location;
-                return System.Configuration.ConfigurationManager.OpenExeConfiguration(assemblyLocation);
+                string hostConfigFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+                return System.Configuration.ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = hostConfigFile }, ConfigurationUserLevel.None);
             }
             else if (_currentAssembly != null)
                 return System.Configuration.ConfigurationManager.OpenExeConfiguration(_currentAssembly.Location);

@@ -73,8 +73,8 @@ namespace TORDABEX.Utils
     #region Properties
 
     /// <summary>
-    /// These caches are plain Dictionaries with no locking. Concurrent first use of a new source
-    /// from several threads can corrupt them or throw on Add.
+    /// These caches are plain Dictionaries, so each check and add on them is done under a lock on
+    /// the Dictionary itself: several threads may use a new source at once.
     /// </summary>
     private static readonly Dictionary<string, EventLog> _eventLogs = new Dictionary<string, EventLog>();
     private static readonly Dictionary<string, ILog> _log4netLogs = new Dictionary<string, ILog>();
@@ -136,9 +136,12 @@ namespace TORDABEX.Utils
         ILog log = LogManager.GetLogger(type);
         // A repeated name keeps the first logger that was added, so calling initialization more
         // than once does not throw on duplicate keys.
-        if (!_log4netLogs.ContainsKey(type.Name))
+        lock (_log4netLogs)
         {
-          _log4netLogs.Add(type.Name, log);
+          if (!_log4netLogs.ContainsKey(type.Name))
+          {
+            _log4netLogs.Add(type.Name, log);
+          }
         }
       }
     }
@@ -156,8 +159,9 @@ namespace TORDABEX.Utils
         // These loggers are fetched from the repository of the supplied assembly. Loggers created
         // later by GetLog4netLogger(Type) come from the type's own repository instead.
         ILog log = LogManager.GetLogger(rep.Name, name);
-        if (!_log4netLogs.ContainsKey(name))
-          _log4netLogs.Add(name, log);
+        lock (_log4netLogs)
+          if (!_log4netLogs.ContainsKey(name))
+            _log4netLogs.Add(name, log);
       }
     }
 
@@ -172,21 +176,24 @@ namespace TORDABEX.Utils
     {
       // Event logs are cached by the type's short Name. Two types with the same name in different
       // namespaces therefore share one source and one EventLog.
-      if (_eventLogs.ContainsKey(source.Name))
+      lock (_eventLogs)
       {
-        return _eventLogs[source.Name];
+        if (_eventLogs.ContainsKey(source.Name))
+        {
+          return _eventLogs[source.Name];
+        }
+        // CreateEventSource registers the source under the WHERE log. Checking and creating a source
+        // can need administrator rights, and a failure here surfaces to the caller's catch block.
+        if (!EventLog.SourceExists(source.Name))
+        {
+          EventLog.CreateEventSource(source.Name, WHERE);
+        }
+        EventLog log = new EventLog();
+        log.Source = source.Name;
+        log.Log = WHERE;
+        _eventLogs.Add(source.Name, log);
+        return log;
       }
-      // CreateEventSource registers the source under the WHERE log. Checking and creating a source
-      // can need administrator rights, and a failure here surfaces to the caller's catch block.
-      if (!EventLog.SourceExists(source.Name))
-      {
-        EventLog.CreateEventSource(source.Name, WHERE);
-      }
-      EventLog log = new EventLog();
-      log.Source = source.Name;
-      log.Log = WHERE;
-      _eventLogs.Add(source.Name, log);
-      return log;
     }
 
     /// <summary>
@@ -200,12 +207,15 @@ namespace TORDABEX.Utils
     {
       // Loggers are cached by the type's short Name. A name that was already registered by
       // InitializeLog4Net is reused even if it belongs to a different type or repository.
-      if (!_log4netLogs.ContainsKey(type.Name))
+      lock (_log4netLogs)
       {
-        ILog log = LogManager.GetLogger(type);
-        _log4netLogs.Add(type.Name, log);
+        if (!_log4netLogs.ContainsKey(type.Name))
+        {
+          ILog log = LogManager.GetLogger(type);
+          _log4netLogs.Add(type.Name, log);
+        }
+        return _log4netLogs[type.Name];
       }
-      return _log4netLogs[type.Name];
     }
 
     /// <summary>

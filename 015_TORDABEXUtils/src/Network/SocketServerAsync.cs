@@ -15,7 +15,7 @@ namespace TORDABEX.Utils.Network
     public class SocketServerAsync : ISocketServer
     {
         private const int BACKLOG = int.MaxValue;
-        private static bool VamosACerrar;
+        private bool VamosACerrar;
         private string m_ipDeEscucha;
         private int m_puertoDeEscucha;
         private SimpleLogger m_simpleLog;
@@ -59,6 +59,7 @@ namespace TORDABEX.Utils.Network
         
         public void Escuchar()
         {
+            VamosACerrar = false;
             cts = new CancellationTokenSource();
             task = Task.Factory.StartNew(BeginAccepts, cts.Token);
         }
@@ -158,6 +159,7 @@ namespace TORDABEX.Utils.Network
                     catch (Exception ex)
                     {
                         LogException(ex);
+                        listener.Close();
                     }
                 }
 
@@ -208,25 +210,29 @@ namespace TORDABEX.Utils.Network
                     clientes.Add(remoteEndPoint, state);
                 }
 
-                NuevaConexion(remoteEndPoint);
+                NuevaConexion?.Invoke(remoteEndPoint);
 
                 state.thread.Start(remoteEndPoint);
                 #endregion
             }
             catch (Exception ex)
             {
-                throw ex;
+                LogException(ex);
             }
         }
 
         public void CerrarTodo()
         {
-            foreach (var cliente in clientes.Values)
+            lock (this)
             {
-                Cerrar((IPEndPoint)cliente.socket.RemoteEndPoint);
+                foreach (var cliente in clientes.Keys)
+                {
+                    Cerrar(cliente);
+                }
             }
 
             VamosACerrar = true;
+            mre?.Set();
         }
 
         private void LeerSocket(object IdClienteActual)
@@ -264,21 +270,21 @@ namespace TORDABEX.Utils.Network
                                 clientes[ipIdClienteActual] = infoClienteActual;
                             }
 
-                            DatosRecibidos(ipIdClienteActual, ultimosDatosRecibidos);
+                            DatosRecibidos?.Invoke(ipIdClienteActual, ultimosDatosRecibidos);
 
                         }
                         else
                         {
-                            ConexionTerminada(ipIdClienteActual);
+                            ConexionTerminada?.Invoke(ipIdClienteActual);
                             terminar = true;
                         }
                     }
-                    catch (Exception) /*Catch de infoClienteActual.socket.Receive(buffer)*/
+                    catch (Exception ex) /*Catch de infoClienteActual.socket.Receive(buffer)*/
                     {
                         //Desconexión del cliente
-                        if (!infoClienteActual.socket.Connected)
+                        if (!infoClienteActual.socket.Connected || ex is ObjectDisposedException)
                         {
-                            ConexionTerminada(ipIdClienteActual);
+                            ConexionTerminada?.Invoke(ipIdClienteActual);
                             terminar = true;
                         }
                     } /*Fin del catch de infoClienteActual.socket.Receive(buffer)*/
@@ -291,6 +297,7 @@ namespace TORDABEX.Utils.Network
                     {
                         clientes.Remove(ipIdClienteActual);
                     }
+                    terminar = true;
                 }
             } //Fin del while
 

@@ -1,10 +1,12 @@
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using TORDABEX.Utils.Log;
@@ -119,9 +121,128 @@ namespace TORDABEX.Tests.Utils
             }
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ServerStopsAloneAndListensAgain(bool asynchronous)
+        {
+            int portA = APITests.FreePort(), portB = APITests.FreePort();
+            ISocketServer a = Create(asynchronous, portA), b = Create(asynchronous, portB);
+            BlockingCollection<string> seenA = Watch(a), seenB = Watch(b);
+            a.Escuchar();
+            b.Escuchar();
+            try
+            {
+                ConnectAndSeeIt(portA, seenA);
+                a.CerrarTodo();
+                Thread.Sleep(500);
+                Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", portA).Close());   // a no longer listens
+                ConnectAndSeeIt(portB, seenB);   // b goes on
+                ConnectAndSeeIt(portB, seenB);
+                a.Escuchar();
+                ConnectAndSeeIt(portA, seenA);
+            }
+            finally
+            {
+                Stop(a);
+                Stop(b);
+            }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void StopClosesEveryConnectedClient(bool asynchronous)
+        {
+            int port = APITests.FreePort();
+            ISocketServer server = Create(asynchronous, port);
+            var seen = Watch(server);
+            server.Escuchar();
+            var clients = Enumerable.Range(0, 3).Select(i => Connect(port)).ToList();
+            try
+            {
+                for (int i = 0; i < 3; i++)
+                    Assert.Equal("connected", Next(seen));
+                Stop(server);
+                for (int i = 0; i < 3; i++)
+                    Assert.Equal("closed", Next(seen));
+            }
+            finally
+            {
+                clients.ForEach(client => client.Close());
+            }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ReaderOfAClientClosedAsItConnectsEnds(bool asynchronous)
+        {
+            int port = APITests.FreePort();
+            ISocketServer server = Create(asynchronous, port);
+            var readers = new BlockingCollection<Thread>();
+            server.NuevaConexion += client =>
+            {
+                object info = ((IDictionary)server.GetType().GetField("clientes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server))[client];
+                readers.Add((Thread)info.GetType().GetField("thread").GetValue(info));
+                server.GetType().GetMethod("Cerrar").Invoke(server, new object[] { client });   // e.g. a client that is not allowed
+            };
+            server.Escuchar();
+            try
+            {
+                using (Connect(port))
+                {
+                    Assert.True(readers.TryTake(out Thread reader, 10000), "no connection");
+                    Thread.Sleep(500);   // the reader starts just after the event
+                    Assert.True(reader.Join(5000), "the reader thread goes on");
+                }
+            }
+            finally
+            {
+                Stop(server);
+            }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ServerDeliversDataWithTheDataEventAlone(bool asynchronous)
+        {
+            int port = APITests.FreePort();
+            ISocketServer server = Create(asynchronous, port);
+            var seen = new BlockingCollection<string>();
+            server.DatosRecibidos += (client, data) => seen.Add(data);
+            server.Escuchar();
+            try
+            {
+                using (TcpClient client = Connect(port))
+                {
+                    Send(client, "ALONE");
+                }
+                Assert.Equal("ALONE", Next(seen));
+            }
+            finally
+            {
+                Stop(server);
+            }
+        }
+
+        private ISocketServer Create(bool asynchronous, int port)
+        {
+            return asynchronous
+                ? new SocketServerAsync("127.0.0.1", port.ToString(), new SimpleLogger(GetType(), LogLevel.Fatal))
+                : (ISocketServer)new SocketServer("127.0.0.1", port.ToString());
+        }
+
+        private static void ConnectAndSeeIt(int port, BlockingCollection<string> seen)
+        {
+            Connect(port).Close();
+            while (Next(seen) != "connected") { }
+        }
+
         private static void Stop(ISocketServer server)
         {
-            Thread.Sleep(500);   // the reader thread forgets its client just after raising the close
+            Thread.Sleep(500);   // each reader thread waits in its Receive by then (a client closed before that raises no close)
             server.CerrarTodo();
         }
 

@@ -16,7 +16,7 @@ namespace TORDABEX.Utils.Network.Sockets
         private string m_ipDeEscucha;
         private string m_puertoDeEscucha;
         private static object locker = new object();
-        private static bool VamosACerrar = false;
+        private bool VamosACerrar = false;
 
         private Dictionary<IPEndPoint, InfoDeUnCliente> clientes = new Dictionary<IPEndPoint, InfoDeUnCliente>();
 
@@ -57,6 +57,7 @@ namespace TORDABEX.Utils.Network.Sockets
         {
             try
             {
+                VamosACerrar = false;
                 IPAddress IPaEscuchar = IPAddress.Parse(m_ipDeEscucha);
 
                 tcpLsn = new TcpListener(IPaEscuchar, PuertoDeEscucha);
@@ -78,9 +79,12 @@ namespace TORDABEX.Utils.Network.Sockets
 
         public void CerrarTodo()
         {
-            foreach (var cliente in clientes.Values)
+            lock (locker)
             {
-                Cerrar((IPEndPoint)cliente.socket.RemoteEndPoint);
+                foreach (var cliente in clientes.Keys)
+                {
+                    Cerrar(cliente);
+                }
             }
 
             VamosACerrar = true;
@@ -124,7 +128,7 @@ namespace TORDABEX.Utils.Network.Sockets
                         // the dictionary couldn't have the key yet, for example in a quick close.
                         clientes.Add(IdReal, InfoClienteActual);
 
-                        NuevaConexion.Invoke(IdReal);
+                        NuevaConexion?.Invoke(IdReal);
 
                         InfoClienteActual.thread.Start(IdReal);
                     }
@@ -156,7 +160,10 @@ namespace TORDABEX.Utils.Network.Sockets
             try
             {
                 ipIdClienteActual = (IPEndPoint)IdClienteActual;
-                infoClienteActual = clientes[ipIdClienteActual];
+                lock (locker)
+                {
+                    infoClienteActual = clientes[ipIdClienteActual];
+                }
 
                 while (!terminar)
                 {
@@ -176,13 +183,16 @@ namespace TORDABEX.Utils.Network.Sockets
                                 bufferData += System.Text.Encoding.ASCII.GetString(buffer).Substring(0, iNumBytesLeidos);
 
                                 infoClienteActual.UltimosDatosRecibidos = bufferData;
-                                clientes[ipIdClienteActual] = infoClienteActual;
+                                lock (locker)
+                                {
+                                    clientes[ipIdClienteActual] = infoClienteActual;
+                                }
 
                                 iNumBytesLeidos = infoClienteActual.socket.Receive(buffer, buffer.Length, SocketFlags.None);
                             } //Fin del while dentro del try
 
-                            if (hasData) DatosRecibidos(ipIdClienteActual, bufferData);
-                            ConexionTerminada(ipIdClienteActual);
+                            if (hasData) DatosRecibidos?.Invoke(ipIdClienteActual, bufferData);
+                            ConexionTerminada?.Invoke(ipIdClienteActual);
                             terminar = true;
                         }
                         catch (Exception ex) /*Catch de infoClienteActual.socket.Receive(buffer)*/
@@ -194,12 +204,12 @@ namespace TORDABEX.Utils.Network.Sockets
                                 " - Mensaje = " + ex.Message + Environment.NewLine +
                                 " - StackTrace = " + ex.StackTrace, EventLogEntryType.Error);
 
-                            if (!infoClienteActual.socket.Connected)
+                            if (!infoClienteActual.socket.Connected || ex is ObjectDisposedException)
                             {
                                 EscribirEvento(" SocketServer.LeerSocket -> NotConnected. Sending 'Conexión Terminada' event" + Environment.NewLine +
                                     "IPEndPoint = " + ipIdClienteActual.Address.ToString() + ":" + ipIdClienteActual.Port.ToString(),
                                     EventLogEntryType.Information);
-                                ConexionTerminada(ipIdClienteActual);
+                                ConexionTerminada?.Invoke(ipIdClienteActual);
                                 terminar = true;
                             }
 
@@ -215,7 +225,11 @@ namespace TORDABEX.Utils.Network.Sockets
                             EventLogEntryType.Information);
 
                         infoClienteActual.socket.Close();
-                        clientes.Remove(ipIdClienteActual);
+                        lock (locker)
+                        {
+                            clientes.Remove(ipIdClienteActual);
+                        }
+                        terminar = true;
 
                         EscribirEvento(" - IPEndPoint = " + ipIdClienteActual.Address.ToString() + ":" + ipIdClienteActual.Port.ToString() +
                             " SocketServer.LeerSocket -> Termina el else. Hemos hecho InfoclienteActual.socket.Close() y clientes.Remove(IdReal).",
@@ -230,8 +244,11 @@ namespace TORDABEX.Utils.Network.Sockets
                 if (infoClienteActual.socket != null)
                     infoClienteActual.socket.Close();
 
-                if (clientes.ContainsKey(ipIdClienteActual))
-                    clientes.Remove(ipIdClienteActual);
+                lock (locker)
+                {
+                    if (clientes.ContainsKey(ipIdClienteActual))
+                        clientes.Remove(ipIdClienteActual);
+                }
 
                 EscribirEvento(" - IPEndPoint = " + ipIdClienteActual.Address.ToString() + ":" + ipIdClienteActual.Port.ToString() + 
                     " SocketServer.LeerSocket -> El método del hilo termina correctamente",
