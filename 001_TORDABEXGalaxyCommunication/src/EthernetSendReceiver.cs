@@ -91,9 +91,18 @@ namespace TORDABEX.Galaxy.Communication
     internal bool Receive(out int bytesCount, out byte[] bytes, out SIAMessage siaMessage)
     {
       var buffer = new byte[BUFFER_LENGTH];
-      bytesCount = socket.Receive(buffer);
-      // Trims the buffer to the bytes actually read; a reply longer than 1024 bytes arrives over
-      // several reads, and only the first is taken here.
+      bytesCount = socket.Receive(buffer, 1, SocketFlags.None);
+      // The first byte gives the length of the rest of the block, which is read until all of it is
+      // here: a block may arrive over several reads, and one right behind it stays for the next
+      // receive. A zero read means the peer closed, and the block stays short.
+      var size = bytesCount > 0 ? bytesCount + SIAMessage.GetDataSize(buffer[0]) : 0;
+      var read = 1;
+      while (bytesCount < size && read > 0)
+      {
+        read = socket.Receive(buffer, bytesCount, size - bytesCount, SocketFlags.None);
+        bytesCount += read;
+      }
+      // Trims the buffer to the bytes actually read.
       bytes = SIAUtils.SubArray(buffer, bytesCount);
       siaMessage = new SIAMessage(bytes, true);
       // Always returns true, so the caller's "can't receive" branch never runs; an empty read
@@ -102,8 +111,8 @@ namespace TORDABEX.Galaxy.Communication
     }
 
     /// <summary>
-    /// All typed receives go through the single-read version; the length-prefixed version is kept
-    /// beside it.
+    /// All typed receives go through the version that takes one block from Receive; the older
+    /// length-prefixed version is kept beside it.
     /// </summary>
     private bool Receive(BlockCodes[] blockCodes, out SIAMessage response, out string errorMessage)
     {

@@ -48,6 +48,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules
             // Every step is recorded in handshakeMessages, so the caller can see how far the
             // exchange got even when it fails.
             handshakeMessages = new Handshake();
+            Socket galaxySocket = null;
             try
             {
                 string message = "<not initialized>";
@@ -55,7 +56,6 @@ namespace TORDABEX.Galaxy.Communication.CommModules
 
                 string log = "Command handshake with Ethernet module:" + Environment.NewLine;
 
-                Socket galaxySocket;
                 // Each handshake opens a new TCP connection and closes it at the end, so no socket
                 // stays open between commands.
                 if (Connect(out galaxySocket, out message) == false)
@@ -83,8 +83,8 @@ namespace TORDABEX.Galaxy.Communication.CommModules
                 {
                     log += "\tStep 2, receive configfailed: " + message + "." + Environment.NewLine;
                     Logger.LogDebug(LogSources.CommModules, log);
-                    // Failure paths that return normally close the socket here. If an exception is
-                    // thrown, the socket is not closed.
+                    // Failure paths that return normally close the socket here; the catch blocks
+                    // close it when an exception is thrown.
                     galaxySocket.Close();
                     return false;
                 }
@@ -124,6 +124,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules
                 }
 
                 handshakeMessages.Add(HandshakeStep.F__Error, new Tuple<SIA.SIAMessage, string>(new SIA.SIAMessage(), message));
+                galaxySocket?.Close();
                 return false;
             }
             catch (Exception exx)
@@ -131,6 +132,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules
                 string message = exx.Message;
                 handshakeMessages.Add(HandshakeStep.F__Error, new Tuple<SIA.SIAMessage, string>(new SIA.SIAMessage(), message));
                 Logger.LogException(LogSources.CommModules, exx);
+                galaxySocket?.Close();
                 return false;
             }
         }

@@ -54,7 +54,7 @@ namespace TORDABEX.Galaxy.Communication.Integration
             // Both the Ethernet and RS232 values are always written, whichever module type is
             // selected, so unused fields still arrive as their defaults (0, null or first enum
             // value).
-            galaxySettingsDict.Add(key.ToString(), gp.RS232_PortName.ToString());
+            galaxySettingsDict.Add(key.ToString(), gp.RS232_PortName);
             key = GalaxyItemPropertiesKeys.COM_BAUDRATE;
             galaxySettingsDict.Add(key.ToString(), gp.RS232_BaudRate.ToString());
             key = GalaxyItemPropertiesKeys.COM_PARITY;

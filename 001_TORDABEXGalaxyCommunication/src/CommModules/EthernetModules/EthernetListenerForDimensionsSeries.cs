@@ -284,7 +284,14 @@ namespace TORDABEX.Galaxy.Communication.CommModules.EthernetModules
                     // This dereferences state, which is assigned before the socket, so it is
                     // non-null whenever this line runs.
                     shortSummaryLog += string.Format("\tShutting down and closing for socket {0}.{1}", state.LocalEndPoint, Environment.NewLine);
-                    receiveHandlerSocket.Shutdown(SocketShutdown.Both);
+                    try
+                    {
+                        receiveHandlerSocket.Shutdown(SocketShutdown.Both);
+                    }
+                    catch (SocketException)
+                    {
+                        // The panel has already reset the connection; the socket is closed all the same.
+                    }
                     receiveHandlerSocket.Close();
                 }
 

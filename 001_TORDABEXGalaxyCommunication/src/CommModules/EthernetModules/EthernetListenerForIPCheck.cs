@@ -104,7 +104,14 @@ namespace TORDABEX.Galaxy.Communication.CommModules.EthernetModules
             {
                 if (client != null)
                 {
-                    client.Shutdown(SocketShutdown.Both);
+                    try
+                    {
+                        client.Shutdown(SocketShutdown.Both);
+                    }
+                    catch (SocketException)
+                    {
+                        // The panel has already reset the connection; the socket is closed all the same.
+                    }
                     client.Close();
                 }
 

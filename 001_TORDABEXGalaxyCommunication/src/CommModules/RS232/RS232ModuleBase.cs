@@ -23,16 +23,16 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232
         protected static readonly TimeSpan ELAPSED_TIME_TO_RESEND_EVENT = TimeSpan.FromSeconds(10);
 
         /// <summary>
-        /// These collections are static, so every module instance in the process shares the same
-        /// event queue, dedup table and command queue.
+        /// Each module instance (one per panel) keeps its own event queue, dedup table and command
+        /// queue, so one panel's events and replies are never paired with another's.
         /// </summary>
-        protected static readonly ConcurrentQueue<EventReceived>     _eventsReceived = new ConcurrentQueue<EventReceived>();
+        protected readonly ConcurrentQueue<EventReceived>     _eventsReceived = new ConcurrentQueue<EventReceived>();
         /// <summary>
         /// Keyed by event id; an entry is never removed, so an id seen once is only forwarded again
         /// after ELAPSED_TIME_TO_RESEND_EVENT has passed since its last forward.
         /// </summary>
-        protected static readonly ConcurrentDictionary<string, EventReceived> _eventsProcessed = new ConcurrentDictionary<string, EventReceived>();
-        protected static readonly ConcurrentQueue<ControlCommand> _controlCommands = new ConcurrentQueue<ControlCommand>();
+        protected readonly ConcurrentDictionary<string, EventReceived> _eventsProcessed = new ConcurrentDictionary<string, EventReceived>();
+        protected readonly ConcurrentQueue<ControlCommand> _controlCommands = new ConcurrentQueue<ControlCommand>();
         /// <summary>
         /// Serialises synchronous handshakes so that only one control command is at the head of
         /// _controlCommands at a time.

@@ -212,9 +212,18 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232Directly
 
                         int dataSizeToRead = SIAMessage.GetDataSize(newByte);
                         int dataSizeRead = 0;
-                        while (dataSizeRead < dataSizeToRead && _serialPort.BytesToRead > 0)
+                        while (dataSizeRead < dataSizeToRead)
                         {
-                            _serialPort.Read(_readBuffer, 0, 1);
+                            // Read waits up to ReadTimeout for the next byte, as the line brings
+                            // them one by one; only if none comes in that time is the message cut.
+                            try
+                            {
+                                _serialPort.Read(_readBuffer, 0, 1);
+                            }
+                            catch (TimeoutException)
+                            {
+                                break;
+                            }
                             newByte = _readBuffer[0];
                             messageBytes.Add(newByte);
                             dataSizeRead++;

@@ -54,6 +54,11 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232WithSocket.Socket
 
                 b = buffer[0];
 
+                // The peer closed the connection: the socket is closed too, so that IsConnected shows
+                // it and the read loop connects again.
+                if (read == 0)
+                    _socket.Close();
+
                 return read > 0;
             }
             catch (SocketException sockex)
@@ -76,7 +81,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232WithSocket.Socket
 
         /// <summary>
         /// Accumulates chunks until the last byte received is 0x01 or 0x06, then returns everything
-        /// but that final byte and clears the buffer.
+        /// but that final byte and clears the buffer; an empty array when the peer closed first.
         /// </summary>
         private byte[] Read()
         {
@@ -110,6 +115,14 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232WithSocket.Socket
                         lecture = _socket.Receive(buffer);
                     }
 
+                }
+
+                // The peer closed the connection (Receive returned 0) before the last byte came:
+                // what arrived is no message, so it is discarded and nothing is returned.
+                if (!log)
+                {
+                    _allData.Clear();
+                    return new byte[0];
                 }
 
                 byte[] datos   = SIAUtils.SubArray(_allData.ToArray(), _allData.Count - 1);
