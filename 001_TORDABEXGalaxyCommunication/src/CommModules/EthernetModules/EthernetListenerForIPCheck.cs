@@ -110,7 +110,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules.EthernetModules
                     }
                     catch (SocketException)
                     {
-                        // The panel has already reset or closed the connection; it is closed below.
+                        // The panel has already reset the connection; the socket is closed all the same.
                     }
                     client.Close();
                 }
