@@ -16,6 +16,7 @@ namespace TORDABEX.Galaxy.Communication.ListenerCommunication
         private readonly VideoOS.Platform.Item galaxyItem;
         private readonly GalaxySettings settings;
         private System.Timers.Timer timer;
+        private volatile bool stopped;
 
         public GalaxyTimer(string galaxyIP, VideoOS.Platform.Item galaxyItem, GalaxySettings settings)
         {
@@ -34,6 +35,7 @@ namespace TORDABEX.Galaxy.Communication.ListenerCommunication
                 timer.Stop();
                 timer = null;
             }
+            stopped = false;
             timer = new System.Timers.Timer();
             timer.Enabled = true;
             timer.Interval = TORDABEX.Galaxy.Common.Configurations.GalaxySettings.Default.DevMode_CheckGalaxyConnectionInterval.TotalMilliseconds;
@@ -41,9 +43,16 @@ namespace TORDABEX.Galaxy.Communication.ListenerCommunication
             timer.Start();
         }
 
+        /// <summary>
+        /// A stopped timer stays stopped: an event being sent at that moment doesn't restart it.
+        /// </summary>
         internal void Stop()
       {
-         timer.Stop();
+         lock (this)
+         {
+            stopped = true;
+            timer.Stop();
+         }
         }
 
         /// <summary>
@@ -53,6 +62,8 @@ namespace TORDABEX.Galaxy.Communication.ListenerCommunication
         void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             timer.Stop();
+            if (stopped)
+                return;
 
             string customDataEvent = String.Format(TORDABEX.Galaxy.Common.Configurations.GalaxySettings.Default.CustomTagFormat_ForGalaxyDisconnected,
                 galaxyIP,
@@ -64,20 +75,27 @@ namespace TORDABEX.Galaxy.Communication.ListenerCommunication
             MilestoneEventSender.Instance.SendMessageToMilestone(galaxyItem, SIAEvent.RemoteLogon, customDataEvent, sourceObject);
 
             // The restart means the event repeats every interval for as long as the panel stays
-            // silent.
-            timer.Start();
+            // silent, until the timer is stopped.
+            lock (this)
+            {
+                if (!stopped)
+                    timer.Start();
+            }
         }
 
         /// <summary>
         /// Restarting the timer resets its countdown to the full interval. Before Start has been
-        /// called this does nothing.
+        /// called, or once stopped, this does nothing.
         /// </summary>
         internal void Reset()
         {
-            if (timer!=null)
+            lock (this)
             {
-                timer.Stop();
-                timer.Start();
+                if (timer!=null && !stopped)
+                {
+                    timer.Stop();
+                    timer.Start();
+                }
             }
         }
     }
