@@ -28,19 +28,21 @@ namespace TORDABEX.Tests.Galaxy
         private readonly Panel panel = new Panel("112233", "1234") { Log = _ => { } };
         private readonly IGalaxiesManager manager = GalaxiesManager.Instance;
 
-        /// <summary>Connects a Galaxy 500 record with a new id, over Ethernet or (port given) through the gateway at port.</summary>
-        private static string Connect(int clientPort, int gatewayPort = 0, string pin = "112233")
+        /// <summary>
+        /// Connects a panel record (a Galaxy 500 unless model is given) with a new id through Integration, as the example
+        /// does, over Ethernet or (port given) through the gateway at gatewayPort; no serial port name, as neither uses it.
+        /// </summary>
+        internal static string Connect(int clientPort, int gatewayPort = 0, string pin = "112233", GalaxyModelCodes model = GalaxyModelCodes.Galaxy500, int listenerPort = 0)
         {
             var record = new Integration.GalaxyPanel
             {
                 Id = ++lastId,
-                ModelCode = GalaxyModelCodes.Galaxy500,
+                ModelCode = model,
                 ProtocolPIN = pin,
                 CommunicationModuleType = gatewayPort == 0 ? CommunicationModuleType.Ethernet : CommunicationModuleType.RS232WithSocket,
                 Ethernet_GalaxyIP = "127.0.0.1",
                 Ethernet_ClientPort = clientPort,
-                Ethernet_ListenerPort = APITests.FreePort(),
-                RS232_PortName = "COM1",
+                Ethernet_ListenerPort = listenerPort == 0 ? APITests.FreePort() : listenerPort,
                 RS232_Socket_IP = "127.0.0.1",
                 RS232_Socket_Port = gatewayPort,
                 RS232_Socket_ReadTimeout_InMilliseconds = 100,

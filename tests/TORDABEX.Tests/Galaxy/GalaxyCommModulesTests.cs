@@ -17,38 +17,13 @@ using TORDABEX.SIA.SIACommands;
 using TORDABEX.Tests.RESTfull;
 using Xunit;
 using static TORDABEX.Galaxy.Common.Configurations.GalaxyModelsConfigurations;
-using Integration = TORDABEX.Galaxy.Communication.Integration;
 
 namespace TORDABEX.Tests.Galaxy
 {
     /// <summary>The link's transports: Ethernet handshakes and event listeners, the gateway's channel, the RS232 modules' events.</summary>
     public class GalaxyCommModulesTests : IDisposable
     {
-        private static int lastId = 200;
         private readonly IGalaxiesManager manager = GalaxiesManager.Instance;
-
-        /// <summary>
-        /// Connects a panel record through Integration, as the example does, over Ethernet or (port given) through the
-        /// gateway at gatewayPort; no serial port name, as neither uses it.
-        /// </summary>
-        private static string Connect(GalaxyModelCodes model, int clientPort, int listenerPort, int gatewayPort = 0)
-        {
-            var record = new Integration.GalaxyPanel
-            {
-                Id = ++lastId,
-                ModelCode = model,
-                ProtocolPIN = "112233",
-                CommunicationModuleType = gatewayPort == 0 ? CommunicationModuleType.Ethernet : CommunicationModuleType.RS232WithSocket,
-                Ethernet_GalaxyIP = "127.0.0.1",
-                Ethernet_ClientPort = clientPort,
-                Ethernet_ListenerPort = listenerPort,
-                RS232_Socket_IP = "127.0.0.1",
-                RS232_Socket_Port = gatewayPort,
-                RS232_Socket_ReadTimeout_InMilliseconds = 100,
-            };
-            Integration.Galaxy.Instance.ConnectGalaxy(record);
-            return record.Id.ToString();
-        }
 
         /// <summary>Waits until the link's event listener takes connections on port.</summary>
         private static void WaitForListener(int port)
@@ -125,7 +100,7 @@ namespace TORDABEX.Tests.Galaxy
             });
             try
             {
-                string id = Connect(GalaxyModelCodes.Galaxy500, ((IPEndPoint)fake.LocalEndpoint).Port, APITests.FreePort());
+                string id = GalaxiesManagerTests.Connect(((IPEndPoint)fake.LocalEndpoint).Port);
                 Assert.True(manager.SendCommandToGroup(id, GroupCommands.Set, out CommandState state, "A1"));
                 Assert.Equal(CommandState.Ok, state);
             }
@@ -146,7 +121,7 @@ namespace TORDABEX.Tests.Galaxy
             try
             {
                 int listenerPort = APITests.FreePort();
-                string id = Connect(GalaxyModelCodes.Galaxy500, ((IPEndPoint)fake.LocalEndpoint).Port, listenerPort);
+                string id = GalaxiesManagerTests.Connect(((IPEndPoint)fake.LocalEndpoint).Port, listenerPort: listenerPort);
                 WaitForListener(listenerPort);
                 Assert.False(manager.SendCommandToGroup(id, GroupCommands.Set, out _, "A1"));
                 int open = OpenHandles();
@@ -169,7 +144,7 @@ namespace TORDABEX.Tests.Galaxy
                 {
                     int listenerPort = APITests.FreePort();
                     panel.StartEthernet(0, listenerPort);
-                    Connect(model, panel.Port, listenerPort);
+                    GalaxiesManagerTests.Connect(panel.Port, model: model, listenerPort: listenerPort);
                     WaitForListener(listenerPort);
                     Thread.Sleep(300);
                     int open = OpenHandles();
@@ -221,7 +196,7 @@ namespace TORDABEX.Tests.Galaxy
             var panel = new Panel("112233", "1234") { Log = _ => { } };
             panel.StartGateway(0);
             int port = panel.Port;
-            Connect(GalaxyModelCodes.Galaxy500, 0, 0, port);
+            GalaxiesManagerTests.Connect(0, port);
             Assert.True(SpinWait.SpinUntil(() => panel.SendEvent('N', "ri1/BA1001", "Intruder hall"), 10000));
             panel.Dispose();                                                         // the gateway restarts
             using (panel = new Panel("112233", "1234") { Log = _ => { } })
