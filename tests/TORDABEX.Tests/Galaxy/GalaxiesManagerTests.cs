@@ -270,6 +270,34 @@ namespace TORDABEX.Tests.Galaxy
             }
         }
 
+        [Fact]
+        public void EachListenerNamesAPanelThatConnectsOverIPv6ByItsAddress()
+        {
+            var log = new List<string>();
+            TORDABEX.Utils.Logger.LogInMilestone(true, (isError, where, text) => { lock (log) log.Add(text); });
+            try
+            {
+                // Started without a panel item, so each listener logs that its timer isn't configured, naming the panel.
+                foreach (GalaxyModelCodes model in new[] { GalaxyModelCodes.Galaxy500, GalaxyModelCodes.Flex50 })
+                {
+                    int port = APITests.FreePort();
+                    var settings = new GalaxySettings { GalaxyId = (++lastId).ToString(), CommunicationModuleType = CommunicationModuleType.Ethernet, ModelCode = model, Ethernet_GalaxyIP = "127.0.0.1", Ethernet_ListenerPort = port, DevMode_IncludeIPCheckListener = true };
+                    Assert.True(manager.StartGalaxy(settings, out string message), message);
+                    foreach (int listenerPort in model == GalaxyModelCodes.Flex50 ? new[] { port, port + 1 } : new[] { port })
+                        for (int wait = 0; ; wait++)
+                            try { using (var client = new TcpClient(AddressFamily.InterNetworkV6)) client.Connect(IPAddress.IPv6Loopback, listenerPort); break; }
+                            catch (SocketException) when (wait < 50) { Thread.Sleep(100); }
+                }
+                int Named() { lock (log) return log.Count(l => l.Contains("Timer is not configured for galaxy")); }
+                for (int wait = 0; wait < 50 && Named() < 3; wait++) Thread.Sleep(100);
+                lock (log) Assert.Equal(new[] { "::1", "::1", "::1" }, log.Where(l => l.Contains("Timer is not configured for galaxy")).Select(l => Regex.Match(l, "galaxy '([^']*)'").Groups[1].Value));
+            }
+            finally
+            {
+                TORDABEX.Utils.Logger.LogInMilestone(false, null);
+            }
+        }
+
         public void Dispose()
         {
             manager.Stop();

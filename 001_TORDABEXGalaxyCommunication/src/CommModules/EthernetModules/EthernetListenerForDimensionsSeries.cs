@@ -6,6 +6,7 @@ using TORDABEX.SIA.Constants;
 
 using System;
 using System.Collections.Concurrent;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 
@@ -74,9 +75,8 @@ namespace TORDABEX.Galaxy.Communication.CommModules.EthernetModules
                 summaryLog = shortSummaryLog;
                 shortSummaryLog += string.Format("\tConnection accepted from: {0}{1}", receiveHandlerSocket.RemoteEndPoint, Environment.NewLine);
 
-                // Keeps only the text before the first ':', which is the IPv4 address; an IPv6
-                // endpoint would be cut short.
-                checkConnectionAddress = receiveHandlerSocket.RemoteEndPoint.ToString().Split(':')[0];
+                // The panel's address, IPv4 or IPv6, without the port.
+                checkConnectionAddress = ((IPEndPoint)receiveHandlerSocket.RemoteEndPoint).Address.ToString();
                 // Every accepted connection resets that address's check timer, whether or not the
                 // handshake later succeeds.
                 ResetCheckConnectionTimer(checkConnectionAddress);

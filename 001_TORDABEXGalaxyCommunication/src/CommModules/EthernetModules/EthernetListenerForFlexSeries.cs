@@ -5,6 +5,7 @@ using TORDABEX.SIA.Constants;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 
@@ -54,7 +55,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules.EthernetModules
                 int dataLen;
                 client = serverSocket.EndAccept(out data, out dataLen, ar);
                 // Remove the local port of the galaxy
-                string galaxyIP = client.RemoteEndPoint.ToString().Split(':')[0];
+                string galaxyIP = ((IPEndPoint)client.RemoteEndPoint).Address.ToString();
                 // reset the timer
                 ResetCheckConnectionTimer(galaxyIP);
 
