@@ -284,13 +284,14 @@ namespace TORDABEX.Tests.Galaxy
                     var settings = new GalaxySettings { GalaxyId = (++lastId).ToString(), CommunicationModuleType = CommunicationModuleType.Ethernet, ModelCode = model, Ethernet_GalaxyIP = "127.0.0.1", Ethernet_ListenerPort = port, DevMode_IncludeIPCheckListener = true };
                     Assert.True(manager.StartGalaxy(settings, out string message), message);
                     foreach (int listenerPort in model == GalaxyModelCodes.Flex50 ? new[] { port, port + 1 } : new[] { port })
-                        for (int wait = 0; ; wait++)
-                            try { using (var client = new TcpClient(AddressFamily.InterNetworkV6)) client.Connect(IPAddress.IPv6Loopback, listenerPort); break; }
-                            catch (SocketException) when (wait < 50) { Thread.Sleep(100); }
+                        GalaxyCommModulesTests.WaitForListener(listenerPort, IPAddress.IPv6Loopback);
                 }
-                int Named() { lock (log) return log.Count(l => l.Contains("Timer is not configured for galaxy")); }
-                for (int wait = 0; wait < 50 && Named() < 3; wait++) Thread.Sleep(100);
-                lock (log) Assert.Equal(new[] { "::1", "::1", "::1" }, log.Where(l => l.Contains("Timer is not configured for galaxy")).Select(l => Regex.Match(l, "galaxy '([^']*)'").Groups[1].Value));
+                List<string> Named()
+                {
+                    lock (log) return log.Where(l => l.Contains("Timer is not configured for galaxy")).Select(l => Regex.Match(l, "galaxy '([^']*)'").Groups[1].Value).ToList();
+                }
+                for (int wait = 0; wait < 50 && Named().Count < 3; wait++) Thread.Sleep(100);
+                Assert.Equal(new[] { "::1", "::1", "::1" }, Named());
             }
             finally
             {

@@ -25,16 +25,17 @@ namespace TORDABEX.Tests.Galaxy
     {
         private readonly IGalaxiesManager manager = GalaxiesManager.Instance;
 
-        /// <summary>Waits until the link's event listener takes connections on port.</summary>
-        private static void WaitForListener(int port)
+        /// <summary>Waits until the link's event listener takes connections on port (of 127.0.0.1 unless address is given).</summary>
+        internal static void WaitForListener(int port, IPAddress address = null)
         {
+            address = address ?? IPAddress.Loopback;
             Assert.True(SpinWait.SpinUntil(() =>
             {
-                using (var client = new TcpClient())
+                using (var client = new TcpClient(address.AddressFamily))
                 {
                     try
                     {
-                        client.Connect(IPAddress.Loopback, port);
+                        client.Connect(address, port);
                     }
                     catch (SocketException)
                     {
