@@ -65,33 +65,33 @@ namespace TORDABEX.Maps.Service.Controllers
 
             var query = _context.Icons;
 
-            var types = await query.Select(x => TransformModelToDTO(x))
+            var icons = await query.Select(x => TransformModelToDTO(x))
                 .ToListAsync();
 
-            result = types;
+            result = icons;
 
             return Ok(result);
         }
 
-        private static DTO.ItemIcon TransformModelToDTO(Models.Icon item)
+        private static DTO.ItemIcon TransformModelToDTO(Models.Icon icon)
         {
             DTO.ItemIcon result = new()
             {
-                Id = item.Id,
-                Data = item.Data,
-                Hash = item.Hash,
+                Id = icon.Id,
+                Data = icon.Data,
+                Hash = icon.Hash,
             };
 
             return result;
         }
 
-        private static DTO.ItemType TransformModelToDTO(Models.ItemType item)
+        private static DTO.ItemType TransformModelToDTO(Models.ItemType itemType)
         {
             DTO.ItemType result = new()
             {
-                Id = item.Id,
-                Name = item.Name,
-                Description = item.Description,
+                Id = itemType.Id,
+                Name = itemType.Name,
+                Description = itemType.Description,
             };
 
             return result;

@@ -54,9 +54,9 @@ namespace TORDABEX.Maps.Service.Controllers
                     Submaps = x.Submaps.Select(y => y.Id)
                 }).AsEnumerable().ToDictionary(x => x.Id, x => x);
             IEnumerable<Guid> submapIds = query.SelectMany(x => x.Value.Submaps);
-            foreach(MapTreeItem i in query.Values.Where(x => !submapIds.Contains(x.Id)))
+            foreach(MapTreeItem root in query.Values.Where(x => !submapIds.Contains(x.Id)))
             {
-                DTO.MapTreeItem m = CreateMapTree(query, i);
+                DTO.MapTreeItem m = CreateMapTree(query, root);
                 vm.Add(m);
             }
             return Ok(vm.OrderBy(x => x.Name));

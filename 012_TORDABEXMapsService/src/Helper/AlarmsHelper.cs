@@ -18,13 +18,13 @@ public class AlarmsHelper
         var mapItems = await context.Maps.Include(x => x.Items).ThenInclude(x => x.Item).Where(x => x.Id == map.Id).Select(x => new {x.Id, x.Name, Items = x.Items.Select(y => new Item { Id = y.Item.Id, TypeId = y.Item.TypeId, AlarmStatus = y.Item.AlarmStatus})}).FirstAsync();
 
         // search lower alarm stauts
-        var item = GetLowestPriorityStatus(mapItems.Items, null, itemTypeStatus, false);
+        var status = GetLowestPriorityStatus(mapItems.Items, null, itemTypeStatus, false);
 
         var newMap = await context.Maps.FindAsync(map.Id);
         if (newMap != null)
         {
             // DB Map Update
-            newMap.AlarmColor = item?.Color != null ? item.Color : "";
+            newMap.AlarmColor = status?.Color != null ? status.Color : "";
             context.Maps.Update(newMap);
             // Clients are told only after saving, so a refresh reads the new colour. The send is
             // not awaited, so its failure is not seen here.
@@ -49,12 +49,12 @@ public class AlarmsHelper
             foreach (var map in maps)
             {
                 // Each map is saved separately, so maps handled before a failure stay updated.
-                AlarmStatus item = GetLowestPriorityStatus(map.Items, itemId, itemTypeStatus, delete);
+                AlarmStatus status = GetLowestPriorityStatus(map.Items, itemId, itemTypeStatus, delete);
                 var newMap = await context.Maps.FindAsync(map.Id);
                 if (newMap != null)
                 {
                     // DB Map Update
-                    newMap.AlarmColor = item?.Color != null ? item.Color : "";
+                    newMap.AlarmColor = status?.Color != null ? status.Color : "";
                     context.Maps.Update(newMap);
                     await context.SaveChangesAsync();
                     // InvokeAsync
