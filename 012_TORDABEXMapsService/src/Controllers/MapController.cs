@@ -56,8 +56,7 @@ namespace TORDABEX.Maps.Service.Controllers
             IEnumerable<Guid> submapIds = query.SelectMany(x => x.Value.Submaps);
             foreach(MapTreeItem root in query.Values.Where(x => !submapIds.Contains(x.Id)))
             {
-                DTO.MapTreeItem m = CreateMapTree(query, root);
-                vm.Add(m);
+                vm.Add(CreateMapTree(query, root));
             }
             return Ok(vm.OrderBy(x => x.Name));
         }

@@ -71,8 +71,7 @@ namespace TORDABEX.Maps.Service.Controllers
             HttpResponseMessage response = await _httpClient.GetAsync(url);
             if (response.IsSuccessStatusCode)
             {
-                System.IO.Stream stream = (await response.Content.ReadAsStreamAsync());
-                return Ok(stream);
+                return Ok(await response.Content.ReadAsStreamAsync());
             }
             else
             {

@@ -116,8 +116,7 @@ public class AlarmStatusController : ControllerBase
     UpdateItemTypeAlarmStatus(itemTypeToUpdate, itemTypeAlarmStatus);
     await _context.SaveChangesAsync();
     // Reloads from the database so the reply shows the stored statuses, including ones just added.
-    ActionResult<ItemTypeAlarmStatus> result = await GetByIdAsync(id);
-    return result;
+    return await GetByIdAsync(id);
   }
 
 

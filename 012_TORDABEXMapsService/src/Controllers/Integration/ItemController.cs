@@ -280,12 +280,10 @@ namespace TORDABEX.Maps.Service.Controllers.Integration
 		private async Task<int> RemoveUnreferencedIcons()
 		{
 			// Remove unreferenced icons
-			var count = await _context.Icons
+			return await _context.Icons
 				.Include(x => x.Items)
 				.Where(x => x.Items.Count == 0)
 				.ExecuteDeleteAsync();
-
-			return count;
 		}
 
 		// Transformation functions
