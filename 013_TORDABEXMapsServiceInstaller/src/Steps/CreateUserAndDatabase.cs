@@ -28,10 +28,10 @@ namespace TORDABEX.Maps.Service.Installer.Steps
                 {
                     //If exists skip
                     string script = "SELECT name FROM master.dbo.sysdatabases WHERE ('[' + name + ']' = @name OR name = @name)";
-                    object resultObj = ExecuteSQLScalar(script, currentConnection, new SqlParameter("@name", (object)DB ?? DBNull.Value));
-                    if (resultObj != null && resultObj is string && !string.IsNullOrEmpty((string)resultObj))
+                    object databaseName = ExecuteSQLScalar(script, currentConnection, new SqlParameter("@name", (object)DB ?? DBNull.Value));
+                    if (databaseName != null && databaseName is string && !string.IsNullOrEmpty((string)databaseName))
                     {
-                        Log(string.Format("\t\tDatabase '{0}' already exists",resultObj));
+                        Log(string.Format("\t\tDatabase '{0}' already exists",databaseName));
                     }
                     else
                     {
@@ -52,10 +52,10 @@ namespace TORDABEX.Maps.Service.Installer.Steps
                     script = "select loginname from master.dbo.syslogins where ( '[' + name + ']' = @name OR name = @name)";
                     // Unlike the database check, this casts without a type test, so a non-string
                     // result would throw.
-                    object resultObj1 = ExecuteSQLScalar(script, currentConnection, new SqlParameter("@name", (object)Username ?? DBNull.Value));
-                    if (resultObj1 != null && !string.IsNullOrEmpty((string)resultObj1))
+                    object loginName = ExecuteSQLScalar(script, currentConnection, new SqlParameter("@name", (object)Username ?? DBNull.Value));
+                    if (loginName != null && !string.IsNullOrEmpty((string)loginName))
                     {
-                        Log(string.Format("\t\tUser '{0}' already exists", resultObj1));
+                        Log(string.Format("\t\tUser '{0}' already exists", loginName));
                     }
                     else
                     {
