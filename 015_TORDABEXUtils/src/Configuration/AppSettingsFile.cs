@@ -12,8 +12,7 @@ namespace TORDABEX.Utils.Configuration
     {
         private System.Reflection.Assembly _currentAssembly;
         public static AppSettingsFile FromAssembly<T>() {
-            Assembly assembly = typeof(T).Assembly;
-            return new AppSettingsFile(assembly);
+            return new AppSettingsFile(typeof(T).Assembly);
         }
             private AppSettingsFile(Assembly assembly)
         {

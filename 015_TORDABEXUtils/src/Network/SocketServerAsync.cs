@@ -134,7 +134,7 @@ namespace TORDABEX.Utils.Network
 
                     foreach (var listenerSocket in listeners)
                     {
-                        var ar = listenerSocket.BeginAccept(AcceptAsyncCallback, new StateForAsyncCallbacks(listenerSocket));
+                        listenerSocket.BeginAccept(AcceptAsyncCallback, new StateForAsyncCallbacks(listenerSocket));
                         message += string.Format("\tSocket {0} is ready to accept connections (Hashcode: {1}).{2}", listenerSocket.LocalEndPoint, listenerSocket.GetHashCode(), Environment.NewLine);
                     }
 
