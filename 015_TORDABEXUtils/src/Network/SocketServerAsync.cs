@@ -189,7 +189,6 @@ namespace TORDABEX.Utils.Network
                 Socket listener = info.ListenerSocket;
                 LogDebug(string.Format("\tAcceptAsyncCallback started for socket {0}.{1}", info.LocalEndPoint, Environment.NewLine));
 
-                #region Original
                 byte[] buffer;
                 int bufferSize;
                 var state = new InfoDeUnCliente();
@@ -213,7 +212,6 @@ namespace TORDABEX.Utils.Network
                 NuevaConexion?.Invoke(remoteEndPoint);
 
                 state.thread.Start(remoteEndPoint);
-                #endregion
             }
             catch (Exception ex)
             {
