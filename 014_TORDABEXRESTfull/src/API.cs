@@ -93,8 +93,7 @@ namespace TORDABEX.RESTfull
         {
             // Outer braces are put around data that has none, so both "a:1" and "{a:1}" parse as
             // the same object.
-            var o = Generic.FromJson(data.StartsWith("{") ? data : "{" + data + "}");
-            return Response(myname, o);
+            return Response(myname, Generic.FromJson(data.StartsWith("{") ? data : "{" + data + "}"));
         }
 
         private HttpSelfHostConfiguration Config = null;
