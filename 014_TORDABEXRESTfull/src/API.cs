@@ -37,8 +37,8 @@ namespace TORDABEX.RESTfull
                 {
                     // Keys are stored lower-cased so lookup is case-insensitive; a later entry
                     // whose key differs only in case replaces the earlier one.
-                    if (Responsing.ContainsKey(q.Key.ToLower())) Responsing.Remove(q.Key.ToLower());
-                    Responsing.Add(q.Key.ToLower(), q.Value);
+                    if (Responses.ContainsKey(q.Key.ToLower())) Responses.Remove(q.Key.ToLower());
+                    Responses.Add(q.Key.ToLower(), q.Value);
                 }
             }
 
@@ -63,13 +63,13 @@ namespace TORDABEX.RESTfull
         /// <summary>
         /// List of posible callbacks for responses to the RESTfull API services
         /// </summary>
-        private static Dictionary<string, Action<Generic>> Responsing = new Dictionary<string, Action<Generic>>();
+        private static Dictionary<string, Action<Generic>> Responses = new Dictionary<string, Action<Generic>>();
 
         internal static HttpContent Response(string myname, Generic input)
         {
-            if (Responsing.ContainsKey(myname.ToLower()))
+            if (Responses.ContainsKey(myname.ToLower()))
             {
-                Responsing[myname.ToLower()]?.Invoke(input);
+                Responses[myname.ToLower()]?.Invoke(input);
                 // The callback reports its result by adding a "response" entry to the same input;
                 // without one only a fixed confirmation text is returned.
                 if (input.ContainsKey("response"))
@@ -104,7 +104,7 @@ namespace TORDABEX.RESTfull
         private void AddControllers(string rootname = "api")
         {
             //First we create a object for the operation
-            APIHandler ao = new APIHandler();
+            APIHandler apiHandler = new APIHandler();
 
             //Now create the route
             Config.Routes.MapHttpRoute(
@@ -114,7 +114,7 @@ namespace TORDABEX.RESTfull
                 constraints: null,
                 handler: HttpClientFactory.CreatePipeline(
                     innerHandler: new HttpControllerDispatcher(Config),
-                    handlers: new[] { ao })
+                    handlers: new[] { apiHandler })
             );
         }
     }
