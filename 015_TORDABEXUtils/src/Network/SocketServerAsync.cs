@@ -134,7 +134,7 @@ namespace TORDABEX.Utils.Network
 
                     foreach (var listenerSocket in listeners)
                     {
-                        var ar = listenerSocket.BeginAccept(AcceptAsyncCallback, new StateForAsyncCallbacks(listenerSocket));
+                        listenerSocket.BeginAccept(AcceptAsyncCallback, new StateForAsyncCallbacks(listenerSocket));
                         message += string.Format("\tSocket {0} is ready to accept connections (Hashcode: {1}).{2}", listenerSocket.LocalEndPoint, listenerSocket.GetHashCode(), Environment.NewLine);
                     }
 
@@ -189,7 +189,6 @@ namespace TORDABEX.Utils.Network
                 Socket listener = info.ListenerSocket;
                 LogDebug(string.Format("\tAcceptAsyncCallback started for socket {0}.{1}", info.LocalEndPoint, Environment.NewLine));
 
-                #region Original
                 byte[] buffer;
                 int bufferSize;
                 var state = new InfoDeUnCliente();
@@ -213,7 +212,6 @@ namespace TORDABEX.Utils.Network
                 NuevaConexion?.Invoke(remoteEndPoint);
 
                 state.thread.Start(remoteEndPoint);
-                #endregion
             }
             catch (Exception ex)
             {
