@@ -241,12 +241,12 @@ namespace TORDABEX.Grandstream.Dashboard.Installer.Steps
                                                                     GROUP BY Source, Message, CreateTime";
 
         /// <summary>
-        /// Despite its name, returnError is true on success. The first view that fails stops the
+        /// Returns true on success. The first view that fails stops the
         /// run and returns false. Views created before the failure stay in the database.
         /// </summary>
         internal override bool Install()
         {
-            bool returnError = false;
+            bool result = false;
 
             using (SqlConnection currentConnection = new SqlConnection(ConnectionString))
             {
@@ -259,76 +259,76 @@ namespace TORDABEX.Grandstream.Dashboard.Installer.Steps
 
                 try
                 {
-                    returnError = CreateView(currentConnection, ScriptAlarmsView);
-                    if (!returnError)
+                    result = CreateView(currentConnection, ScriptAlarmsView);
+                    if (!result)
                     {
-                        return returnError;
+                        return result;
                     }
 
-                    returnError = CreateView(currentConnection, ScriptEventsView);
-                    if (!returnError)
+                    result = CreateView(currentConnection, ScriptEventsView);
+                    if (!result)
                     {
-                        return returnError;
+                        return result;
                     }
 
-                    returnError = CreateView(currentConnection, ScriptCreateAttendTimeView);
-                    if (!returnError)
+                    result = CreateView(currentConnection, ScriptCreateAttendTimeView);
+                    if (!result)
                     {
-                        return returnError;
+                        return result;
                     }
 
-                    returnError = CreateView(currentConnection, ScriptCreateCallDurationView);
-                    if (!returnError)
+                    result = CreateView(currentConnection, ScriptCreateCallDurationView);
+                    if (!result)
                     {
-                        return returnError;
+                        return result;
                     }
 
-                    returnError = CreateView(currentConnection, ScriptCreateUnattendedCallsView);
-                    if (!returnError)
+                    result = CreateView(currentConnection, ScriptCreateUnattendedCallsView);
+                    if (!result)
                     {
-                        return returnError;
+                        return result;
                     }
 
-                    returnError = CreateView(currentConnection, ScriptCreateVoiceMailCallsView);
-                    if (!returnError)
+                    result = CreateView(currentConnection, ScriptCreateVoiceMailCallsView);
+                    if (!result)
                     {
-                        return returnError;
+                        return result;
                     }
 
-                    returnError = CreateView(currentConnection, ScriptCreateCallsDurationGraphView);
-                    if (!returnError)
+                    result = CreateView(currentConnection, ScriptCreateCallsDurationGraphView);
+                    if (!result)
                     {
-                        return returnError;
+                        return result;
                     }
 
-                    returnError = CreateView(currentConnection, ScriptCreateCallsCountGraphView);
-                    if (!returnError)
+                    result = CreateView(currentConnection, ScriptCreateCallsCountGraphView);
+                    if (!result)
                     {
-                        return returnError;
+                        return result;
                     }
 
-                    returnError = CreateView(currentConnection, ScriptCreateCallsDatesGraphView);
-                    if (!returnError)
+                    result = CreateView(currentConnection, ScriptCreateCallsDatesGraphView);
+                    if (!result)
                     {
-                        return returnError;
+                        return result;
                     }
 
-                    returnError = CreateView(currentConnection, ScriptZoneInhibitEventGraphView);
-                    if (!returnError)
+                    result = CreateView(currentConnection, ScriptZoneInhibitEventGraphView);
+                    if (!result)
                     {
-                        return returnError;
+                        return result;
                     }
 
-                    returnError = CreateView(currentConnection, ScriptZoneEventsGraphView);
-                    if (!returnError)
+                    result = CreateView(currentConnection, ScriptZoneEventsGraphView);
+                    if (!result)
                     {
-                        return returnError;
+                        return result;
                     }
 
-                    returnError = CreateView(currentConnection, ScriptPanelEventsGraphView);
-                    if (!returnError)
+                    result = CreateView(currentConnection, ScriptPanelEventsGraphView);
+                    if (!result)
                     {
-                        return returnError;
+                        return result;
                     }
                 }
                 finally
@@ -340,7 +340,7 @@ namespace TORDABEX.Grandstream.Dashboard.Installer.Steps
                 }
             }
 
-            return returnError;
+            return result;
         }
 
         /// <summary>
