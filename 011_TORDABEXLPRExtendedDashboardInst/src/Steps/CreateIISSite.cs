@@ -51,18 +51,18 @@ namespace TORDABEX.LPRExtended.Dashboard.Installer.Steps
 
                     // Uses the first site named "Default Web Site" or bound to port 80. If no such
                     // site exists, only the pool is created.
-                    var popSite = manager.Sites.FirstOrDefault(x => x.Name == "Default Web Site" || x.Bindings.Any(y => y.EndPoint.Port == 80));
-                    if (popSite != null)
+                    var defaultSite = manager.Sites.FirstOrDefault(x => x.Name == "Default Web Site" || x.Bindings.Any(y => y.EndPoint.Port == 80));
+                    if (defaultSite != null)
                     {
                         // The application is removed and added again, so its path always points at
                         // the current InstallPath.
-                        var popsiteApp = popSite.Applications.FirstOrDefault(x => x.Path == "/" + SiteName);
-                        if (popsiteApp != null)
+                        var existingApp = defaultSite.Applications.FirstOrDefault(x => x.Path == "/" + SiteName);
+                        if (existingApp != null)
                         {
-                            popSite.Applications.Remove(popsiteApp);
+                            defaultSite.Applications.Remove(existingApp);
                         }
 
-                        var app = popSite.Applications.Add("/" + SiteName, InstallPath);
+                        var app = defaultSite.Applications.Add("/" + SiteName, InstallPath);
                         app.ApplicationPoolName = appPool.Name;
                     }
 
@@ -96,13 +96,13 @@ namespace TORDABEX.LPRExtended.Dashboard.Installer.Steps
                         manager.ApplicationPools.Remove(siteAppPool);
                     }
 
-                    var popSite = manager.Sites.FirstOrDefault(x => x.Name == "Default Web Site" || x.Bindings.Any(y => y.EndPoint.Port == 80));
-                    if (popSite != null)
+                    var defaultSite = manager.Sites.FirstOrDefault(x => x.Name == "Default Web Site" || x.Bindings.Any(y => y.EndPoint.Port == 80));
+                    if (defaultSite != null)
                     {
-                        var popsiteApp = popSite.Applications.FirstOrDefault(x => x.Path == "/" + SiteName);
-                        if (popsiteApp != null)
+                        var existingApp = defaultSite.Applications.FirstOrDefault(x => x.Path == "/" + SiteName);
+                        if (existingApp != null)
                         {
-                            popSite.Applications.Remove(popsiteApp);
+                            defaultSite.Applications.Remove(existingApp);
                         }
                     }
 
