@@ -69,22 +69,19 @@ namespace TORDABEX.LPRExtended.Dashboard.Installer
                 }
 
                 SetupConnectionString();
-                var createPlateCountriesTable = new CreatePlateCountriesTable();
-                if (!createPlateCountriesTable.Install())
+                if (!new CreatePlateCountriesTable().Install())
                 {
                     throw new InstallException("Error creating plate countries table");
                 }
 
-                var createCountryNamesTable = new CreateCountryNamesTable();
-                if (!createCountryNamesTable.Install())
+                if (!new CreateCountryNamesTable().Install())
                 {
                     throw new InstallException("Error creating country names table");
                 }
 
                 // CreateEnclosureOccupancyFunction must return false from Install to stop the
                 // setup.
-                var createEnclosureOccupancyFunction = new CreateEnclosureOccupancyFunction();
-                if (!createEnclosureOccupancyFunction.Install())
+                if (!new CreateEnclosureOccupancyFunction().Install())
                 {
                     throw new InstallException("Error creating enclosure occupancy function");
                 }
