@@ -236,12 +236,12 @@ namespace TORDABEX.Intercom.API
                             this.PbxWebRequest.Method = "POST";
                             if (this.PbxWebRequest.GetRequestStream() != Stream.Null)
                             {
-                                using (StreamWriter _tempCode = new System.IO.StreamWriter(this.PbxWebRequest.GetRequestStream()))
+                                using (StreamWriter _writer = new System.IO.StreamWriter(this.PbxWebRequest.GetRequestStream()))
                                 {
-                                    if (this.PbxItemRequest != null && _tempCode != StreamWriter.Null)
+                                    if (this.PbxItemRequest != null && _writer != StreamWriter.Null)
                                     {
                                         this.JsonOutput += Newtonsoft.Json.JsonConvert.SerializeObject(this.PbxItemRequest);
-                                        _tempCode.Write(this.JsonOutput);
+                                        _writer.Write(this.JsonOutput);
                                     }
                                     else
                                     {
