@@ -1577,121 +1577,121 @@ namespace TORDABEX.Intercom.API
                 case PBXCommands.challenge:
                     if (_isRequest)
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((ChallengeRequest, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((ChallengeRequest, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     else
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((ChallengeResponse, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((ChallengeResponse, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     break;
                 case PBXCommands.login:
                     if (_isRequest)
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((LoginRequest, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((LoginRequest, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     else
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((LoginResponse, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((LoginResponse, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     break;
                 case PBXCommands.listPaginggroup:
                     if (_isRequest)
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((ListPaginggroupRequest, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((ListPaginggroupRequest, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     else
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((ListPaginggroupResponse, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((ListPaginggroupResponse, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     break;
                 case PBXCommands.listAccount:
                     if (_isRequest)
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((ListAccountRequest, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((ListAccountRequest, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     else
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((ListAccountResponse, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((ListAccountResponse, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     break;
                 case PBXCommands.getPaginggroup:
                     if (_isRequest)
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((GetPaginggroupRequest, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((GetPaginggroupRequest, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     else
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((GetPaginggroupResponse, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((GetPaginggroupResponse, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     break;
                 case PBXCommands.getSIPAccount:
                     if (_isRequest)
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((SIPAccountRequest, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((SIPAccountRequest, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     else
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((SIPAccountResponse, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((SIPAccountResponse, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     break;
                 case PBXCommands.dialExtension:
                     if (_isRequest)
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((DialExtensionRequest, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((DialExtensionRequest, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     else
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((DialExtensionResponse, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((DialExtensionResponse, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     break;
                 case PBXCommands.dialRinggroup:
                     if (_isRequest)
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((DialRinggroupRequest, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((DialRinggroupRequest, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     else
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((DialRinggroupResponse, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((DialRinggroupResponse, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     break;
                 case PBXCommands.listBridgedChannels:
                     if (_isRequest)
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((ListBridgedChannelsRequest, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((ListBridgedChannelsRequest, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     else
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((ListBridgedChannelsResponse, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((ListBridgedChannelsResponse, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     break;
                 case PBXCommands.listUnBridgedChannels:
                     if (_isRequest)
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((ListUnBridgedChannelsRequest, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((ListUnBridgedChannelsRequest, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     else
                     {
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((ListUnBridgedChannelsResponse, cert, chain, sslPolicyErrors) => { return false; }));
-                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((ListUnBridgedChannelsResponse, cert, chain, sslPolicyErrors) => { return true; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                        this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     }
                     break;
                 case PBXCommands.getSystemStatus: case PBXCommands.getSystemGeneralStatus: case PBXCommands.updateSIPAccount: case PBXCommands.listOutboundRoute:
@@ -1699,8 +1699,8 @@ namespace TORDABEX.Intercom.API
                 case PBXCommands.playPromptByOrg: case PBXCommands.Hangup: case PBXCommands.hold: case PBXCommands.unhold: case PBXCommands.dialOubound:
                 case PBXCommands.dialOutboundTwo: case PBXCommands.acceptCall: case PBXCommands.refuseCall: case PBXCommands.mute: case PBXCommands.unmute:
                 case PBXCommands.applyChanges: case PBXCommands.listExtensionGroup: case PBXCommands.listPinSets:
-                    this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((_itemRequest, cert, chain, sslPolicyErrors) => { return false; }));
-                    this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((_itemRequest, cert, chain, sslPolicyErrors) => { return true; }));
+                    this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback - ((sender, cert, chain, sslPolicyErrors) => { return false; }));
+                    this.PbxWebRequest.ServerCertificateValidationCallback = (this.PbxWebRequest.ServerCertificateValidationCallback + ((sender, cert, chain, sslPolicyErrors) => { return true; }));
                     break;
             }
         }
