@@ -109,7 +109,7 @@ namespace TORDABEX.Intercom.API
             int newPort;
             // A null, empty or non-numeric port falls back to 8089; e.g. "8089x" gives 8089, and
             // "443" gives 443.
-            this._Port = int.TryParse(port, out newPort) ? newPort : 8089;
+            this._Port = int.TryParse(port, out newPort) ? newPort : PBXIntercom._paramPort;
             this._Username = user;
             this._Password = password;
         }
