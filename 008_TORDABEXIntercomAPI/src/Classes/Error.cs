@@ -106,10 +106,10 @@ namespace TORDABEX.Intercom.API.Classes
                     {
                         break;
                     }
-                    error.Code = item.Key.ToString();
-                    error.Description = item.Value.ToString();
+                    error.Code = item.Key;
+                    error.Description = item.Value;
                     error.Language = "EN";
-                    error.InternalCode = item.Key.ToString();
+                    error.InternalCode = item.Key;
                     errors.Add(error);
                 }
             }
