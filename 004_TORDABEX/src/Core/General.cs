@@ -56,8 +56,8 @@ namespace TORDABEX.Core
                 // Saving first means a missing file turns into an empty JSON list instead of
                 // causing a read error.
                 if (!File.Exists(FileName)) { Save(); }
-                var head = File.ReadAllText(FileName);
-                Items = Globals.JsonListOf<T>(head);
+                var json = File.ReadAllText(FileName);
+                Items = Globals.JsonListOf<T>(json);
                 return true;
             }
             catch (Exception)

@@ -21,8 +21,8 @@ namespace TORDABEX.Core
             {
                 var uri = new Uri(tfsurl);
                 System.Threading.Thread.CurrentPrincipal = new System.Security.Principal.WindowsPrincipal(System.Security.Principal.WindowsIdentity.GetCurrent());
-                var cs = new Microsoft.VisualStudio.Services.Common.VssCredentials(new Microsoft.VisualStudio.Services.Common.WindowsCredential(new System.Net.NetworkCredential(user, password)));
-                return new TfsTeamProjectCollection(new Uri(tfsurl), cs);
+                var credentials = new Microsoft.VisualStudio.Services.Common.VssCredentials(new Microsoft.VisualStudio.Services.Common.WindowsCredential(new System.Net.NetworkCredential(user, password)));
+                return new TfsTeamProjectCollection(new Uri(tfsurl), credentials);
             }
             catch
             {
@@ -38,9 +38,9 @@ namespace TORDABEX.Core
             filepath = filepath.Replace("\\", "/");
             // The split is on the last '/', so "a/b/c.txt" gives path "a/b" and name "c.txt"; a
             // path with no '/' gives -1 and Substring throws.
-            var filename = filepath.LastIndexOf("/");
-            var name = filepath.Substring(filename).Trim('/');
-            var path = filepath.Substring(0, filename).Trim('/');
+            var lastslash = filepath.LastIndexOf("/");
+            var name = filepath.Substring(lastslash).Trim('/');
+            var path = filepath.Substring(0, lastslash).Trim('/');
             // Path.Combine joins with '\' on Windows, so "a/b" and "c.txt" become "a/b\c.txt"
             // under "$/"; the server item query must accept that separator.
             var combined = Path.Combine(path, name);
@@ -53,9 +53,9 @@ namespace TORDABEX.Core
         public static bool Commit(TfsTeamProjectCollection tfs, string filepath, string content, string comment = "Programatically commited", bool resolveconflicts = false)
         {
             filepath = filepath.Replace("\\", "/");
-            var filename = filepath.LastIndexOf("/");
-            var name = filepath.Substring(filename).Trim('/');
-            var path = filepath.Substring(0, filename).Trim('/');
+            var lastslash = filepath.LastIndexOf("/");
+            var name = filepath.Substring(lastslash).Trim('/');
+            var path = filepath.Substring(0, lastslash).Trim('/');
             var combined = "$/" + Path.Combine(path, name);
             var vcs = tfs.GetService(typeof(VersionControlServer)) as VersionControlServer;
             // The workspace is looked up by the machine name, so every commit from the same
@@ -130,16 +130,16 @@ namespace TORDABEX.Core
                         c.Resolution = Resolution.AcceptYours;
                         ws.ResolveConflict(c);
                     }
-                    var pds = ws.GetPendingChanges();
+                    var pendingChanges = ws.GetPendingChanges();
                     // Every pending change in the workspace is checked in, not just this file, so
                     // leftovers from earlier calls go in with this comment.
-                    if (pds.Count() > 0) ws.CheckIn(pds, comment);
+                    if (pendingChanges.Count() > 0) ws.CheckIn(pendingChanges, comment);
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                Globals.Print(ex2.ToString(), ConsoleColor.Black, ConsoleColor.Black);
-                Logger.LogError(typeof(TFS), ex2.ToString());
+                Globals.Print(ex.ToString(), ConsoleColor.Black, ConsoleColor.Black);
+                Logger.LogError(typeof(TFS), ex.ToString());
                 return null;
             }
             return ws;

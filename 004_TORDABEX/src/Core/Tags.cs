@@ -19,7 +19,7 @@ namespace TORDABEX.Core
         {
             // Plain substring removal, so removing "Alarm" would also cut it out of a longer tag.
             // Each double space left behind is reduced to one.
-            foreach (string T in tags) source = source.Replace(T.Trim(), "").Replace("  ", " ").Trim();
+            foreach (string tag in tags) source = source.Replace(tag.Trim(), "").Replace("  ", " ").Trim();
 
             return source;
         }

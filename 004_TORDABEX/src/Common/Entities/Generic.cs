@@ -442,9 +442,9 @@ namespace TORDABEX.Common.Entities
                     {
                         if (pair.Value.GetType() == typeof(Generic))
                         {
-                            var ckeyvaluepair = (Generic)pair.Value;
-                            bool casae = ckeyvaluepair.All(a => ((Generic)x.Value).ContainsKey(a.Key));
-                            if (casae)
+                            var pairvalue = (Generic)pair.Value;
+                            bool containsall = pairvalue.All(a => ((Generic)x.Value).ContainsKey(a.Key));
+                            if (containsall)
                                 return true;
                             return false;
                         }
@@ -567,16 +567,16 @@ namespace TORDABEX.Common.Entities
                 // "list[3]" becomes "list"; a path with no '[' stays the same.
                 string revpath = new string((path.ToArray().Reverse()).ToArray());
                 revpath = revpath.Substring(revpath.IndexOf('[') + 1);
-                string revpath2 = new string((revpath.ToArray().Reverse()).ToArray());
-                if (ContainsKey(revpath2))
+                string listkey = new string((revpath.ToArray().Reverse()).ToArray());
+                if (ContainsKey(listkey))
                 {
                     if (path.Contains("["))
                     {
                         int lisitem = Int32.Parse(path.Substring(path.IndexOf("[") + 1).TrimEnd(']'));
-                        if (lisitem > -1 && this[revpath2] != null && this[revpath2].GetType().Name.ToLower().StartsWith("list"))
+                        if (lisitem > -1 && this[listkey] != null && this[listkey].GetType().Name.ToLower().StartsWith("list"))
                         {
-                            if (((dynamic)this[revpath2]).Count > lisitem)
-                                return ((dynamic)this[revpath2])[lisitem];
+                            if (((dynamic)this[listkey]).Count > lisitem)
+                                return ((dynamic)this[listkey])[lisitem];
                         }
                     }
                     // The result is the matching KeyValuePair, not the bare value. With no
@@ -1096,8 +1096,8 @@ namespace TORDABEX.Common.Entities
             {
                 if (depth.Value.GetType() == typeof(Generic))
                 {
-                    int column1 = prevs.Count;
-                    pagedata[row, hierarchy[column1]].SetValue(depth.Key);
+                    int depthcolumn = prevs.Count;
+                    pagedata[row, hierarchy[depthcolumn]].SetValue(depth.Key);
                     prevs.Add(depth.Key);
                     SetRows(sheet, depth.Value as Generic, row, hierarchy, leaf, prevs);
                 }
@@ -1203,8 +1203,8 @@ namespace TORDABEX.Common.Entities
                     }
                     else
                     {
-                        var t2value = FromType(item.FieldType);
-                        outvalue.Add(item.Name, t2value);
+                        var nested = FromType(item.FieldType);
+                        outvalue.Add(item.Name, nested);
                     }
                 }
 

@@ -113,15 +113,15 @@ namespace TORDABEX.Core.Entities
                 {
                   List<object> items = new List<object>();
 
-                    foreach (JToken vValue in (JArray)jp.Value)
+                    foreach (JToken element in (JArray)jp.Value)
                     {
                         // Array elements that have child values become nested records, and scalars
                         // become plain objects. For example, [1, {"a":2}] gives a list holding 1
                         // as a long and a record with a=2.
-                        if (vValue.HasValues)
-                            items.Add(new Archetype(vValue));
+                        if (element.HasValues)
+                            items.Add(new Archetype(element));
                         else
-                            items.Add(vValue.ToObject<object>());
+                            items.Add(element.ToObject<object>());
                     }
 
                     this.Set(jp.Name, items);

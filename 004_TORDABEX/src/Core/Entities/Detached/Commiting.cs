@@ -24,13 +24,13 @@ namespace TORDABEX.Core.Entities.Detached
         /// </summary>
         public ElegibleAction Commits(List<string> values)
         {
-            Func<List<string>, bool> h = (a) => true;
+            Func<List<string>, bool> accepts = (a) => true;
             // Otherwise every selected value must be listed; an empty selection still passes
             // because All is true on empty.
             if (Inputables.Count() != 0)
-                h = (a) => a.All(b => Inputables.Contains(b));
+                accepts = (a) => a.All(b => Inputables.Contains(b));
 
-            if (h(values))
+            if (accepts(values))
                 return (Me);
 
             return (null);

@@ -21,11 +21,11 @@ namespace TORDABEX.Core.Entities.Detached
         /// Checks the root first, then searches the step graph; null when nothing matches. Throws
         /// if Action is null.
         /// </summary>
-        internal ElegibleAction GetAction(string v)
+        internal ElegibleAction GetAction(string name)
         {
-            if (Action.Name == v)
+            if (Action.Name == name)
                 return (Action);
-            return Action.FindAction(v, new List<string>());
+            return Action.FindAction(name, new List<string>());
         }
     }
 }

@@ -37,13 +37,13 @@ namespace TORDABEX.Core.Entities.Detached
         {
             get
             {
-                string rv = "";
+                string text = "";
                 foreach (var r in Records.OrderBy(f => f.RecordStamp))
                 {
-                    rv += " >> " + r.Title + ": {" + string.Join(" | ", r.Selections.Select(o => o.Caption).ToList()) + "}";
+                    text += " >> " + r.Title + ": {" + string.Join(" | ", r.Selections.Select(o => o.Caption).ToList()) + "}";
 
                 }
-                return (rv);
+                return (text);
             }
         }
 

@@ -62,27 +62,27 @@ namespace TORDABEX.Core.Entities.Presentation
 				}
 			}
 			inputs.Add(ItemsKey, items);
-			Dictionary<string, object> dictionary = Globals.ExecuteCode(Snippet, inputs);
-			if (dictionary.ContainsKey("ERRORS"))
+			Dictionary<string, object> result = Globals.ExecuteCode(Snippet, inputs);
+			if (result.ContainsKey("ERRORS"))
 			{
-				foreach (string item2 in (List<string>)dictionary["ERRORS"])
+				foreach (string error in (List<string>)result["ERRORS"])
 				{
-					Utils.Logger.LogWarning(GetType(), item2);
+					Utils.Logger.LogWarning(GetType(), error);
 				}
 			}
 			// If the script leaves no ItemsKey in its result, the untouched input list is
 			// returned.
-			if (!dictionary.ContainsKey(ItemsKey))
+			if (!result.ContainsKey(ItemsKey))
 			{
 				return (List<T>)inputs[ItemsKey];
 			}
-			dynamic obj2 = dictionary[ItemsKey];
+			dynamic returnedItems = result[ItemsKey];
 			List<T> list = new List<T>();
 			// Each returned element is converted to T at run time. An element that is not a T
 			// throws here.
-			foreach (dynamic item3 in obj2)
+			foreach (dynamic returnedItem in returnedItems)
 			{
-				list.Add(item3);
+				list.Add(returnedItem);
 			}
 			return list;
 		}

@@ -125,9 +125,9 @@ namespace TORDABEX.Core.Entities.Users
             using (HashAlgorithm algorithm = SHA256.Create())
             {
                 byte[] plainBytes = Encoding.UTF8.GetBytes(plainPassword);
-                byte[] encryptedStr = algorithm.ComputeHash(plainBytes);
+                byte[] hashBytes = algorithm.ComputeHash(plainBytes);
                 algorithm.Clear();
-                return Convert.ToBase64String(encryptedStr);
+                return Convert.ToBase64String(hashBytes);
             }
         }
 
