@@ -48,7 +48,7 @@ namespace TORDABEX.Core
         /// <summary>
         /// Static, so the accept and connect callbacks of every instance run one at a time.
         /// </summary>
-        private static object thread = new object();
+        private static object connectionLock = new object();
         /// <summary>
         /// True while a callback owns a connection. The listen loops spin without waiting while it
         /// is set.
@@ -263,7 +263,7 @@ namespace TORDABEX.Core
         {
             try
             {
-                lock (thread)
+                lock (connectionLock)
                 {
                     skipListening = true;
                     // Signalled first so the outer loop moves on. skipListening, set just above,
@@ -313,7 +313,7 @@ namespace TORDABEX.Core
         {
             try
             {
-                lock (thread)
+                lock (connectionLock)
                 {
                     skipListening = true;
                     MainTask.Set();
@@ -434,7 +434,7 @@ namespace TORDABEX.Core
         /// </summary>
         public Action<Transmission> GetParser(Action<Transmission> parser = null, params string[] pars)
         {
-            Action<Transmission> padre = delegate (Transmission trans)
+            Action<Transmission> defaultParser = delegate (Transmission trans)
             {
                 if (trans.Data == (string)Input.Get("EndCommand", null)) { Done = true; }
                 else if (Input.ContainsKey(trans.Data))
@@ -448,7 +448,7 @@ namespace TORDABEX.Core
                 return;
             };
             if (parser == null) parser = Parser;
-            return parser == null ? padre : parser;
+            return parser == null ? defaultParser : parser;
         }
         public string Send(string dataout, int timeout = 30000, bool close = false)
         {

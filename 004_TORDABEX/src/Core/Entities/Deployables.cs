@@ -102,14 +102,14 @@ namespace TORDABEX.Core.Entities
         /// Records that ParserFile has been loaded into Globals.Snippets, so GetArchetypes loads it
         /// only once per instance. Get and Set reload it on every call.
         /// </summary>
-        private bool Yield= false;
+        private bool SnippetsLoaded= false;
         public string GetArchetypes()
         {
             List<string> archtypes = new List<string>();
-            if (!Yield)
+            if (!SnippetsLoaded)
             {
                 Globals.LoadSnippetsFromFile(ParserFile);
-				Yield = true;
+				SnippetsLoaded = true;
             }
             // Scans every loaded snippet, not only those from ParserFile, so another parser's
             // earlier load can add names here.
@@ -178,7 +178,7 @@ namespace TORDABEX.Core.Entities
             }
 
             Globals.LoadSnippetsFromFile(ParserFile);
-            Yield = true;
+            SnippetsLoaded = true;
             resultParams.Add("data", data);
 			result = Globals.ExecuteCode(GetMethod, resultParams);
 
@@ -259,7 +259,7 @@ namespace TORDABEX.Core.Entities
 			try
             {
 	            Globals.LoadSnippetsFromFile(ParserFile);
-	            Yield = true;
+	            SnippetsLoaded = true;
 	            // Add writes into the caller's Generic; a second Set with the same input may fail
 	            // if Add rejects duplicate keys.
 	            input.Add("this", this);
