@@ -418,7 +418,7 @@ namespace TORDABEX.Common.Entities
 
                     if (value.ToString() != "")
                     {
-                        return (string)value;
+                        return value;
                     }
 
                 }

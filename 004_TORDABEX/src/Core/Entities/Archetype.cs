@@ -96,7 +96,7 @@ namespace TORDABEX.Core.Entities
             if(token.Type == JTokenType.Guid)
             {
                 // A Guid token supplies only the identifier. No entries are added.
-                this.Id = new Guid(((object)token).ToString());
+                this.Id = new Guid(token.ToString());
             }
             else
             {
@@ -249,7 +249,7 @@ namespace TORDABEX.Core.Entities
                 if (item.Value is Archetype && this[item.Key] is Archetype)
                 {
                     // A nested record is compared recursively instead of by reference.
-                    if ((bool?)((Archetype)this[item.Key]).Matches((Archetype)item.Value) == false)
+                    if (((Archetype)this[item.Key]).Matches((Archetype)item.Value) == false)
                         return false;
                     continue;
                 }
