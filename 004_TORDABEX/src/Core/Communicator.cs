@@ -106,8 +106,7 @@ namespace TORDABEX.Core
         {
             continueListening = false;
             Listener?.Close();
-            bool Closing = Close(Port);
-            if (Closing) Globals.Log("Socket closed", Input);
+            if (Close(Port)) Globals.Log("Socket closed", Input);
             else
                 Globals.Log("Socket error closing", Input);
         }

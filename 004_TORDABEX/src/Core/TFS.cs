@@ -47,8 +47,7 @@ namespace TORDABEX.Core
             var vcs = tfs.GetService(typeof(VersionControlServer)) as VersionControlServer;
             // RecursionType.None asks only for the exact item, so the result is null when the file
             // is absent.
-            var item = vcs.GetItems(String.Format("$/{0}", combined), RecursionType.None).Items.FirstOrDefault();
-            return item;
+            return vcs.GetItems(String.Format("$/{0}", combined), RecursionType.None).Items.FirstOrDefault();
         }
         public static bool Commit(TfsTeamProjectCollection tfs, string filepath, string content, string comment = "Programatically commited", bool resolveconflicts = false)
         {
@@ -204,9 +203,7 @@ namespace TORDABEX.Core
             string password = parameters.Where(x => x.Key == "tfspass").FirstOrDefault().Value;
             // Connect returns null on any failure, so callers receive null here instead of an
             // exception.
-            var tfs = TFS.Connect(connectTo, user, password);
-
-            return tfs;
+            return TFS.Connect(connectTo, user, password);
         }
         public static string GetFromTFS(
             Generic input, 

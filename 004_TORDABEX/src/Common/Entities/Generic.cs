@@ -350,8 +350,7 @@ namespace TORDABEX.Common.Entities
         {
             // Keys are lowercased. Two keys that differ only by casing throw a duplicate-key
             // error, and a value not of type T throws on the cast.
-            var values = this.ToDictionary(entry => entry.Key.ToLower(), entry => (T)entry.Value);
-            return values;
+            return this.ToDictionary(entry => entry.Key.ToLower(), entry => (T)entry.Value);
         }
 
         /// <summary>
@@ -359,8 +358,7 @@ namespace TORDABEX.Common.Entities
         /// </summary>
         public Dictionary<string, object> ToBase()
         {
-            var values = this.ToDictionary(entry => entry.Key, entry => entry.Value);
-            return values;
+            return this.ToDictionary(entry => entry.Key, entry => entry.Value);
         }
 
         /// <summary>
@@ -582,7 +580,7 @@ namespace TORDABEX.Common.Entities
                     // The result is the matching KeyValuePair, not the bare value. With no
                     // exact-case match it is default(KeyValuePair), not null. Callers unwrap pairs
                     // because of this.
-                    return this.Where(x => { var kv = x; return kv.Key == path; }).FirstOrDefault();
+                    return this.Where(x => x.Key == path).FirstOrDefault();
 
                 }
                 return null;
@@ -852,8 +850,7 @@ namespace TORDABEX.Common.Entities
                 // Appending '|' makes a top-level path resolve to its own key, so its Find result,
                 // the pair, is returned as its parent.
                 if (!path.Contains("|")) path += "|";
-                var outvalue = this.Find(path.Substring(0, path.LastIndexOf('|')));
-                return outvalue;
+                return this.Find(path.Substring(0, path.LastIndexOf('|')));
             }
             catch
             {

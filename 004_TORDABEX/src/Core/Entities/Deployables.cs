@@ -125,8 +125,7 @@ namespace TORDABEX.Core.Entities
 			}
             // Returns a comma-joined list of names, for example "A,B", or an empty string when no
             // type has the attribute.
-            var result= string.Join(",",archtypes);
-			return result;
+            return string.Join(",",archtypes);
 
         }
         public Generic Get(List<Parameter> parameters)
@@ -134,8 +133,7 @@ namespace TORDABEX.Core.Entities
 	        if (parameters == null) return Get();
 	        // Value.ToString() throws when a parameter's Value is null.
 	        var list = parameters.Select(m => new KeyValuePair<string, string>(m.Key, m.Value.ToString())).ToList();
-	        var result = Get(list);
-	        return result;
+	        return Get(list);
         }
         public Generic Get(List<KeyValuePair<string, string>> parameters = null)
         {
@@ -227,8 +225,7 @@ namespace TORDABEX.Core.Entities
 	            }
 			}
 
-			var filein= new FileInfo(path );
-			return filein;
+			return new FileInfo(path);
         }
         private static bool IsInsideFolder(string folder, string path)
         {
@@ -251,8 +248,7 @@ namespace TORDABEX.Core.Entities
 	        // Value.ToString() throws when a parameter's Value is null.
 	        if (parameters == null) return Set(input);
 	        var list = parameters.Select(m => new KeyValuePair<string, string>(m.Key, m.Value.ToString())).ToList();
-	        var result = Set(input,list);
-	        return result;
+	        return Set(input,list);
         }
         public bool Set(Generic input, List<KeyValuePair<string, string>> parameters=null)
         {

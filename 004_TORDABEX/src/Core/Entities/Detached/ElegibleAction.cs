@@ -53,9 +53,7 @@ namespace TORDABEX.Core.Entities.Detached
             if (this.Name == name)
                 return this;
 
-            var sub = Commitings.Select(c => c.Me.FindAction(name, stack)).Where(a => a != null).FirstOrDefault();
-
-            return sub;
+            return Commitings.Select(c => c.Me.FindAction(name, stack)).Where(a => a != null).FirstOrDefault();
         }
     }
 }
