@@ -31,10 +31,10 @@ namespace TORDABEX.Services
                 netTcpBinding.ReceiveTimeout        = new System.TimeSpan(0,  1, 0);
                 netTcpBinding.SendTimeout           = new System.TimeSpan(0,  1, 0);
 
-                // 2147483647 is int.MaxValue, so buffer pool and message size are effectively
+                // At int.MaxValue, the buffer pool and message size are effectively
                 // unbounded.
-                netTcpBinding.MaxBufferPoolSize     = 2147483647;
-                netTcpBinding.MaxReceivedMessageSize= 2147483647;
+                netTcpBinding.MaxBufferPoolSize     = int.MaxValue;
+                netTcpBinding.MaxReceivedMessageSize= int.MaxValue;
 
                 nettcp_bindings.Bindings.Add(netTcpBinding);
             }
