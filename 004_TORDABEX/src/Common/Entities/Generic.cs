@@ -57,15 +57,15 @@ namespace TORDABEX.Common.Entities
                     {
                         // The masters must hold a Generic under that key. A missing key gives null
                         // and Clone throws; a value of another type makes the cast throw.
-                        Generic possibly = ((Generic)masters.Get(value.Key)).Clone();
+                        Generic inherited = ((Generic)masters.Get(value.Key)).Clone();
                         // The copied master is resolved against the masters again, so placeholders
                         // inside it are expanded too. A placeholder that leads back to itself
                         // recurses without end.
-                        possibly = possibly.InheritsFrom(masters);
+                        inherited = inherited.InheritsFrom(masters);
                         // The resolved entries are copied flat into the result in place of the
                         // placeholder key, not nested under it. With this = {a:{}} and masters =
                         // {a:{x:1}}, the result is {x:1}.
-                        foreach (var item in possibly)
+                        foreach (var item in inherited)
                         {
                             outvalue.Add(item.Key, item.Value);
                         }
@@ -524,16 +524,16 @@ namespace TORDABEX.Common.Entities
                 {
                     return Find(path.Substring(5));
                 }
-                var nextask = path.Split('|')[0];
+                var firstkey = path.Split('|')[0];
                 int lisitem = -1;
-                if (nextask.Contains("["))
+                if (firstkey.Contains("["))
                 {
                     // Only the key part before '[' is looked up. Int32.Parse throws on an index
                     // that is not a number.
-                    lisitem = Int32.Parse(nextask.Substring(nextask.IndexOf("[") + 1).TrimEnd(']'));
-                    nextask = nextask.Split('[')[0];
+                    lisitem = Int32.Parse(firstkey.Substring(firstkey.IndexOf("[") + 1).TrimEnd(']'));
+                    firstkey = firstkey.Split('[')[0];
                 }
-                if (!ContainsKey(nextask))
+                if (!ContainsKey(firstkey))
                 {
                     // When the first segment is not a key, the whole path is tried as a literal
                     // key, for keys that themselves contain '|'.
@@ -542,7 +542,7 @@ namespace TORDABEX.Common.Entities
                 }
                 else
                 {
-                    var child = this[nextask];
+                    var child = this[firstkey];
                     if (lisitem > -1 && child != null && child.GetType().Name.ToLower().StartsWith("list"))
                     {
                         // An index past the end leaves the child as the whole list; since that is
@@ -552,9 +552,9 @@ namespace TORDABEX.Common.Entities
                     }
                     if (child?.GetType() == typeof(Generic))
                     {
-                        if (path.Length - nextask.Length > 1) depht++;
-                        var nexttask = path.Substring(path.IndexOf('|') + 1);
-                        return ((Generic)child).Find(nexttask);
+                        if (path.Length - firstkey.Length > 1) depht++;
+                        var restpath = path.Substring(path.IndexOf('|') + 1);
+                        return ((Generic)child).Find(restpath);
                     }
                     return null;
                 }
