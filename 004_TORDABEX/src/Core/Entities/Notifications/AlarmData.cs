@@ -104,17 +104,14 @@ namespace TORDABEX.Core.Entities.Notifications
         {
             get
             {
-                bool hasphoto;
                 // Checked on every call; a photo file on the NAS counts even when ImageId is zero.
                 if(File.Exists(Globals.MySetting("NAS") + "\\Photos\\pic" + this.Notification.Id.ToString("N")+"_1.jpg"))
                 {
-                    hasphoto = true;
-                    return hasphoto;
+                    return true;
                 }
 
                 // Otherwise a positive ImageId means a stored image exists.
-                hasphoto = (this.Notification.ImageId > 0);
-                return hasphoto;
+                return (this.Notification.ImageId > 0);
 
             }
         }
