@@ -102,14 +102,14 @@ namespace TORDABEX.Core.Entities
         /// Records that ParserFile has been loaded into Globals.Snippets, so GetArchetypes loads it
         /// only once per instance. Get and Set reload it on every call.
         /// </summary>
-        private bool Yield= false;
+        private bool SnippetsLoaded= false;
         public string GetArchetypes()
         {
             List<string> archtypes = new List<string>();
-            if (!Yield)
+            if (!SnippetsLoaded)
             {
                 Globals.LoadSnippetsFromFile(ParserFile);
-				Yield = true;
+				SnippetsLoaded = true;
             }
             // Scans every loaded snippet, not only those from ParserFile, so another parser's
             // earlier load can add names here.
@@ -125,8 +125,7 @@ namespace TORDABEX.Core.Entities
 			}
             // Returns a comma-joined list of names, for example "A,B", or an empty string when no
             // type has the attribute.
-            var result= string.Join(",",archtypes);
-			return result;
+            return string.Join(",",archtypes);
 
         }
         public Generic Get(List<Parameter> parameters)
@@ -134,8 +133,7 @@ namespace TORDABEX.Core.Entities
 	        if (parameters == null) return Get();
 	        // Value.ToString() throws when a parameter's Value is null.
 	        var list = parameters.Select(m => new KeyValuePair<string, string>(m.Key, m.Value.ToString())).ToList();
-	        var result = Get(list);
-	        return result;
+	        return Get(list);
         }
         public Generic Get(List<KeyValuePair<string, string>> parameters = null)
         {
@@ -178,7 +176,7 @@ namespace TORDABEX.Core.Entities
             }
 
             Globals.LoadSnippetsFromFile(ParserFile);
-            Yield = true;
+            SnippetsLoaded = true;
             resultParams.Add("data", data);
 			result = Globals.ExecuteCode(GetMethod, resultParams);
 
@@ -227,8 +225,7 @@ namespace TORDABEX.Core.Entities
 	            }
 			}
 
-			var filein= new FileInfo(path );
-			return filein;
+			return new FileInfo(path);
         }
         private static bool IsInsideFolder(string folder, string path)
         {
@@ -251,15 +248,14 @@ namespace TORDABEX.Core.Entities
 	        // Value.ToString() throws when a parameter's Value is null.
 	        if (parameters == null) return Set(input);
 	        var list = parameters.Select(m => new KeyValuePair<string, string>(m.Key, m.Value.ToString())).ToList();
-	        var result = Set(input,list);
-	        return result;
+	        return Set(input,list);
         }
         public bool Set(Generic input, List<KeyValuePair<string, string>> parameters=null)
         {
 			try
             {
 	            Globals.LoadSnippetsFromFile(ParserFile);
-	            Yield = true;
+	            SnippetsLoaded = true;
 	            // Add writes into the caller's Generic; a second Set with the same input may fail
 	            // if Add rejects duplicate keys.
 	            input.Add("this", this);

@@ -57,15 +57,15 @@ namespace TORDABEX.Common.Entities
                     {
                         // The masters must hold a Generic under that key. A missing key gives null
                         // and Clone throws; a value of another type makes the cast throw.
-                        Generic possibly = ((Generic)masters.Get(value.Key)).Clone();
+                        Generic inherited = ((Generic)masters.Get(value.Key)).Clone();
                         // The copied master is resolved against the masters again, so placeholders
                         // inside it are expanded too. A placeholder that leads back to itself
                         // recurses without end.
-                        possibly = possibly.InheritsFrom(masters);
+                        inherited = inherited.InheritsFrom(masters);
                         // The resolved entries are copied flat into the result in place of the
                         // placeholder key, not nested under it. With this = {a:{}} and masters =
                         // {a:{x:1}}, the result is {x:1}.
-                        foreach (var item in possibly)
+                        foreach (var item in inherited)
                         {
                             outvalue.Add(item.Key, item.Value);
                         }
@@ -350,8 +350,7 @@ namespace TORDABEX.Common.Entities
         {
             // Keys are lowercased. Two keys that differ only by casing throw a duplicate-key
             // error, and a value not of type T throws on the cast.
-            var values = this.ToDictionary(entry => entry.Key.ToLower(), entry => (T)entry.Value);
-            return values;
+            return this.ToDictionary(entry => entry.Key.ToLower(), entry => (T)entry.Value);
         }
 
         /// <summary>
@@ -359,8 +358,7 @@ namespace TORDABEX.Common.Entities
         /// </summary>
         public Dictionary<string, object> ToBase()
         {
-            var values = this.ToDictionary(entry => entry.Key, entry => entry.Value);
-            return values;
+            return this.ToDictionary(entry => entry.Key, entry => entry.Value);
         }
 
         /// <summary>
@@ -418,7 +416,7 @@ namespace TORDABEX.Common.Entities
 
                     if (value.ToString() != "")
                     {
-                        return (string)value;
+                        return value;
                     }
 
                 }
@@ -442,9 +440,9 @@ namespace TORDABEX.Common.Entities
                     {
                         if (pair.Value.GetType() == typeof(Generic))
                         {
-                            var ckeyvaluepair = (Generic)pair.Value;
-                            bool casae = ckeyvaluepair.All(a => ((Generic)x.Value).ContainsKey(a.Key));
-                            if (casae)
+                            var pairvalue = (Generic)pair.Value;
+                            bool containsall = pairvalue.All(a => ((Generic)x.Value).ContainsKey(a.Key));
+                            if (containsall)
                                 return true;
                             return false;
                         }
@@ -526,16 +524,16 @@ namespace TORDABEX.Common.Entities
                 {
                     return Find(path.Substring(5));
                 }
-                var nextask = path.Split('|')[0];
+                var firstkey = path.Split('|')[0];
                 int lisitem = -1;
-                if (nextask.Contains("["))
+                if (firstkey.Contains("["))
                 {
                     // Only the key part before '[' is looked up. Int32.Parse throws on an index
                     // that is not a number.
-                    lisitem = Int32.Parse(nextask.Substring(nextask.IndexOf("[") + 1).TrimEnd(']'));
-                    nextask = nextask.Split('[')[0];
+                    lisitem = Int32.Parse(firstkey.Substring(firstkey.IndexOf("[") + 1).TrimEnd(']'));
+                    firstkey = firstkey.Split('[')[0];
                 }
-                if (!ContainsKey(nextask))
+                if (!ContainsKey(firstkey))
                 {
                     // When the first segment is not a key, the whole path is tried as a literal
                     // key, for keys that themselves contain '|'.
@@ -544,7 +542,7 @@ namespace TORDABEX.Common.Entities
                 }
                 else
                 {
-                    var child = this[nextask];
+                    var child = this[firstkey];
                     if (lisitem > -1 && child != null && child.GetType().Name.ToLower().StartsWith("list"))
                     {
                         // An index past the end leaves the child as the whole list; since that is
@@ -554,9 +552,9 @@ namespace TORDABEX.Common.Entities
                     }
                     if (child?.GetType() == typeof(Generic))
                     {
-                        if (path.Length - nextask.Length > 1) depht++;
-                        var nexttask = path.Substring(path.IndexOf('|') + 1);
-                        return ((Generic)child).Find(nexttask);
+                        if (path.Length - firstkey.Length > 1) depht++;
+                        var restpath = path.Substring(path.IndexOf('|') + 1);
+                        return ((Generic)child).Find(restpath);
                     }
                     return null;
                 }
@@ -567,22 +565,22 @@ namespace TORDABEX.Common.Entities
                 // "list[3]" becomes "list"; a path with no '[' stays the same.
                 string revpath = new string((path.ToArray().Reverse()).ToArray());
                 revpath = revpath.Substring(revpath.IndexOf('[') + 1);
-                string revpath2 = new string((revpath.ToArray().Reverse()).ToArray());
-                if (ContainsKey(revpath2))
+                string listkey = new string((revpath.ToArray().Reverse()).ToArray());
+                if (ContainsKey(listkey))
                 {
                     if (path.Contains("["))
                     {
                         int lisitem = Int32.Parse(path.Substring(path.IndexOf("[") + 1).TrimEnd(']'));
-                        if (lisitem > -1 && this[revpath2] != null && this[revpath2].GetType().Name.ToLower().StartsWith("list"))
+                        if (lisitem > -1 && this[listkey] != null && this[listkey].GetType().Name.ToLower().StartsWith("list"))
                         {
-                            if (((dynamic)this[revpath2]).Count > lisitem)
-                                return ((dynamic)this[revpath2])[lisitem];
+                            if (((dynamic)this[listkey]).Count > lisitem)
+                                return ((dynamic)this[listkey])[lisitem];
                         }
                     }
                     // The result is the matching KeyValuePair, not the bare value. With no
                     // exact-case match it is default(KeyValuePair), not null. Callers unwrap pairs
                     // because of this.
-                    return this.Where(x => { var kv = x; return kv.Key == path; }).FirstOrDefault();
+                    return this.Where(x => x.Key == path).FirstOrDefault();
 
                 }
                 return null;
@@ -852,8 +850,7 @@ namespace TORDABEX.Common.Entities
                 // Appending '|' makes a top-level path resolve to its own key, so its Find result,
                 // the pair, is returned as its parent.
                 if (!path.Contains("|")) path += "|";
-                var outvalue = this.Find(path.Substring(0, path.LastIndexOf('|')));
-                return outvalue;
+                return this.Find(path.Substring(0, path.LastIndexOf('|')));
             }
             catch
             {
@@ -1096,8 +1093,8 @@ namespace TORDABEX.Common.Entities
             {
                 if (depth.Value.GetType() == typeof(Generic))
                 {
-                    int column1 = prevs.Count;
-                    pagedata[row, hierarchy[column1]].SetValue(depth.Key);
+                    int depthcolumn = prevs.Count;
+                    pagedata[row, hierarchy[depthcolumn]].SetValue(depth.Key);
                     prevs.Add(depth.Key);
                     SetRows(sheet, depth.Value as Generic, row, hierarchy, leaf, prevs);
                 }
@@ -1203,8 +1200,8 @@ namespace TORDABEX.Common.Entities
                     }
                     else
                     {
-                        var t2value = FromType(item.FieldType);
-                        outvalue.Add(item.Name, t2value);
+                        var nested = FromType(item.FieldType);
+                        outvalue.Add(item.Name, nested);
                     }
                 }
 
