@@ -87,7 +87,7 @@ namespace TORDABEX.PluginBase
         public static string ALARM_HEADER_TYPE { get; set; }
         private const string LOCATION = "EventManager";
         private static MessageCommunication _messageCommunication;
-        private static Action<Message, FQID, FQID> _eventor;
+        private static Action<Message, FQID, FQID> _handler;
 
         /// <summary>
         /// Alarm state value that counts as closed; any other state keeps an item's alarm icon.
@@ -99,7 +99,7 @@ namespace TORDABEX.PluginBase
         /// the default one restores default icons once an item has no open alarms.
         /// </summary>
         public static void HandleEvents(Action<Message, FQID, FQID> handler = null) {
-            Action<Message, FQID, FQID> eventor = ((Message m, FQID s, FQID t) => {
+            Action<Message, FQID, FQID> defaultHandler = ((Message m, FQID s, FQID t) => {
                 try
                 {
                     //Handle my events
@@ -128,13 +128,13 @@ namespace TORDABEX.PluginBase
 
                                 // The parent keeps its icon while it, or any of its children,
                                 // still has an open alarm.
-                                var parentn = myitem.GetParent();
-                                if (parentn != null)
+                                var parent = myitem.GetParent();
+                                if (parent != null)
                                 {
-                                    var hasAlarm = alarms.Where(a => a.SourceId == parentn.FQID.ObjectId && a.State != AlarmClosed).Count() > 0;
+                                    var hasAlarm = alarms.Where(a => a.SourceId == parent.FQID.ObjectId && a.State != AlarmClosed).Count() > 0;
                                     if (!hasAlarm)
                                     {
-                                        foreach (var child in parentn.GetChildren())
+                                        foreach (var child in parent.GetChildren())
                                         {
                                             if(alarms.Where(a => a.SourceId == child.FQID.ObjectId && a.State != AlarmClosed).Count() > 0)
                                             {
@@ -145,7 +145,7 @@ namespace TORDABEX.PluginBase
                                     }
                                     if (!hasAlarm)
                                     {
-                                        SetDefaultMapIcon(parentn);
+                                        SetDefaultMapIcon(parent);
                                     }
                                 }
                             }
@@ -162,10 +162,10 @@ namespace TORDABEX.PluginBase
 
 
             // Only one handler is active at a time; a later call replaces the previous one.
-            if (handler == null) handler = eventor;
+            if (handler == null) handler = defaultHandler;
             try
             {
-                _eventor = handler;
+                _handler = handler;
                 // Communication must be started before Get returns the instance used to register
                 // the filter.
                 MessageCommunicationManager.Start(EnvironmentManager.Instance.MasterSite.ServerId);
@@ -181,12 +181,12 @@ namespace TORDABEX.PluginBase
                 EnvironmentManager.Instance.Log(false, LOCATION, e.ToString() ?? "");
             }
         }
-        public static void SetDefaultMapIcon(Item thiitem)
+        public static void SetDefaultMapIcon(Item item)
         {
-            thiitem.MapIconKey = Definition.DefaultKindIcon(thiitem.FQID.Kind);
-            MappedIcons.Remove(thiitem.FQID.ObjectId);
-            EventServerControl.Instance.ItemStatusChanged(thiitem);
-            EnvironmentManager.Instance.Log(false, LOCATION, "Icon changed to default " + thiitem.MapIconKey.ToString() + " in " + thiitem.Name);
+            item.MapIconKey = Definition.DefaultKindIcon(item.FQID.Kind);
+            MappedIcons.Remove(item.FQID.ObjectId);
+            EventServerControl.Instance.ItemStatusChanged(item);
+            EnvironmentManager.Instance.Log(false, LOCATION, "Icon changed to default " + item.MapIconKey.ToString() + " in " + item.Name);
 
         }
         /// <summary>
@@ -194,8 +194,8 @@ namespace TORDABEX.PluginBase
         /// </summary>
         private static object ChangedAlarmMessageHandler(Message message, FQID destination, FQID sender)
         {
-            if (_eventor != null)
-                _eventor(message, destination, sender);
+            if (_handler != null)
+                _handler(message, destination, sender);
             return true;
         }
 
@@ -215,9 +215,9 @@ namespace TORDABEX.PluginBase
                     var icon = MappedIcons[ent.FQID.ObjectId];
                     // Throws if the remembered icon is not in the states dictionary; the catch
                     // below logs this.
-                    var l_icon = Definition.GetStatesDictionary()[icon];
+                    var picture = Definition.GetStatesDictionary()[icon];
                     ent.MapIconKey = icon;
-                    ent.Icon = l_icon.ToBitmap();
+                    ent.Icon = picture.ToBitmap();
                     EventServerControl.Instance.ItemStatusChanged(ent);
                     EnvironmentManager.Instance.Log(false, LOCATION, "Icon ensured to :" + icon.ToString() + " to " + ent.Name);
                 }
