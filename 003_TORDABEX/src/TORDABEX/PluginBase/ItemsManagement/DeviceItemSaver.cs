@@ -47,7 +47,7 @@ namespace TORDABEX.PluginBase.ItemsManagement
             for (int i = 0; i < items.Count && !cancelled; i++)
             {
                 Configuration.Instance.SaveItemConfiguration(Definition.PluginId, items[i]);
-                form.Updateprogress(new DeviceItemSaverState { Percentage = (i + 1) * 100 / items.Count, Message = "Saved " + items[i].Name });
+                form.UpdateProgress(new DeviceItemSaverState { Percentage = (i + 1) * 100 / items.Count, Message = "Saved " + items[i].Name });
                 // Lets the operator close the form, and so cancel, between two items.
                 Application.DoEvents();
             }

@@ -16,7 +16,7 @@ namespace TORDABEX.PluginBase.Admin.ItemsUserControls
             this.txtSaveProgress.Text = "";
             this.saver = saver;
         }
-        internal void Updateprogress(DeviceItemSaverState state)
+        internal void UpdateProgress(DeviceItemSaverState state)
         {
             // The "00" format pads to two digits, so 5 gives "05% - ...".
             this.txtSaveProgress.AppendText(state.Percentage.ToString("00") + "% - " + state.Message + Environment.NewLine);
