@@ -86,32 +86,32 @@ namespace FlySenseMonitor
         /// <returns>The notification event, or null if it can not be built.</returns>
         private static NotificationEvent GetNotificationEvent(Generic data, Item parent)
         {
-            dynamic mType = data.Get("type");
+            dynamic alertType = data.Get("type");
 
             // An empty type yields no event; any other unmatched type falls through with
             // event_type left empty.
-            if (mType == "") return null;
+            if (alertType == "") return null;
 
             string event_type = "";
 
             // Each known alert type maps to the key used both for the alarm device UID and the
             // DeviceEvents lookup, so the two must stay in step.
-            if(mType == "Extreme sound")
+            if(alertType == "Extreme sound")
             {
                 event_type = "mobber";
             }
 
-            if (mType == "sound")
+            if (alertType == "sound")
             {
                 event_type = "noiser";
             }
 
-            if (mType == "vape")
+            if (alertType == "vape")
             {
                 event_type = "vapper";
             }
 
-            if (mType == "tampering")
+            if (alertType == "tampering")
             {
                 event_type = "tamper";
             }
