@@ -224,7 +224,7 @@ namespace TORDABEX.Galaxy.Communication
       foreach (var b in bytes)
       {
         // Each code is shown as its character value, separated and ended by ';'.
-        char charValue = (char)(int)b;
+        char charValue = (char)b;
         str += charValue + ";";
       }
 

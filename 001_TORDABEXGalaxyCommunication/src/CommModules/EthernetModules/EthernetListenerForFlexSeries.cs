@@ -91,7 +91,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules.EthernetModules
                 }
                 else
                 {
-                    msgInfo += $"\tNewEvent or OldEvent received ok: CommandAndData=<<{(char)(int)receivedMessage.BlockCode}{receivedMessage.DataAsString}>>{Environment.NewLine}";
+                    msgInfo += $"\tNewEvent or OldEvent received ok: CommandAndData=<<{(char)receivedMessage.BlockCode}{receivedMessage.DataAsString}>>{Environment.NewLine}";
                     siaMsgReceived = new SIAMessage(receivedMessage.RawMessage, true) { GalaxyEndPoint = client.RemoteEndPoint };
 
                     // Response Ack
@@ -105,7 +105,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules.EthernetModules
 
                     // The event descriptor is received now.
                     siaMsgReceived.EventDescriptor = receivedMessage.DataAsString;
-                    msgInfo += $"\tEventDescriptor received: CommandAndData=<<{(char)(int)receivedMessage.BlockCode}{receivedMessage.DataAsString}>>{Environment.NewLine}";
+                    msgInfo += $"\tEventDescriptor received: CommandAndData=<<{(char)receivedMessage.BlockCode}{receivedMessage.DataAsString}>>{Environment.NewLine}";
                 }
                 
 
