@@ -52,8 +52,7 @@ namespace TORDABEX.Galaxy.Communication
 
     internal bool Send(byte byteBlockCode, string data, out SIAMessage messageSent, out string errorMessage)
     {
-      var creationResult = SIAMessageBuilder.CreateMessage((BlockCodes)byteBlockCode, data, out byte[] message, out string creationError, true);
-      if (creationResult)
+      if (SIAMessageBuilder.CreateMessage((BlockCodes)byteBlockCode, data, out byte[] message, out string creationError, true))
       {
         messageSent = new SIAMessage(message, true);
         // The built message is checked against its own checksum before sending, so a faulty build
@@ -224,8 +223,7 @@ namespace TORDABEX.Galaxy.Communication
       foreach (var b in bytes)
       {
         // Each code is shown as its character value, separated and ended by ';'.
-        char charValue = (char)b;
-        str += charValue + ";";
+        str += (char)b + ";";
       }
 
       return str;

@@ -78,9 +78,8 @@ namespace TORDABEX.Galaxy.Communication.Processes
             // GalaxyCommander reflect the same link.
             this.CommunicationModule = communicationModule;
 
-            IHandshaker handshaker = communicationModule;
             // The commander handshakes through the same module that carries the traffic.
-            this.GalaxyCommander = new GalaxyCommander(Settings, galaxyModel, handshaker);
+            this.GalaxyCommander = new GalaxyCommander(Settings, galaxyModel, communicationModule);
 
             // Starting comes last, so the commander exists before any traffic arrives.
             communicationModule.Start();            

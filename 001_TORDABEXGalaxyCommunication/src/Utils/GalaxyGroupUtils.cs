@@ -56,8 +56,7 @@ namespace TORDABEX.Galaxy.Communication.Utils
          // result.
          if (string.IsNullOrEmpty(groupNumber)) throw new ArgumentException($"Group number {groupNumber} can't be empty");
          int intGroupNumber;
-         bool tryParse = int.TryParse(groupNumber, out intGroupNumber);
-         if (!tryParse) throw new ArgumentException("Parameter is not numeric");
+         if (!int.TryParse(groupNumber, out intGroupNumber)) throw new ArgumentException("Parameter is not numeric");
          // The parsed number is range-checked by the int overload, so "0" or "33" fails there.
          return ConvertNumberToCharacterAndNumber(intGroupNumber);
       }
@@ -81,8 +80,7 @@ namespace TORDABEX.Galaxy.Communication.Utils
          // gives "B8", not "B0".
          int intGroupNumber = groupNumber % 8;
          int intGroupNumber2 = intGroupNumber == 0 ? 8 : intGroupNumber;
-         var ret = $"{charGroupNumber}{intGroupNumber2}";
-         return ret;
+         return $"{charGroupNumber}{intGroupNumber2}";
       }
       #endregion Public Methods
 
