@@ -112,7 +112,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules
                 string message;
                 // 10054 is the connection-reset code. It is logged as an error without a stack
                 // trace.
-                if (ex.ErrorCode == 10054)
+                if (ex.ErrorCode == (int)SocketError.ConnectionReset)
                 {
                     message = $"Connection closed: {ex.SocketErrorCode} (ErrorCode={ex.ErrorCode}, NativeErrorCode={ex.NativeErrorCode})";
                     Logger.LogError(LogSources.CommModules, message);

@@ -139,7 +139,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules.EthernetModules
 
                     // A block code of 0 means no event block code was parsed, so it is logged as
                     // '0' instead of casting 0 to a char.
-                    if (messageReceived.BlockCode == 0)
+                    if (messageReceived.BlockCode == BlockCodes.simple_event)
                         shortSummaryLog += string.Format("\tHandshake - Event msg ('0') received: [{0}]", siaMessageReceived);
                     else
                         shortSummaryLog += string.Format("\tHandshake - Event msg ('{0}') received: [{1}]", (char)messageReceived.BlockCode, siaMessageReceived);
