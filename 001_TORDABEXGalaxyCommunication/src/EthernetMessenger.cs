@@ -198,15 +198,15 @@ namespace TORDABEX.Galaxy.Communication
             return true;
         }
 
-        private string Enumerate(BlockCodes[] bytes)
+        private string Enumerate(BlockCodes[] blockCodes)
         {
-            if(bytes == null)
+            if(blockCodes == null)
             {
                 return "--";
             }
 
             string retVal = "";
-            foreach(BlockCodes blockCode in bytes)
+            foreach(BlockCodes blockCode in blockCodes)
             {
                 char codeChar = (char)blockCode;
                 retVal += codeChar.ToString() + ";";

@@ -211,16 +211,16 @@ namespace TORDABEX.Galaxy.Communication
       return false;
     }
 
-    private string Enumerate(BlockCodes[] bytes)
+    private string Enumerate(BlockCodes[] blockCodes)
     {
-      if (bytes == null)
+      if (blockCodes == null)
       {
         return "--";
       }
 
       var str = "";
 
-      foreach (var b in bytes)
+      foreach (var b in blockCodes)
       {
         // Each code is shown as its character value, separated and ended by ';'.
         str += (char)b + ";";

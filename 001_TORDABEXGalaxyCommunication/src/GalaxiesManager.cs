@@ -564,7 +564,7 @@ namespace TORDABEX.Galaxy.Communication
             client.GetZonesState(out CommandState state, out dynStatesOpenClose);
 
             Dictionary<int, ZoneStates_OmitUnomit> dynStatesOmitUnomit;
-            client.GetZonesOmitUnomitStatus(out CommandState state2, out dynStatesOmitUnomit);
+            client.GetZonesOmitUnomitStatus(out CommandState omitUnomitState, out dynStatesOmitUnomit);
 
             // Iterate model zones for decoding
             List<string> galaxyZones = galaxyModel.GetZones();

@@ -320,9 +320,9 @@ namespace TORDABEX.Galaxy.Communication.Managers
             if (ok == false)
                 return false;
 
-            CommandState stateOpenClose;
+            CommandState stateOmitUnomit;
             Dictionary<int, ZoneStates_OmittedNotomitted> omitUnomitStates;
-            ok = commander.GetZonesOmitUnomitStatus(out stateOpenClose, out omitUnomitStates);
+            ok = commander.GetZonesOmitUnomitStatus(out stateOmitUnomit, out omitUnomitStates);
             if (ok == false)
                 return false;
 
@@ -354,15 +354,15 @@ namespace TORDABEX.Galaxy.Communication.Managers
 
             IGalaxyCommander commander = GetCommander(galaxyId);
 
-            bool ok1;
+            bool okOpenClose;
             CommandState state;
             // Both reads always run. The result is true only if both succeed.
-            ok1 = commander.GetZoneState(zoneId, out state, out stateOpenClose);
+            okOpenClose = commander.GetZoneState(zoneId, out state, out stateOpenClose);
 
-            bool ok2;
-            ok2 = commander.GetZoneOmitUnomitStatus(zoneId, out stateOmitUnomit);
+            bool okOmitUnomit;
+            okOmitUnomit = commander.GetZoneOmitUnomitStatus(zoneId, out stateOmitUnomit);
 
-            return ok1 && ok2;
+            return okOpenClose && okOmitUnomit;
         }
 
         public bool GetStatusOfOutputs(string galaxyId, out SortedList<int, OuputStates> states, out string errorMessage)

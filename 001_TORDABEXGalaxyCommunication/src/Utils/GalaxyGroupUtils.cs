@@ -79,8 +79,8 @@ namespace TORDABEX.Galaxy.Communication.Utils
          // Multiples of eight leave remainder 0 but belong to position 8 of their bank, so 16
          // gives "B8", not "B0".
          int intGroupNumber = groupNumber % 8;
-         int intGroupNumber2 = intGroupNumber == 0 ? 8 : intGroupNumber;
-         return $"{charGroupNumber}{intGroupNumber2}";
+         int position = intGroupNumber == 0 ? 8 : intGroupNumber;
+         return $"{charGroupNumber}{position}";
       }
       #endregion Public Methods
 

@@ -89,9 +89,9 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232WithSocket.Socket
             {
                 byte[] buffer  = new byte[1024];
                 int    lecture = _socket.Receive(buffer);
-                var    log     = false;
+                var    ended   = false;
 
-                while (lecture > 0 && !log)
+                while (lecture > 0 && !ended)
                 {
                     var data = SIAUtils.SubArray(buffer, lecture);
 
@@ -108,7 +108,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232WithSocket.Socket
                     // Only the final byte of the accumulated data is tested, so a terminator
                     // inside a chunk that is followed by more bytes does not end the read.
                     if (_allData[_allData.Count - 1] == 0x01 || _allData[_allData.Count - 1] == 0x06)
-                        log = true;
+                        ended = true;
                     else
                     {
                         buffer  = new byte[1024];
@@ -119,7 +119,7 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232WithSocket.Socket
 
                 // The peer closed the connection (Receive returned 0) before the last byte came:
                 // what arrived is no message, so it is discarded and nothing is returned.
-                if (!log)
+                if (!ended)
                 {
                     _allData.Clear();
                     return new byte[0];
