@@ -52,8 +52,7 @@ namespace TORDABEX.Galaxy.Communication
 
     internal bool Send(byte byteBlockCode, string data, out SIAMessage messageSent, out string errorMessage)
     {
-      var creationResult = SIAMessageBuilder.CreateMessage((BlockCodes)byteBlockCode, data, out byte[] message, out string creationError, true);
-      if (creationResult)
+      if (SIAMessageBuilder.CreateMessage((BlockCodes)byteBlockCode, data, out byte[] message, out string creationError, true))
       {
         messageSent = new SIAMessage(message, true);
         // The built message is checked against its own checksum before sending, so a faulty build
@@ -212,20 +211,19 @@ namespace TORDABEX.Galaxy.Communication
       return false;
     }
 
-    private string Enumerate(BlockCodes[] bytes)
+    private string Enumerate(BlockCodes[] blockCodes)
     {
-      if (bytes == null)
+      if (blockCodes == null)
       {
         return "--";
       }
 
       var str = "";
 
-      foreach (var b in bytes)
+      foreach (var b in blockCodes)
       {
         // Each code is shown as its character value, separated and ended by ';'.
-        char charValue = (char)(int)b;
-        str += charValue + ";";
+        str += (char)b + ";";
       }
 
       return str;
