@@ -172,7 +172,8 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232
 
                 Send(BlockCodes.Pin, _settings.ProtocolPIN, out var send_pin, out var errorSentPin);
 
-                request.HandshakeMessages.Add(HandshakeStep.B__Send_Pin, new Tuple<SIAMessage, string>(send_pin, errorSentPin));
+                lock (request.HandshakeMessages)
+                    request.HandshakeMessages.Add(HandshakeStep.B__Send_Pin, new Tuple<SIAMessage, string>(send_pin, errorSentPin));
 
                 // Signalled by the receive side (the Config handler calls Continue on the request)
                 // from the read thread.
@@ -192,7 +193,8 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232
                 // that was enqueued above.
                 _controlCommands.TryPeek(out request);
 
-                request.HandshakeMessages.Add(HandshakeStep.D__Send_Control, new Tuple<SIAMessage, string>(siaMessage, resultError));
+                lock (request.HandshakeMessages)
+                    request.HandshakeMessages.Add(HandshakeStep.D__Send_Control, new Tuple<SIAMessage, string>(siaMessage, resultError));
 
                 var success = auto.WaitOne(this.ReadTimeout * 5);
 

@@ -60,7 +60,8 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232Directly
                 return false;
             }
 
-            currentCommand.HandshakeMessages.Add(HandshakeStep.C__Receive_Config, new Tuple<SIAMessage, string>(response, ""));
+            lock (currentCommand.HandshakeMessages)
+                currentCommand.HandshakeMessages.Add(HandshakeStep.C__Receive_Config, new Tuple<SIAMessage, string>(response, ""));
             currentCommand.Continue();
             return true;
         }
@@ -81,7 +82,8 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232Directly
                 return false;
             }
 
-            currentCommand.HandshakeMessages.Add(HandshakeStep.E__Receive_ControlExtendAckOrNack, new Tuple<SIAMessage, string>(response, ""));
+            lock (currentCommand.HandshakeMessages)
+                currentCommand.HandshakeMessages.Add(HandshakeStep.E__Receive_ControlExtendAckOrNack, new Tuple<SIAMessage, string>(response, ""));
             currentCommand.End(true, "");
             return true;
         }
@@ -95,7 +97,8 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232Directly
                 return false;
             }
 
-            currentCommand.HandshakeMessages.Add(HandshakeStep.E__Receive_ControlExtendAckOrNack, new Tuple<SIAMessage, string>(response, ""));
+            lock (currentCommand.HandshakeMessages)
+                currentCommand.HandshakeMessages.Add(HandshakeStep.E__Receive_ControlExtendAckOrNack, new Tuple<SIAMessage, string>(response, ""));
             currentCommand.End(true, "");
             return true;
         }
@@ -109,7 +112,8 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232Directly
                 return false;
             }
 
-            currentCommand.HandshakeMessages.Add(HandshakeStep.E__Receive_ControlExtendAckOrNack, new Tuple<SIAMessage, string>(response, ""));
+            lock (currentCommand.HandshakeMessages)
+                currentCommand.HandshakeMessages.Add(HandshakeStep.E__Receive_ControlExtendAckOrNack, new Tuple<SIAMessage, string>(response, ""));
             currentCommand.End(true, "");
             return true;
         }

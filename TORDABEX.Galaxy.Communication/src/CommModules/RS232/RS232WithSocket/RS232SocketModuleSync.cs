@@ -54,7 +54,8 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232WithSocket
                 return false;
             }
 
-            request.HandshakeMessages.Add(HandshakeStep.C__Receive_Config, new Tuple<SIAMessage, string>(response, ""));
+            lock (request.HandshakeMessages)
+                request.HandshakeMessages.Add(HandshakeStep.C__Receive_Config, new Tuple<SIAMessage, string>(response, ""));
             request.Continue();
 
             return true;
@@ -70,7 +71,8 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232WithSocket
                 return false;
             }
 
-            request.HandshakeMessages.Add(HandshakeStep.E__Receive_ControlExtendAckOrNack, new Tuple<SIAMessage, string>(response, ""));
+            lock (request.HandshakeMessages)
+                request.HandshakeMessages.Add(HandshakeStep.E__Receive_ControlExtendAckOrNack, new Tuple<SIAMessage, string>(response, ""));
             // Control, Extend, Ack and Reject all end the handshake with success = true; the
             // caller tells them apart through the recorded HandshakeMessages.
             request.End(true, "");
@@ -88,7 +90,8 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232WithSocket
                 return false;
             }
 
-            request.HandshakeMessages.Add(HandshakeStep.E__Receive_ControlExtendAckOrNack, new Tuple<SIAMessage, string>(response, ""));
+            lock (request.HandshakeMessages)
+                request.HandshakeMessages.Add(HandshakeStep.E__Receive_ControlExtendAckOrNack, new Tuple<SIAMessage, string>(response, ""));
             request.End(true, "");
 
             return true;
@@ -104,7 +107,8 @@ namespace TORDABEX.Galaxy.Communication.CommModules.RS232.RS232WithSocket
                 return false;
             }
 
-            request.HandshakeMessages.Add(HandshakeStep.E__Receive_ControlExtendAckOrNack, new Tuple<SIAMessage, string>(response, ""));
+            lock (request.HandshakeMessages)
+                request.HandshakeMessages.Add(HandshakeStep.E__Receive_ControlExtendAckOrNack, new Tuple<SIAMessage, string>(response, ""));
             request.End(true, "");
 
             return true;
